@@ -1,0 +1,7 @@
+public class GUITiendaPotenciadores : GUIEstadoBase
+{
+	public override void BeginState()
+	{
+		base.BeginState();
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ImagenCacheable
+{
+	public string ruta;
+	public int version;
+}

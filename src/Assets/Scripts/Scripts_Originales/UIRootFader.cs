@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class UIRootFader : MonoBehaviour
+{
+	public UIPanel Panel;
+	public UISprite Sprite;
+	public UITweener Tween;
+}

@@ -1,0 +1,8 @@
+using BelreVex.DataModel;
+
+public class RecogidoPremioLiga
+{
+	public int nivelsubido;
+
+	public Jugador_Habilidades habilidades;
+}

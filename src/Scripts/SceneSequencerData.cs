@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SceneSequencerData : ScriptableObject
+{
+	public SceneSequencer.Sequence[] Secuencias = null;
+
+};
