@@ -296,7 +296,7 @@ public class RetosPlayer : MonoBehaviour
         return null;
     }
 
-    public void LoadEscena(string categoria, string nombreEscena, AnclasJugada ancla, bool es_rival, bool invertir, float speedup, bool randomStart)
+    public void LoadEscena(string categoria, string nombreEscena, AnclasJugada ancla, bool es_rival, bool invertir, float speedup, bool randomStart = false)
     {
         LimpiarEscenaActual();
         GameObject prefabEscena = GetPrefabEscena(categoria.ToLower(), nombreEscena.ToLower());

@@ -996,7 +996,7 @@ public class Character : MonoBehaviour {
 		}
 	}
 	
-    public float PlayAnimation(string anim, bool loop, float cross_time, float animationSpeedup, bool random_start)
+    public float PlayAnimation(string anim, bool loop, float cross_time = 0f, float animationSpeedup = 1f, bool random_start = false)
     {
         if (_characterAnimation != null)
         {

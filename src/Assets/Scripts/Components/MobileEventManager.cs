@@ -94,8 +94,8 @@ public class MobileEventManager : MonoBehaviour
             if (Config.Configuracion.inactividades == null) {
 
                 int n_iter = 7; // Número de dias
-                if (PRINOTRA.Config.Configuracion != null) {
-                    int v = PRINOTRA.Config.Configuracion.max_dias_inactividad;
+                if (global::Config.Configuracion != null) {
+                    int v = global::Config.Configuracion.max_dias_inactividad;
                     if (v > 0) {
                         n_iter = v;
                     }

@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using JsonFx.Json;
-using Retos;
+using static Retos;
 
 [Serializable]
 public class BotonJugarLiga
@@ -523,7 +523,7 @@ public class GUILigas : GUIEstadoBase
 				tw.Reset();
 			}
 			
-			while (tw.Status == PRINOTRATwitterManager.AuthStatus.NONE)
+			while (tw.Status == PRINOTRATwitterManager.AuthStatus.AUTHENTICATING)
 				yield return new WaitForEndOfFrame();
 			
 			if (tw.Status == PRINOTRATwitterManager.AuthStatus.FAILED)

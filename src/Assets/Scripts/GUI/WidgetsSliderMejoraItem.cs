@@ -107,7 +107,7 @@ public class WidgetsSliderMejoraItem
 		if (Atributo != null)
 		{
 			lbSldValorIncremento.text = "+" +  (GetValue() + Atributo.Mejora);
-			UtilidadesNGUI.PlayAllTweens(lbSldValorIncremento.gameObject, TweenScale: true);
+			UtilidadesNGUI.PlayAllTweens(lbSldValorIncremento.gameObject, true, true);
 		}
 	}
 	

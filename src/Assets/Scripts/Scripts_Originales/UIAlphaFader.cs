@@ -4,7 +4,7 @@ public class UIAlphaFader : MonoBehaviour
 {
 	public TweenAlpha Tweener;
 
-	public float Fade(bool reset, float from, float to, float time, bool deactivate)
+	public float Fade(bool reset, float from, float to, float time, bool deactivate = false)
 	{
 		NGUITools.SetActive(gameObject, true);
 
@@ -30,7 +30,7 @@ public class UIAlphaFader : MonoBehaviour
 		return cTiempoAnim;
 	}
 
-	public float FadeFromCurrent(bool reset, float to, float time, bool deactivate)
+	public float FadeFromCurrent(bool reset, float to, float time, bool deactivate = false)
 	{
 		NGUITools.SetActive(gameObject, true);
 		float from = Tweener.GetComponent<UIWidget>().alpha;

@@ -569,7 +569,7 @@ public class GUIFinalReto : GUIEstadoBase {
 				tw.Reset();
 			}
 			
-			while(tw.Status == PRINOTRATwitterManager.AuthStatus.UNKNOWN)
+			while(tw.Status == PRINOTRATwitterManager.AuthStatus.AUTHENTICATING)
 			{
 				yield return new WaitForEndOfFrame();
 			}

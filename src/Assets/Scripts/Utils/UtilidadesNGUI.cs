@@ -71,7 +71,7 @@ public class UtilidadesNGUI : MonoBehaviour {
 		}
 	}
 
-	public static float PlayAllTweens(GameObject obj, bool forward, bool reset) {
+	public static float PlayAllTweens(GameObject obj, bool forward, bool reset = false) {
 		return PlayAllTweens(obj, forward, reset, 0);
 	}
 	

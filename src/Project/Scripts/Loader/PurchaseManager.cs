@@ -7,7 +7,7 @@ using JsonFx;
 using JsonFx.Json;
 
 using PRINOTRA;
-using Tienda;
+using static Tienda;
 
 /// <summary>
 /// Version Android. <br></br>
@@ -475,7 +475,7 @@ public class PurchaseManager : MonoSingleton<PurchaseManager>
 
     private void SetTransaccionPendiente(ProductRequest _currentRequest)
     {
-        PRINOTRAExtensions.SetObjectPrefs<ProductRequest>("PurchaseManager:CurrentPurchase" + _currentRequest.product, _currentRequest);
+        PRINOTRAExtensions.SetObjectPrefs("PurchaseManager:CurrentPurchase" + _currentRequest.product, _currentRequest);
     }
 
     #region API

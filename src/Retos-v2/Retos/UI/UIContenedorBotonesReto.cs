@@ -59,7 +59,7 @@ public class UIContenedorBotonesReto : MonoBehaviour
         NGUITools.SetActive(obj, false);
     }
 
-    public void Activar(bool activ)
+    public void Activar(bool activ = true)
     {
         NGUITools.SetActive(gameObject, activ);
         DesactivarDestellos();
@@ -274,7 +274,7 @@ public class UIContenedorBotonesReto : MonoBehaviour
         return precision; 
     }
 
-    public void LimpiarRadiales(bool anim)
+    public void LimpiarRadiales(bool anim = true)
     {
         ActualizarRadialIzquierdo(null, anim);
         ActualizarRadialDerecho(null, anim);

@@ -317,7 +317,7 @@ public class GUIMinijuegoEquipo : GUIEstadoBase
         miniJuegoEquipo.EsStandalone = false;
 
         // Esperamos a que inicialice
-        while(miniJuegoEquipo.Status == ControlMinijuegoEquipo.StatusJuego.INIT)
+        while(miniJuegoEquipo.Status == ControlMinijuegoEquipo.StatusJuego.LOADING)
         {
             yield return new WaitForEndOfFrame();
         }

@@ -10,7 +10,7 @@ public class WidgetsBloquePartido : MonoBehaviour
 	{
 		if(rival.datosbaseequipo.imagenescudo != null)
 		{
-			escudo.Configurar((Texture2D)rival.datosbaseequipo.imagenescudo);
+			escudo.Configurar(rival.datosbaseequipo.imagenescudo);
 		}
 		else
 		{

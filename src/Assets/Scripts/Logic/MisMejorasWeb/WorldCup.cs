@@ -851,7 +851,7 @@ public class WorldCup : MonoSingleton<WorldCup> {
 		public int cantidad;
 
 		public int idpremio;
-		public PRINOTRA.ImagenCacheable imagen;
+		public global::ImagenCacheable imagen;
 		
 		public Item extra;
 	}

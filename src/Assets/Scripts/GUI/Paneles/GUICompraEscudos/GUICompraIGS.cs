@@ -185,7 +185,7 @@ public class GUICompraEscudos : GUIPanelesFront {
 				}
 			}
 			else {
-				if (!IXRIVIO_Settings.Instance.IsKindle)
+				if (!BALF_Settings.Instance.IsKindle)
 				{
 					ColaMensajes.EncolarMensajeBasico(I18N.GetString("compra_sinusuario_titulo"), I18N.GetString("compra_sinusuario_cuerpo"));
 				}
@@ -249,7 +249,7 @@ public class GUICompraEscudos : GUIPanelesFront {
                 {
                     PRINOTRADebug.LogWarning("Timeout while waiting for store !");
 
-                    if (!IXRIVIO_Settings.Instance.IsKindle)
+                    if (!BALF_Settings.Instance.IsKindle)
                     {
                         ColaMensajes.EncolarMensajeBasico(I18N.GetString("appstore_timeout_titulo"), I18N.GetString("appstore_timeout"));
                     }
@@ -546,7 +546,7 @@ public class GUICompraEscudos : GUIPanelesFront {
 		else {
 			NGUITools.SetActive(SpinnerCompra, false);
 
-            if (!IXRIVIO_Settings.Instance.IsKindle || error.codigo == 2)
+            if (!BALF_Settings.Instance.IsKindle || error.codigo == 2)
             {
                 ColaMensajes.EncolarMensajeBasico(error.titulo, error.mensaje);
             }

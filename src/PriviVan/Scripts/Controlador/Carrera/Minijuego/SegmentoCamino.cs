@@ -33,7 +33,7 @@ public class SegmentoCamino : MonoBehaviour
 		seguidor.offset = offsetOrigen;
 	}
 
-	public void SetReferenciasDestino(Transform _fin, Transform _localOffset)
+	public void SetReferenciasDestino(Transform _fin, Transform _localOffset = null)
 	{
 		fin = _fin;
 		referenciaLocalDestino = _localOffset;

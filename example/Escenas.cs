@@ -1,0 +1,320 @@
+// The scene table: what each scene of the game holds (root objects, state children, first state), given to the
+// engine stand-in as Unity's scene files would. As little as the jobs need; the rest comes from the game's code.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Example
+{
+    /// <summary>
+    /// Scene table of the game: scene name -> root objects (StateManager with one child per state, the
+    /// "Root FullScreen" panels, HUD bars...). Registrar() gives it to the engine stand-in.
+    /// </summary>
+    public static class Escenas
+    {
+        static readonly Assembly Juego = typeof(StateManager).Assembly;
+        static readonly Assembly Motor = typeof(GameObject).Assembly;
+
+        /// <summary>Registers every scene of the table with the engine stand-in.</summary>
+        public static void Registrar()
+        {
+            EngineHost.RegisterScene("Preloader", Preloader);
+            EngineHost.RegisterScene("LoadScene", CargaEscena);
+            EngineHost.RegisterScene("FatalError", FatalError);
+            EngineHost.RegisterScene("Login", Login);
+            EngineHost.RegisterScene("Home", Home);
+            EngineHost.RegisterScene("CreadorPersonaje", () => Pantallas("Ninguna", "GUICreadorPersonajes", "GUICreadorPersonajes",
+                "GUISeleccionarLiga", "GUIEquipoInicial:GUISeleccionarEquipo", "GUIFirmaContrato"));
+            EngineHost.RegisterScene("Retos", () => Pantallas("Retos", "GUIRetos", "GUIRetos", "GUISeleccionarRival", "GUIMenuRival", "GUILigas"));
+            EngineHost.RegisterScene("Tienda", () => Pantallas("Tienda", "GUITienda", "GUITienda", "GUILocker", "GUIPacksStore", "GUIMejoraObjetos"));
+            EngineHost.RegisterScene("Opciones", () => Pantallas("Opciones", "GUIOpciones", "GUIOpciones", "GUIMiCuenta", "GUIAbout",
+                "GUISoporte", "GUICodigosPromocionales", "GUIEnlazarPRINOTRAAccount", "GUIFans"));
+            EngineHost.RegisterScene("Estadio", () => { });
+            EngineHost.RegisterScene("EnvSelector", EnvSelector);
+            EngineHost.RegisterScene("DeveloperPanel", DeveloperPanel);
+        }
+
+        // ---------------------------------------------------------------- scenes
+
+        static void Preloader()
+        {
+            Objeto("Preloader", null, typeof(Preloader));
+        }
+
+        static void CargaEscena()
+        {
+            Objeto("LoadScene", null, typeof(LoadSceneStandalone));
+        }
+
+        static void FatalError()
+        {
+            GestorEstados(null);
+            Objeto("FatalError", null, typeof(UIFatalError));
+        }
+
+        static void Login()
+        {
+            GameObject sm = GestorEstados("GUILogin");
+            Estado(sm, "GUILogin");
+            GameObject select = Estado(sm, "GUILoginSelect");
+            if (select != null)
+            {
+                // Carga aditiva del estadio al entrar (sin aviso al terminar: no hay cámara que animar)
+                GameObject carga = Objeto("CargaEstadio", select, Tipo("LoadAdditive"));
+                Component la = carga.GetComponent(Tipo("LoadAdditive"));
+                Poner(la, "Level", "Estadio");
+                ((Behaviour)la).enabled = false;
+                Poner(select.GetComponent(Tipo("GUILoginSelect")), "CargaEstadio", la);
+            }
+            GameObject prinotra = Estado(sm, "GUILoginPRINOTRA");
+            if (prinotra != null)
+            {
+                // Campos de usuario y contraseña: al enviar llaman a OnUser / OnPass del estado
+                Entrada(prinotra, "tbUsuario", prinotra, "OnUser");
+                Entrada(prinotra, "tbPassword", prinotra, "OnPass");
+            }
+            Estado(sm, "GUILoginFacebook");
+            PanelesFullscreen();
+        }
+
+        static void Home()
+        {
+            GameObject sm = GestorEstados("GUIPrincipal");
+            Estado(sm, "GUIPrincipal");
+            Estado(sm, "GUIMail");
+            Estado(sm, "GUIMisiones");
+            Estado(sm, "GUIJugador");
+            Estado(sm, "GUIInventario");
+            Estado(sm, "GUIPhotos");
+            Estado(sm, "GUIDailyBonus");
+            GameObject fans = Estado(sm, "GUIFans");
+            if (fans != null)
+            {
+                Poner(fans.GetComponent(Tipo("GUIFans")), "EsEnHome", true);
+            }
+            Estado(sm, "GUIVerTrailer");
+            PanelesFullscreen();
+            BarraRecursos();
+            BarraMenu("Home");
+        }
+
+        /// <summary>A scene of screens: StateManager with those states ("Nombre" or "Nombre:Clase"), the full-screen
+        /// panels and the HUD bars (menu option barra, "Ninguna" = no bars).</summary>
+        static void Pantallas(string barra, string estadoInicial, params string[] estados)
+        {
+            GameObject sm = GestorEstados(estadoInicial);
+            foreach (string e in estados)
+            {
+                string[] nc = e.Split(':');
+                Estado(sm, nc[0], nc.Length > 1 ? nc[1] : null);
+            }
+            PanelesFullscreen();
+            if (barra != "Ninguna")
+            {
+                BarraRecursos();
+                BarraMenu(barra);
+            }
+        }
+
+        static void EnvSelector()
+        {
+            Objeto("EnvSelector", null, Tipo("EnvSelector"));
+        }
+
+        static void DeveloperPanel()
+        {
+            Objeto("DeveloperPanel", null, Tipo("DeveloperPanel"));
+        }
+
+        // ---------------------------------------------------------------- common pieces
+
+        /// <summary>StateManager root; its children are the states.</summary>
+        static GameObject GestorEstados(string estadoInicial)
+        {
+            GameObject sm = Objeto("StateManager", null, typeof(StateManager));
+            sm.GetComponent<StateManager>().EstadoInicial = estadoInicial ?? string.Empty;
+            return sm;
+        }
+
+        /// <summary>A state: an inactive child of the StateManager named as the state, carrying its class
+        /// (by default the class of the same name). Null when the class is not in the build.</summary>
+        static GameObject Estado(GameObject sm, string nombre, string clase = null)
+        {
+            Type t = Tipo(clase ?? nombre);
+            if (t == null)
+            {
+                Console.Error.WriteLine("Escenas: la clase " + (clase ?? nombre) + " no está en el juego; estado " + nombre + " omitido");
+                return null;
+            }
+            return Objeto(nombre, sm, false, t);
+        }
+
+        /// <summary>The full-screen panels (loading, background, flash, popup messages), tagged "Root FullScreen".</summary>
+        static GameObject PanelesFullscreen()
+        {
+            GameObject raiz = Objeto("PanelesFullscreen", null, typeof(UIPanel), typeof(PanelesFullscreen));
+            raiz.tag = "Root FullScreen";
+            PanelesFullscreen pf = raiz.GetComponent<PanelesFullscreen>();
+
+            GameObject carga = Objeto("controlLoading", pf.pnLoading.gameObject, typeof(PanelLoading));
+            pf.controlLoading = carga.GetComponent<PanelLoading>();
+
+            pf.lsPanelesFront = new List<ParejaPaneleMensaje>();
+            Mensaje(pf, raiz, "MensajeBasico", typeof(GUIMensajeBasico), TiposPanelesMensajes.Basico, TiposPanelesMensajes.Confirmacion);
+            Mensaje(pf, raiz, "MensajeObtencion", Tipo("GUIMensajeObtencion"), TiposPanelesMensajes.Obtenciones);
+            Mensaje(pf, raiz, "MensajeObtencionEspecial", Tipo("GUIMensajeObtencionEspecial"), TiposPanelesMensajes.ObtencionesEspecial);
+            Mensaje(pf, raiz, "MensajeRecarga", Tipo("GUIMensajeRecarga"), TiposPanelesMensajes.Recarga);
+            Mensaje(pf, raiz, "MensajeSelector", Tipo("GUIMensajeSelector"), TiposPanelesMensajes.Selector);
+            Mensaje(pf, raiz, "MensajeTutorial", Tipo("GUIMensajeTutorial"), TiposPanelesMensajes.Tutorial);
+            Mensaje(pf, raiz, "MensajeRecompensas", Tipo("GUIMensajeRecompensas"), TiposPanelesMensajes.RecompensaAnimada);
+            Mensaje(pf, raiz, "MensajeSubidaNivel", Tipo("MsjSubidaNvlController"), TiposPanelesMensajes.SubidaNvl);
+            Mensaje(pf, raiz, "EscudosGratis", Tipo("GUIEscudosGratis"), TiposPanelesMensajes.EscudosGratis);
+            Mensaje(pf, raiz, "CompraGenerica", Tipo("GUICompraGenerica"), TiposPanelesMensajes.Tienda);
+            Mensaje(pf, raiz, "CompraEscudos", Tipo("GUICompraEscudos"), TiposPanelesMensajes.TiendaDinero, TiposPanelesMensajes.TiendaEscudos);
+            return raiz;
+        }
+
+        /// <summary>A popup panel under the full-screen root, registered for those message types.</summary>
+        static void Mensaje(PanelesFullscreen pf, GameObject raiz, string nombre, Type clase, params TiposPanelesMensajes[] tipos)
+        {
+            if (clase == null)
+            {
+                return;
+            }
+            GameObject go = Objeto(nombre, raiz, clase);
+            GUIPanelesFront panel = (GUIPanelesFront)go.GetComponent(clase);
+            foreach (TiposPanelesMensajes tipo in tipos)
+            {
+                pf.lsPanelesFront.Add(new ParejaPaneleMensaje { tipo = tipo, panel = panel });
+            }
+        }
+
+        /// <summary>Resource bar (cash, shields, energy, tickets, fame/level) with its buttons.</summary>
+        static void BarraRecursos()
+        {
+            Type barra = Tipo("BarraRecursosBehavior");
+            if (barra == null) return;
+            GameObject go = Objeto("BarraRecursos", null, barra);
+            Type boton = Tipo("BottonBarraRecursosBehavior");
+            if (boton == null) return;
+            foreach (string opcion in new[] { "Dinero", "Escudos", "Energia", "Tickets" })
+            {
+                GameObject b = Objeto("btn" + opcion, go, boton);
+                Poner(b.GetComponent(boton), "opcion", Enum.Parse(boton.GetField("opcion").FieldType, opcion));
+            }
+        }
+
+        /// <summary>Main menu bar; its buttons (btnHome, btnRetos...) load their scenes.</summary>
+        static void BarraMenu(string opcionActual)
+        {
+            Type barra = Tipo("BarraMenuBehavior");
+            Type boton = Tipo("BottonBarraMenuBehavior");
+            if (barra == null) return;
+            GameObject go = Objeto("BarraMenu", null, barra);
+            Component c = go.GetComponent(barra);
+            Type tipoOpcion = barra.GetField("opcionActual").FieldType;
+            Poner(c, "opcionActual", Enum.Parse(tipoOpcion, opcionActual));
+            if (boton == null) return;
+            foreach (string opcion in new[] { "Home", "Retos", "Carrera", "Propiedades", "Tienda", "Opciones", "WorldCup" })
+            {
+                GameObject b = barra.GetField("btn" + opcion).GetValue(c) as GameObject;
+                if (b == null) continue;
+                Component bb = b.AddComponent(boton);
+                Poner(bb, "opcion", Enum.Parse(tipoOpcion, opcion));
+            }
+        }
+
+        /// <summary>A text input child of parent whose submit sends funcion (with the text) to receptor.</summary>
+        static void Entrada(GameObject parent, string nombre, GameObject receptor, string funcion)
+        {
+            GameObject go = Objeto(nombre, parent, typeof(UIInput));
+            Objeto("Label", go, typeof(UILabel));
+            UIInput input = go.GetComponent<UIInput>();
+            input.eventReceiver = receptor;
+            input.functionName = funcion;
+        }
+
+        // ---------------------------------------------------------------- helpers
+
+        /// <summary>A scene object (engine placeholders fill its engine/NGUI fields) whose serialized fields are
+        /// then given what Unity's serializer gives them: strings "", empty lists/arrays, [Serializable] class instances.</summary>
+        public static GameObject Objeto(string nombre, GameObject parent, params Type[] componentes)
+        {
+            return Objeto(nombre, parent, true, componentes);
+        }
+
+        public static GameObject Objeto(string nombre, GameObject parent, bool activo, params Type[] componentes)
+        {
+            Type[] tipos = componentes.Where(t => t != null).ToArray();
+            GameObject go = EngineHost.CreateSceneObject(nombre, parent, activo, tipos);
+            foreach (Type t in tipos)
+            {
+                Component c = go.GetComponent(t);
+                if (c != null)
+                {
+                    Serializados(c, go, 0);
+                }
+            }
+            return go;
+        }
+
+        /// <summary>Class of the game by name (null when that file is not in the build).</summary>
+        public static Type Tipo(string nombre)
+        {
+            return Juego.GetType(nombre);
+        }
+
+        static void Poner(object obj, string campo, object valor)
+        {
+            if (obj == null) return;
+            FieldInfo f = obj.GetType().GetField(campo, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            if (f != null)
+            {
+                f.SetValue(obj, valor);
+            }
+        }
+
+        /// <summary>Gives serialized fields left null what Unity's deserializer would give them.</summary>
+        static void Serializados(object obj, GameObject dueño, int profundidad)
+        {
+            if (profundidad > 3) return;
+            for (Type t = obj.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object) && t.Assembly != Motor; t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                {
+                    bool serializado = (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && !f.IsNotSerialized && !f.IsInitOnly;
+                    if (!serializado || f.GetValue(obj) != null) continue;
+                    Type ft = f.FieldType;
+                    if (ft == typeof(string))
+                    {
+                        f.SetValue(obj, string.Empty);
+                    }
+                    else if (ft.IsArray)
+                    {
+                        f.SetValue(obj, Array.CreateInstance(ft.GetElementType(), 0));
+                    }
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        f.SetValue(obj, Activator.CreateInstance(ft));
+                    }
+                    else if (!(obj is Component) && (ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && ft.Assembly == Motor)))
+                    {
+                        // Inside a [Serializable] class the engine's placeholder rule doesn't reach: same rule here
+                        GameObject hijo = EngineHost.CreateSceneObject(f.Name, dueño, ft == typeof(GameObject) ? new Type[0] : new[] { ft });
+                        f.SetValue(obj, ft == typeof(GameObject) ? (object)hijo : hijo.GetComponent(ft));
+                    }
+                    else if (ft.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.GetCustomAttribute<SerializableAttribute>() != null
+                             && ft.Assembly == Juego && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        object valor = Activator.CreateInstance(ft);
+                        f.SetValue(obj, valor);
+                        Serializados(valor, dueño, profundidad + 1);
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,177 @@
+using UnityEngine;
+
+/// <summary>
+/// Pantalla principal (escena "Home"): la casa del jugador con su nombre, nivel y recursos, y los accesos
+/// al correo, misiones, jugador, inventario, fotos, bonus diario, fans y trailer. Todos vuelven aquí.
+/// También saca los mensajes de misiones, consejos y ofertas que deja el servidor y abre los regalos.
+/// </summary>
+public class GUIPrincipal : GUIEstadoBase
+{
+    public UILabel lbNombre;
+    public UILabel lbNivel;
+    public UILabel lbDinero;
+    public UILabel lbEscudos;
+    public UILabel lbEnergia;
+    public UILabel lbTickets;
+    public UILabel lbMensajes;
+    public UILabel lbRegalos;
+
+    /// <summary>Cada cuántos segundos se refrescan los textos.</summary>
+    public float IntervaloActualizacion = 1f;
+
+    float _siguienteActualizacion;
+
+    public override void BeginState()
+    {
+        base.BeginState();
+        pnFullScreen.OcultarFondo();
+
+        if (DatosJugador.Jugador.recursos == null || DatosJugador.Jugador.recursos.IsZero())
+        {
+            DatosJugador.ActualizarRecursos();
+        }
+        if (DatosJugador.Jugador.regalos == null)
+        {
+            DatosJugador.ActualizarRegalos();
+        }
+
+        // Lo que el servidor ha dejado pendiente para la home
+        if (ComunRed.flgMisionesCompletadas)
+        {
+            ComunRed.flgMisionesCompletadas = false;
+            DatosJugador.RecibirMisionesAcabadas();
+        }
+        if (ComunRed.consejo != null)
+        {
+            ColaMensajes.EncolarMensajeObtencionesConsejos(ComunRed.consejo);
+            ComunRed.consejo = null;
+        }
+        if (ComunRed.ofertaespecial != null)
+        {
+            ColaMensajes.EncolarOfertaEspecial(ComunRed.ofertaespecial);
+            ComunRed.ofertaespecial = null;
+        }
+
+        ActualizarTextos();
+
+        // Bonus diario recibido con los datos iniciales
+        if (DatosJugador.Jugador.PrimerDailyBonus != null && StateManager.Instance.GetStateObject("GUIDailyBonus") != null)
+        {
+            StateManager.Instance.currentState = "GUIDailyBonus";
+        }
+    }
+
+    public override void Update()
+    {
+        base.Update();
+
+        if (Time.time >= _siguienteActualizacion)
+        {
+            _siguienteActualizacion = Time.time + IntervaloActualizacion;
+            ActualizarTextos();
+        }
+
+        // Los mensajes de misiones, consejos y ofertas se muestran en la home cuando no hay otro mensaje
+        if (pnFullScreen != null && !pnFullScreen.IsMostrandoMensaje() && !ColaMensajes.TieneMensajesPendientes()
+            && ColaMensajes.TieneMensajesPendientesMisiones())
+        {
+            pnFullScreen.MostrarMensaje(ColaMensajes.GetSiguienteErrorMisiones());
+        }
+    }
+
+    void ActualizarTextos()
+    {
+        if (lbNombre != null && Config.Cuenta != null)
+        {
+            lbNombre.text = Config.Cuenta.nombreusuario;
+        }
+
+        Jugador_Recursos recursos = DatosJugador.Jugador.recursos;
+        if (recursos != null)
+        {
+            PonerTexto(lbNivel, recursos.nivel.ToString());
+            PonerTexto(lbDinero, recursos.creditos.ToString());
+            PonerTexto(lbEscudos, recursos.escudos.ToString());
+            PonerTexto(lbEnergia, recursos.energiaactual + "/" + recursos.energia);
+            PonerTexto(lbTickets, recursos.ticketsactual + "/" + recursos.ticketsmaxima);
+        }
+
+        if (DatosJugador.Jugador.mensajesMail != null)
+        {
+            PonerTexto(lbMensajes, DatosJugador.Jugador.mensajesMail.GetCuentaMensajesTotalesSinLeer().ToString());
+        }
+        if (DatosJugador.Jugador.regalos != null && DatosJugador.Jugador.regalos.listado != null)
+        {
+            PonerTexto(lbRegalos, DatosJugador.Jugador.regalos.listado.Count.ToString());
+        }
+    }
+
+    static void PonerTexto(UILabel label, string texto)
+    {
+        if (label != null && label.text != texto)
+        {
+            label.text = texto;
+        }
+    }
+
+    #region Botones
+
+    public void OnMail()
+    {
+        StateManager.Instance.currentState = "GUIMail";
+    }
+
+    public void OnMisiones()
+    {
+        StateManager.Instance.currentState = "GUIMisiones";
+    }
+
+    public void OnJugador()
+    {
+        StateManager.Instance.currentState = "GUIJugador";
+    }
+
+    public void OnInventario()
+    {
+        StateManager.Instance.currentState = "GUIInventario";
+    }
+
+    public void OnPhotos()
+    {
+        StateManager.Instance.currentState = "GUIPhotos";
+    }
+
+    public void OnDailyBonus()
+    {
+        StateManager.Instance.currentState = "GUIDailyBonus";
+    }
+
+    public void OnFans()
+    {
+        StateManager.Instance.currentState = "GUIFans";
+    }
+
+    public void OnVerTrailer()
+    {
+        StateManager.Instance.currentState = "GUIVerTrailer";
+    }
+
+    /// <summary>
+    /// Se ha abierto (tocado) un paquete de regalo de la home: se recoge en el servidor.
+    /// Sin regalo concreto se abre el primero pendiente.
+    /// </summary>
+    public void OnAbrirRegalo(Regalo regalo)
+    {
+        if (regalo == null && DatosJugador.Jugador.regalos != null && DatosJugador.Jugador.regalos.listado != null
+            && DatosJugador.Jugador.regalos.listado.Count > 0)
+        {
+            regalo = DatosJugador.Jugador.regalos.listado[0];
+        }
+        if (regalo != null)
+        {
+            DatosJugador.RecogerRegalo(regalo);
+        }
+    }
+
+    #endregion
+}

@@ -1,0 +1,9 @@
+// Código propio del juego que faltaba: respuesta del servidor a la compra de un objeto de la tienda.
+
+/// <summary>
+/// Respuesta de setComprarObjeto: el objeto comprado (la copia del jugador).
+/// </summary>
+public class ResultadoCompraItem
+{
+	public Item objeto;
+}

@@ -1,0 +1,16 @@
+// Replaces NGUI 2.x (TweenPosition): small working replacement, only what the game's code uses.
+using UnityEngine;
+
+/// <summary>Tweens the object's local position from 'from' to 'to'.</summary>
+public class TweenPosition : UITweener
+{
+	public Vector3 from;
+	public Vector3 to;
+
+	public Vector3 position { get { return transform.localPosition; } set { transform.localPosition = value; } }
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		position = from * (1f - factor) + to * factor;
+	}
+}

@@ -1,0 +1,85 @@
+// Stand-in for UnityEngine (Unity engine): plain, enough for the game's code to run. Input: there is no mouse,
+// keyboard, touch screen or accelerometer here, so every question is answered "no input".
+using System;
+
+namespace UnityEngine
+{
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 rawPosition { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public float deltaTime { get; set; }
+        public int tapCount { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public static class Input
+    {
+        static readonly Touch[] sinToques = new Touch[0];
+
+        public static bool multiTouchEnabled { get; set; } = true;
+        public static bool simulateMouseWithTouches { get; set; } = true;
+        public static bool imeIsSelected { get { return false; } }
+        public static string compositionString { get { return ""; } }
+        public static string inputString { get { return ""; } }
+        public static bool anyKey { get { return false; } }
+        public static bool anyKeyDown { get { return false; } }
+        public static bool mousePresent { get { return false; } }
+        public static bool touchSupported { get { return false; } }
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
+        public static Vector3 acceleration { get { return Vector3.zero; } }
+        public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Unknown; } }
+
+        public static int touchCount { get { return 0; } }
+        public static Touch[] touches { get { return sinToques; } }
+        public static Touch GetTouch(int index)
+        {
+            throw new ArgumentException("Index out of bounds.");
+        }
+
+        public static bool GetMouseButton(int button) { return false; }
+        public static bool GetMouseButtonDown(int button) { return false; }
+        public static bool GetMouseButtonUp(int button) { return false; }
+        public static bool GetKey(KeyCode key) { return false; }
+        public static bool GetKey(string name) { return false; }
+        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetKeyDown(string name) { return false; }
+        public static bool GetKeyUp(KeyCode key) { return false; }
+        public static bool GetKeyUp(string name) { return false; }
+        public static bool GetButton(string buttonName) { return false; }
+        public static bool GetButtonDown(string buttonName) { return false; }
+        public static bool GetButtonUp(string buttonName) { return false; }
+        public static float GetAxis(string axisName) { return 0f; }
+        public static float GetAxisRaw(string axisName) { return 0f; }
+        public static void ResetInputAxes() { }
+    }
+
+    // The on-screen keyboard: never shown here; it keeps the text it was opened with.
+    public class TouchScreenKeyboard
+    {
+        TouchScreenKeyboard(string text) { this.text = text ?? ""; }
+
+        public string text { get; set; }
+        public bool active { get; set; }
+        public bool done { get { return true; } }
+        public bool wasCanceled { get { return false; } }
+        public static bool hideInput { get; set; }
+        public static bool visible { get { return false; } }
+        public static bool isSupported { get { return false; } }
+        public static Rect area { get { return new Rect(0f, 0f, 0f, 0f); } }
+
+        public static TouchScreenKeyboard Open(string text) { return new TouchScreenKeyboard(text); }
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType) { return new TouchScreenKeyboard(text); }
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection) { return new TouchScreenKeyboard(text); }
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline) { return new TouchScreenKeyboard(text); }
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure) { return new TouchScreenKeyboard(text); }
+    }
+
+    public enum TouchScreenKeyboardType
+    {
+        Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7
+    }
+}
