@@ -37,7 +37,13 @@ namespace Example
                 EngineHost.Run(0.2f);
                 return true;
             }
-            return EngineHost.RunUntil(PrimeraPantalla, maxSegundos);
+            if (!EngineHost.RunUntil(PrimeraPantalla, maxSegundos))
+            {
+                return false;
+            }
+            // A second more, so that the requests the first screen starts (resources...) are answered
+            EngineHost.Run(1f);
+            return true;
         }
 
         /// <summary>True when a screen is up: a state of a scene (not the Login router) or the FatalError scene.</summary>
@@ -155,31 +161,30 @@ namespace Example
         /// <summary>What the widgets of an object show: label text, sprite name, texture name, checkbox, input.</summary>
         static string Contenido(GameObject go)
         {
+            // GetComponents, not GetComponent<T>: asking a placeholder for a component it lacks would add it
             List<string> partes = new List<string>();
-            UIInput input = go.GetComponent<UIInput>();
-            if (input != null)
+            foreach (Component c in go.GetComponents<Component>())
             {
-                partes.Add("[input \"" + input.text + "\"]");
-            }
-            UILabel label = go.GetComponent<UILabel>();
-            if (label != null && !string.IsNullOrEmpty(label.text))
-            {
-                partes.Add("\"" + label.text.Replace("\n", "\\n") + "\"");
-            }
-            UISprite sprite = go.GetComponent<UISprite>();
-            if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
-            {
-                partes.Add("[sprite " + sprite.spriteName + "]");
-            }
-            UITexture textura = go.GetComponent<UITexture>();
-            if (textura != null && textura.mainTexture != null)
-            {
-                partes.Add("[textura " + textura.mainTexture.name + "]");
-            }
-            UICheckbox check = go.GetComponent<UICheckbox>();
-            if (check != null)
-            {
-                partes.Add(check.isChecked ? "[x]" : "[ ]");
+                if (c is UIInput input)
+                {
+                    partes.Add("[input \"" + input.text + "\"]");
+                }
+                else if (c is UILabel label && !string.IsNullOrEmpty(label.text))
+                {
+                    partes.Add("\"" + label.text.Replace("\n", "\\n") + "\"");
+                }
+                else if (c is UISprite sprite && !string.IsNullOrEmpty(sprite.spriteName))
+                {
+                    partes.Add("[sprite " + sprite.spriteName + "]");
+                }
+                else if (c is UITexture textura && textura.mainTexture != null)
+                {
+                    partes.Add("[textura " + textura.mainTexture.name + "]");
+                }
+                else if (c is UICheckbox check)
+                {
+                    partes.Add(check.isChecked ? "[x]" : "[ ]");
+                }
             }
             return string.Join(" ", partes);
         }
@@ -216,7 +221,8 @@ namespace Example
             {
                 return "no hay ningún objeto activo llamado " + objeto;
             }
-            UIInput input = go.GetComponent<UIInput>() ?? go.GetComponentInChildren<UIInput>();
+            UIInput input = go.GetComponents<Component>().OfType<UIInput>().FirstOrDefault()
+                            ?? go.GetComponentsInChildren<UIInput>().FirstOrDefault();
             if (input == null)
             {
                 return objeto + " no tiene un UIInput";

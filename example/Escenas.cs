@@ -13,7 +13,7 @@ namespace Example
     /// Scene table of the game: scene name -> root objects (StateManager with one child per state, the
     /// "Root FullScreen" panels, HUD bars...). Registrar() gives it to the engine stand-in.
     /// </summary>
-    public static class Escenas
+    public static partial class Escenas
     {
         static readonly Assembly Juego = typeof(StateManager).Assembly;
         static readonly Assembly Motor = typeof(GameObject).Assembly;
@@ -84,12 +84,28 @@ namespace Example
         {
             GameObject sm = GestorEstados("GUIPrincipal");
             Estado(sm, "GUIPrincipal");
-            Estado(sm, "GUIMail");
+            GameObject mail = Estado(sm, "GUIMail");
+            if (mail != null)
+            {
+                // Prefab de cada correo de la lista: su foto remota y su controlador
+                GameObject prefab = Prefab(mail, "PrefabMail", Tipo("MensajeMailController"));
+                if (prefab != null)
+                {
+                    Component mmc = prefab.GetComponent(Tipo("MensajeMailController"));
+                    Campos(mmc, "spFoto");
+                    Poner(mmc, "Controlador", mail.GetComponent(Tipo("GUIMail")));
+                }
+            }
             Estado(sm, "GUIMisiones");
             Estado(sm, "GUIJugador");
             Estado(sm, "GUIInventario");
             Estado(sm, "GUIPhotos");
-            Estado(sm, "GUIDailyBonus");
+            GameObject bonus = Estado(sm, "GUIDailyBonus");
+            if (bonus != null)
+            {
+                // Los cinco días del bonus diario
+                Lista(bonus.GetComponent(Tipo("GUIDailyBonus")), "widgetsPremios", 5);
+            }
             GameObject fans = Estado(sm, "GUIFans");
             if (fans != null)
             {
@@ -227,6 +243,42 @@ namespace Example
             }
         }
 
+        /// <summary>A prefab the state instantiates (an object carrying that class, under the state's inactive
+        /// "Prefabs" holder), set in its field.</summary>
+        static GameObject Prefab(GameObject estado, string campo, Type clase)
+        {
+            GameObject p = null;
+            if (clase == null) return null;
+            foreach (Component c in estado.GetComponents<Component>())
+            {
+                FieldInfo f = c.GetType().GetField(campo);
+                if (f == null) continue;
+                GameObject anterior = f.GetValue(c) as GameObject;
+                if (anterior != null) UnityEngine.Object.Destroy(anterior);
+                // Active itself (its copies are), kept out of view under an inactive holder as an asset would be
+                Transform t = estado.transform.Find("Prefabs");
+                GameObject holder = t != null ? t.gameObject : EngineHost.CreateSceneObject("Prefabs", estado, false);
+                p = Objeto(campo, holder, true, clase);
+                f.SetValue(c, p);
+            }
+            return p;
+        }
+
+        /// <summary>Fields of the game's own component types (which the engine's placeholders don't cover) that the
+        /// scene sets: each gets a child named after the field carrying that component.</summary>
+        public static void Campos(Component c, params string[] campos)
+        {
+            if (c == null) return;
+            foreach (string campo in campos)
+            {
+                FieldInfo f = c.GetType().GetField(campo, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+                if (f != null && f.GetValue(c) == null)
+                {
+                    f.SetValue(c, Elemento(f.FieldType, campo, c.gameObject, 0));
+                }
+            }
+        }
+
         /// <summary>A text input child of parent whose submit sends funcion (with the text) to receptor.</summary>
         static void Entrada(GameObject parent, string nombre, GameObject receptor, string funcion)
         {
@@ -300,20 +352,77 @@ namespace Example
                     {
                         f.SetValue(obj, Activator.CreateInstance(ft));
                     }
-                    else if (!(obj is Component) && (ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && ft.Assembly == Motor)))
+                    else if (obj is Component && ft.IsAbstract && typeof(Component).IsAssignableFrom(ft) && ft.Assembly == Motor)
                     {
-                        // Inside a [Serializable] class the engine's placeholder rule doesn't reach: same rule here
-                        GameObject hijo = EngineHost.CreateSceneObject(f.Name, dueño, ft == typeof(GameObject) ? new Type[0] : new[] { ft });
-                        f.SetValue(obj, ft == typeof(GameObject) ? (object)hijo : hijo.GetComponent(ft));
+                        // Abstract engine/NGUI type (UITweener...): the placeholder carries a concrete one
+                        f.SetValue(obj, Elemento(ft, f.Name, dueño, profundidad));
                     }
-                    else if (ft.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.GetCustomAttribute<SerializableAttribute>() != null
-                             && ft.Assembly == Juego && ft.GetConstructor(Type.EmptyTypes) != null)
+                    else if (!(obj is Component) && (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)))
                     {
-                        object valor = Activator.CreateInstance(ft);
-                        f.SetValue(obj, valor);
-                        Serializados(valor, dueño, profundidad + 1);
+                        // Inside a [Serializable] class the engine's placeholder rule doesn't reach: the prefab's object
+                        f.SetValue(obj, Elemento(ft, f.Name, dueño, profundidad));
+                    }
+                    else if (EsSerializable(ft))
+                    {
+                        f.SetValue(obj, Elemento(ft, f.Name, dueño, profundidad));
                     }
                 }
+            }
+        }
+
+        static bool EsSerializable(Type ft)
+        {
+            return ft.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.GetCustomAttribute<SerializableAttribute>() != null
+                   && ft.Assembly == Juego && ft.GetConstructor(Type.EmptyTypes) != null;
+        }
+
+        /// <summary>One serialized value of type ft named nombre under dueño: a GameObject, a component on a child
+        /// (a concrete one for an abstract type), or a [Serializable] class whose own fields hang from a child.</summary>
+        static object Elemento(Type ft, string nombre, GameObject dueño, int profundidad)
+        {
+            if (ft == typeof(GameObject))
+            {
+                return EngineHost.CreateSceneObject(nombre, dueño);
+            }
+            if (typeof(Component).IsAssignableFrom(ft))
+            {
+                Type concreto = ft.IsAbstract ? ft.Assembly.GetTypes().FirstOrDefault(x => ft.IsAssignableFrom(x) && !x.IsAbstract) : ft;
+                if (concreto == null) return null;
+                GameObject hijo = EngineHost.CreateSceneObject(nombre, dueño, concreto);
+                return hijo.GetComponent(concreto);
+            }
+            if (EsSerializable(ft))
+            {
+                object valor = Activator.CreateInstance(ft);
+                Serializados(valor, EngineHost.CreateSceneObject(nombre, dueño), profundidad + 1);
+                return valor;
+            }
+            return null;
+        }
+
+        /// <summary>Sets an array/list field of a scene component to n elements (the scene's own length), each made as
+        /// a serialized value named campo[i] under the component's object.</summary>
+        public static void Lista(Component c, string campo, int n)
+        {
+            if (c == null) return;
+            FieldInfo f = c.GetType().GetField(campo, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            if (f == null) return;
+            Type ft = f.FieldType;
+            Type et = ft.IsArray ? ft.GetElementType() : ft.GetGenericArguments()[0];
+            Array arr = Array.CreateInstance(et, n);
+            for (int i = 0; i < n; i++)
+            {
+                arr.SetValue(Elemento(et, campo + "[" + i + "]", c.gameObject, 0), i);
+            }
+            if (ft.IsArray)
+            {
+                f.SetValue(c, arr);
+            }
+            else
+            {
+                IList lista = (IList)Activator.CreateInstance(ft);
+                foreach (object o in arr) lista.Add(o);
+                f.SetValue(c, lista);
             }
         }
     }

@@ -1,0 +1,477 @@
+// Stand-in for the game's server: league and cup (ligas/*, copa/*: UtilidadesRedLigas). One division of
+// the state's teams plays a single round robin (circle method); the player's matches are played in the
+// client and signed (AreaRetos.LeerResultado), the others are simulated from each team's "fuerza".
+// After the league rounds listed in copa.jornadascopa a cup round is due (four-team knock-out).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace Servidor
+{
+    public static class AreaLigas
+    {
+        public static void Registrar(ServidorJuego s)
+        {
+            s.Registrar("ligas/getLiga", GetLiga);
+            s.Registrar("ligas/getPartido", p => GetPartido(p, false));
+            s.Registrar("ligas/setPartido", p => SetPartido(p, false));
+            s.Registrar("ligas/setLigaFinalizada", SetLigaFinalizada);
+            s.Registrar("ligas/setAbandonarLiga", SetAbandonarLiga);
+            s.Registrar("copa/getPartido", p => GetPartido(p, true));
+            s.Registrar("copa/setPartido", p => SetPartido(p, true));
+            s.Registrar("copa/confirmarVisionRondaProcesada", ConfirmarRonda);
+            s.Registrar("copa/setCopaFinalizada", SetCopaFinalizada);
+        }
+
+        #region Estado
+        /// <summary>La liga del estado, con la temporada preparada para el equipo actual de la cuenta.</summary>
+        static JObject Datos(Peticion p)
+        {
+            JObject l = Reglas.Objeto(p.Estado, "liga");
+            JObject equipoActual = p.Estado["cuenta"]?["equipoactual"] as JObject ?? new JObject();
+            JObject mio = Equipos(l).FirstOrDefault(e => (bool?)e["mio"] == true);
+            if (mio == null)
+            {
+                mio = new JObject { ["mio"] = true, ["fuerza"] = 5 };
+                Reglas.Lista(l, "equipos").Insert(0, mio);
+            }
+            int idActual = (int?)equipoActual["idequipo"] ?? 0;
+            if ((int?)mio["id"] != idActual || l["calendario"] == null)
+            {
+                mio["id"] = idActual;
+                mio["datosbaseequipo"] = equipoActual["datosbaseequipo"]?.DeepClone();
+                NuevaTemporada(l, l["calendario"] == null ? ((int?)l["temporada"] ?? 1) : ((int?)l["temporada"] ?? 1) + 1);
+            }
+            return l;
+        }
+
+        static IEnumerable<JObject> Equipos(JObject l)
+        {
+            return Reglas.Lista(l, "equipos").OfType<JObject>();
+        }
+
+        static int IdMio(JObject l)
+        {
+            return (int)Equipos(l).First(e => (bool?)e["mio"] == true)["id"];
+        }
+
+        static JObject Equipo(JObject l, int id)
+        {
+            return Equipos(l).FirstOrDefault(e => (int?)e["id"] == id);
+        }
+
+        /// <summary>Calendario de ida por el método del círculo, jornada actual 0, copa con los 4 equipos de más fuerza (el del jugador siempre).</summary>
+        static void NuevaTemporada(JObject l, int temporada)
+        {
+            l["temporada"] = temporada;
+            l["jornadaactual"] = 0;
+            l["tocacopa"] = false;
+            l["premiorecogido"] = false;
+            l["premiocoparecogido"] = false;
+            List<int> ids = Equipos(l).Select(e => (int)e["id"]).ToList();
+            if (ids.Count % 2 == 1)
+                ids.Add(-1);
+            JArray calendario = new JArray();
+            int n = ids.Count;
+            for (int j = 0; j < n - 1; j++)
+            {
+                JArray jornada = new JArray();
+                for (int k = 0; k < n / 2; k++)
+                {
+                    int a = ids[k], b = ids[n - 1 - k];
+                    if (a < 0 || b < 0)
+                        continue;
+                    jornada.Add(j % 2 == 0 ? Cruce(a, b) : Cruce(b, a));
+                }
+                calendario.Add(jornada);
+                ids.Insert(1, ids[n - 1]);
+                ids.RemoveAt(n);
+            }
+            l["calendario"] = calendario;
+
+            JObject copa = Reglas.Objeto(l, "copa");
+            int mio = IdMio(l);
+            List<int> cuatro = new List<int> { mio };
+            cuatro.AddRange(Equipos(l).Where(e => (int)e["id"] != mio).OrderByDescending(e => (int?)e["fuerza"] ?? 0).Take(3).Select(e => (int)e["id"]));
+            copa["rondas"] = cuatro.Count == 4 ? new JArray(new JArray(Cruce(cuatro[0], cuatro[3]), Cruce(cuatro[1], cuatro[2]))) : new JArray();
+            copa["rondaactual"] = 0;
+        }
+
+        static JObject Cruce(int id1, int id2)
+        {
+            return new JObject { ["id1"] = id1, ["id2"] = id2, ["r1"] = 0, ["r2"] = 0, ["jugado"] = false };
+        }
+
+        static JArray Calendario(JObject l)
+        {
+            return Reglas.Lista(l, "calendario");
+        }
+
+        static int Jornada(JObject l)
+        {
+            return (int?)l["jornadaactual"] ?? 0;
+        }
+
+        static JObject Copa(JObject l)
+        {
+            return Reglas.Objeto(l, "copa");
+        }
+
+        static int RondasTotales(JObject l)
+        {
+            return Reglas.Lista(Copa(l), "jornadascopa").Count;
+        }
+
+        static bool Mio(JObject l, JObject cruce)
+        {
+            int mio = IdMio(l);
+            return (int)cruce["id1"] == mio || (int)cruce["id2"] == mio;
+        }
+
+        /// <summary>El cruce del jugador en la jornada de liga o ronda de copa dada (null si no juega).</summary>
+        static JObject CruceMio(JObject l, JArray jornada)
+        {
+            return jornada?.OfType<JObject>().FirstOrDefault(c => Mio(l, c));
+        }
+
+        static JArray RondaCopa(JObject l)
+        {
+            JArray rondas = Reglas.Lista(Copa(l), "rondas");
+            int r = (int?)Copa(l)["rondaactual"] ?? 0;
+            return r < rondas.Count ? (JArray)rondas[r] : null;
+        }
+
+        static JArray JornadaLiga(JObject l)
+        {
+            int j = Jornada(l);
+            return j < Calendario(l).Count ? (JArray)Calendario(l)[j] : null;
+        }
+
+        /// <summary>Simula un partido sin el jugador: goles de 0 a 1+fuerza/3 de cada equipo, con una semilla fija por temporada, jornada y cruce.</summary>
+        static void Simular(JObject l, JObject c, int jornada, bool copa)
+        {
+            JObject e1 = Equipo(l, (int)c["id1"]), e2 = Equipo(l, (int)c["id2"]);
+            Random azar = new Random(((int?)l["temporada"] ?? 1) * 10007 + jornada * 101 + (int)c["id1"] * 7 + (copa ? 3 : 0));
+            int g1 = azar.Next(0, 2 + ((int?)e1?["fuerza"] ?? 3) / 3), g2 = azar.Next(0, 2 + ((int?)e2?["fuerza"] ?? 3) / 3);
+            if (copa && g1 == g2)
+                g1++; // en copa no hay empate
+            c["r1"] = g1;
+            c["r2"] = g2;
+            c["jugado"] = true;
+        }
+
+        static int Ganador(JObject c)
+        {
+            return (int)c["r1"] >= (int)c["r2"] ? (int)c["id1"] : (int)c["id2"];
+        }
+        #endregion
+
+        #region Vista del cliente
+        /// <summary>EquipoLiga[] con los puntos de las jornadas jugadas, ordenados por puntos y goles.</summary>
+        static JArray Clasificacion(JObject l)
+        {
+            Dictionary<int, JObject> tabla = new Dictionary<int, JObject>();
+            foreach (JObject e in Equipos(l))
+                tabla[(int)e["id"]] = new JObject
+                {
+                    ["id"] = e["id"], ["posicion"] = 0, ["p"] = 0, ["pj"] = 0, ["pg"] = 0, ["pe"] = 0, ["pp"] = 0, ["ga"] = 0, ["gc"] = 0,
+                    ["datosbaseequipo"] = e["datosbaseequipo"]?.DeepClone()
+                };
+            foreach (JObject c in Calendario(l).OfType<JArray>().SelectMany(j => j.OfType<JObject>()).Where(c => (bool?)c["jugado"] == true))
+            {
+                Sumar(tabla[(int)c["id1"]], (int)c["r1"], (int)c["r2"]);
+                Sumar(tabla[(int)c["id2"]], (int)c["r2"], (int)c["r1"]);
+            }
+            List<JObject> orden = tabla.Values.OrderByDescending(e => (int)e["p"]).ThenByDescending(e => (int)e["ga"] - (int)e["gc"])
+                .ThenByDescending(e => (int)e["ga"]).ThenByDescending(e => (int)e["id"] == IdMio(l) ? 1 : 0).ToList();
+            for (int i = 0; i < orden.Count; i++)
+                orden[i]["posicion"] = i + 1;
+            return new JArray(orden);
+        }
+
+        static void Sumar(JObject e, int favor, int contra)
+        {
+            e["pj"] = (int)e["pj"] + 1;
+            e["ga"] = (int)e["ga"] + favor;
+            e["gc"] = (int)e["gc"] + contra;
+            string campo = favor > contra ? "pg" : favor == contra ? "pe" : "pp";
+            e[campo] = (int)e[campo] + 1;
+            e["p"] = (int)e["p"] + (favor > contra ? 3 : favor == contra ? 1 : 0);
+        }
+
+        static int MiPosicion(JObject l)
+        {
+            return (int)Clasificacion(l).OfType<JObject>().First(e => (int)e["id"] == IdMio(l))["posicion"];
+        }
+
+        static JArray Partidos(JArray jornada)
+        {
+            return new JArray(jornada.OfType<JObject>().Select(c => new JObject { ["id1"] = c["id1"], ["id2"] = c["id2"], ["r1"] = c["r1"], ["r2"] = c["r2"] }));
+        }
+
+        /// <summary>El jugador del equipo rival como Retos.Rival + detalle (su idusuario es el de la firma del partido).</summary>
+        static JObject JugadorRival(JObject l)
+        {
+            bool copa = (bool?)l["tocacopa"] == true;
+            JObject c = CruceMio(l, copa ? RondaCopa(l) : JornadaLiga(l));
+            if (c == null)
+                return null;
+            int idRival = (int)c["id1"] == IdMio(l) ? (int)c["id2"] : (int)c["id1"];
+            JObject e = Equipo(l, idRival);
+            JObject j = (JObject)(e?["jugador"]?.DeepClone() ?? new JObject());
+            j["datosbaseequipo"] = e?["datosbaseequipo"]?.DeepClone();
+            return j;
+        }
+
+        /// <summary>La Liga tal como la lee el cliente.</summary>
+        public static JObject Liga(Peticion p)
+        {
+            JObject l = Datos(p);
+            JObject copa = Copa(l);
+            JObject rival = JugadorRival(l);
+            int total = Calendario(l).Count;
+            int maxVisibles = Math.Max(1, Reglas.Config(p.Estado, "maxjornadasvisibles", 5));
+            int minima = Math.Max(0, Math.Min(Jornada(l), total) - (maxVisibles - 1));
+            return new JObject
+            {
+                ["idliga"] = l["idliga"],
+                ["titulo"] = l["titulo"],
+                ["titulocopa"] = l["titulocopa"],
+                ["descripcion"] = l["descripcion"],
+                ["imagenpais"] = l["imagenpais"]?.DeepClone(),
+                ["copa"] = new JObject
+                {
+                    ["partidos"] = new JArray(Reglas.Lista(copa, "rondas").OfType<JArray>().Select(Partidos)),
+                    ["premios"] = copa["premios"]?.DeepClone(),
+                    ["rondaactual"] = (int?)copa["rondaactual"] ?? 0,
+                    ["costetickets"] = (int?)copa["costetickets"] ?? 0,
+                    ["rondastotales"] = RondasTotales(l)
+                },
+                ["tocacopa"] = (bool?)l["tocacopa"] == true,
+                ["divisiones"] = new JArray(new JObject
+                {
+                    ["iddivision"] = l["iddivision"],
+                    ["nombredivision"] = l["nombredivision"],
+                    ["orden"] = 1,
+                    ["costeticketsjornada"] = (int?)l["costeticketsjornada"] ?? 0,
+                    ["equipos"] = Clasificacion(l),
+                    ["premios"] = l["premios"]?.DeepClone()
+                }),
+                ["proximorival"] = rival != null ? AreaRetos.Rival(rival) : null,
+                ["proximorivaldetalles"] = rival != null ? AreaRetos.Detalle(rival) : null,
+                ["idmidivision"] = l["iddivision"],
+                ["idmiequipo"] = IdMio(l),
+                ["temporada"] = l["temporada"],
+                ["jornadaactual"] = Jornada(l),
+                ["totaljornadas"] = total,
+                ["jornadaminima"] = minima,
+                ["partidos"] = new JArray(Calendario(l).OfType<JArray>().Skip(minima).Take(maxVisibles).Select(Partidos)),
+                ["ofertaspendientes"] = null,
+                ["premiospendientes"] = Jornada(l) >= total && (bool?)l["premiorecogido"] != true
+            };
+        }
+        #endregion
+
+        #region Llamadas
+        /// <summary>Liga; si trae un resultado (partido perdido por la red y reenviado), antes lo resuelve como setPartido.</summary>
+        static JToken GetLiga(Peticion p)
+        {
+            if (!string.IsNullOrEmpty(p.Texto("resultado")))
+            {
+                JObject l = Datos(p);
+                string tipo = p.Texto("tocacopa", "False").Equals("True", StringComparison.OrdinalIgnoreCase) ? "copa" : "liga";
+                if (Reglas.Lista(p.Estado, "partidosencurso").OfType<JObject>().Any(x => (string)x["tipo"] == tipo))
+                    SetPartido(p, tipo == "copa");
+            }
+            return Liga(p);
+        }
+
+        /// <summary>Partido de la jornada (liga) o de la ronda (copa): cuesta los tickets de la jornada o de la copa (sin tickets: código 7).</summary>
+        static JToken GetPartido(Peticion p, bool copa)
+        {
+            JObject l = Datos(p);
+            if (((bool?)l["tocacopa"] == true) != copa)
+                throw new ErrorJuego(1, copa ? "No toca partido de copa" : "Toca partido de copa");
+            JObject rival = JugadorRival(l);
+            if (rival == null)
+                throw new ErrorJuego(1, "No tienes partido en esta jornada");
+            int coste = copa ? (int?)Copa(l)["costetickets"] ?? 0 : (int?)l["costeticketsjornada"] ?? 0;
+            Reglas.Gastar(p, "ticketsactual", coste, AreaRetos.SinTickets, "sin_tickets");
+            return AreaRetos.NuevoPartido(p, copa ? "copa" : "liga", rival, new JObject { ["jornada"] = copa ? (int?)Copa(l)["rondaactual"] : Jornada(l) });
+        }
+
+        /// <summary>Resuelve el partido del jugador (factor de recompensa reglas.partido.factorliga), simula el resto de la jornada
+        /// o ronda y avanza. Liga.DatosAvanceJornada.</summary>
+        static JToken SetPartido(Peticion p, bool copa)
+        {
+            JObject l = Datos(p);
+            AreaRetos.Resultado res = AreaRetos.LeerResultado(p, copa ? "copa" : "liga", p.Entero("idpartido", -1));
+            float factor = (float?)p.Estado["reglas"]?["partido"]?["factor" + (copa ? "copa" : "liga")] ?? 1f;
+            JObject recompensa = AreaRetos.Recompensa(p, res, factor);
+            return copa ? AvanzarCopa(p, l, res, recompensa) : AvanzarLiga(p, l, res, recompensa);
+        }
+
+        static JObject AvanzarLiga(Peticion p, JObject l, AreaRetos.Resultado res, JObject recompensa)
+        {
+            int j = Jornada(l);
+            JArray jornada = JornadaLiga(l);
+            JObject mio = CruceMio(l, jornada);
+            bool local = (int)mio["id1"] == IdMio(l);
+            mio["r1"] = local ? res.GolesFavor : res.GolesContra;
+            mio["r2"] = local ? res.GolesContra : res.GolesFavor;
+            mio["jugado"] = true;
+            JArray otros = new JArray();
+            foreach (JObject c in jornada.OfType<JObject>().Where(c => c != mio))
+            {
+                Simular(l, c, j, false);
+                otros.Add(new JObject { ["id1"] = c["id1"], ["id2"] = c["id2"], ["r1"] = c["r1"], ["r2"] = c["r2"] });
+            }
+            l["jornadaactual"] = j + 1;
+            // Toca copa tras las jornadas de copa.jornadascopa mientras el jugador siga vivo en ella.
+            int ronda = (int?)Copa(l)["rondaactual"] ?? 0;
+            JArray jc = Reglas.Lista(Copa(l), "jornadascopa");
+            l["tocacopa"] = ronda < jc.Count && (int)jc[ronda] == j + 1 && CruceMio(l, RondaCopa(l)) != null;
+            return Avance(l, recompensa, new JObject { [((string)l["iddivision"] ?? "0")] = otros }, JornadaLiga(l), j + 1 < Calendario(l).Count);
+        }
+
+        static JObject Avance(JObject l, JObject recompensa, JObject resultados, JArray proxima, bool hayProxima)
+        {
+            JObject rival = JugadorRival(l);
+            bool copa = (bool?)l["tocacopa"] == true;
+            return new JObject
+            {
+                ["proximospartidos"] = copa && RondaCopa(l) != null ? Partidos(RondaCopa(l)) : (hayProxima && proxima != null ? Partidos(proxima) : null),
+                ["resultados"] = resultados,
+                ["proximorival"] = rival != null ? AreaRetos.Rival(rival) : null,
+                ["proximorivaldetalles"] = rival != null ? AreaRetos.Detalle(rival) : null,
+                ["ofertas"] = null,
+                ["recompensas"] = recompensa,
+                ["tocacopa"] = copa,
+                ["addproximajornada"] = false
+            };
+        }
+
+        /// <summary>Cierra la ronda de copa: el partido del jugador (si juega) con su resultado, el resto simulado; los ganadores forman la siguiente ronda.</summary>
+        static void CerrarRonda(JObject l, AreaRetos.Resultado res)
+        {
+            JObject copa = Copa(l);
+            int ronda = (int?)copa["rondaactual"] ?? 0;
+            JArray cruces = RondaCopa(l);
+            if (cruces == null)
+                throw new ErrorJuego(1, "La copa ha terminado");
+            foreach (JObject c in cruces.OfType<JObject>())
+            {
+                if (res != null && Mio(l, c))
+                {
+                    bool local = (int)c["id1"] == IdMio(l);
+                    int favor = res.GolesFavor * 10 + res.PenaltisFavor, contra = res.GolesContra * 10 + res.PenaltisContra;
+                    if (favor == contra)
+                        contra++; // empate sin penaltis: pasa el rival
+                    c["r1"] = local ? res.GolesFavor : res.GolesContra;
+                    c["r2"] = local ? res.GolesContra : res.GolesFavor;
+                    c["pasa"] = favor > contra ? IdMio(l) : (local ? (int)c["id2"] : (int)c["id1"]);
+                    c["jugado"] = true;
+                }
+                else
+                {
+                    Simular(l, c, ronda, true);
+                    c["pasa"] = Ganador(c);
+                }
+            }
+            List<int> pasan = cruces.OfType<JObject>().Select(c => (int)c["pasa"]).ToList();
+            if (pasan.Count >= 2)
+                Reglas.Lista(copa, "rondas").Add(new JArray(Enumerable.Range(0, pasan.Count / 2).Select(i => Cruce(pasan[2 * i], pasan[2 * i + 1]))));
+            copa["rondaactual"] = ronda + 1;
+            l["tocacopa"] = false;
+        }
+
+        static JObject AvanzarCopa(Peticion p, JObject l, AreaRetos.Resultado res, JObject recompensa)
+        {
+            CerrarRonda(l, res);
+            // Eliminado: las rondas que quedan se juegan solas.
+            while (RondaCopa(l) != null && CruceMio(l, RondaCopa(l)) == null)
+                CerrarRonda(l, null);
+            return Avance(l, recompensa, null, JornadaLiga(l), JornadaLiga(l) != null);
+        }
+
+        /// <summary>Ronda de copa en la que el jugador no juega: se simula y se sigue con la liga.</summary>
+        static JToken ConfirmarRonda(Peticion p)
+        {
+            JObject l = Datos(p);
+            if (RondaCopa(l) == null || CruceMio(l, RondaCopa(l)) != null)
+                throw new ErrorJuego(1, "No hay ronda de copa que confirmar");
+            CerrarRonda(l, null);
+            return Avance(l, null, null, JornadaLiga(l), JornadaLiga(l) != null);
+        }
+
+        /// <summary>Premio de la liga según la posición final (PremioLiga: escudos, fama, creditos, puntoshabilidad) y nueva temporada.
+        /// RecogidoPremioLiga {nivelsubido, habilidades}.</summary>
+        static JToken SetLigaFinalizada(Peticion p)
+        {
+            JObject l = Datos(p);
+            if (Jornada(l) < Calendario(l).Count || (bool?)l["premiorecogido"] == true)
+                throw new ErrorJuego(2, "La liga no ha terminado");
+            int pos = MiPosicion(l);
+            JObject premio = Reglas.Lista(l, "premios").OfType<JObject>().FirstOrDefault(x => (int?)x["posmax"] == 0 || ((int)x["posmin"] <= pos && pos <= (int)x["posmax"]));
+            int nivel = Nivel(p);
+            Premiar(p, premio);
+            l["premiorecogido"] = true;
+            NuevaTemporada(l, ((int?)l["temporada"] ?? 1) + 1);
+            return new JObject { ["nivelsubido"] = Nivel(p) - nivel, ["habilidades"] = AreaJugador.Habilidades(p) };
+        }
+
+        /// <summary>Premio de copa según la posición (1 campeón, 2 finalista, 3 semifinalista); una vez por temporada.</summary>
+        static JToken SetCopaFinalizada(Peticion p)
+        {
+            JObject l = Datos(p);
+            JObject copa = Copa(l);
+            int ronda = (int?)copa["rondaactual"] ?? 0;
+            if (ronda < RondasTotales(l) || (bool?)l["premiocoparecogido"] == true)
+                throw new ErrorJuego(2, "La copa no ha terminado");
+            JArray rondas = Reglas.Lista(copa, "rondas");
+            int pos = 1;
+            for (int r = RondasTotales(l) - 1; r >= 0; r--)
+            {
+                JObject c = r < rondas.Count ? CruceMio(l, (JArray)rondas[r]) : null;
+                if (c != null && (int?)c["pasa"] == IdMio(l))
+                    break;
+                pos = RondasTotales(l) - r + 1;
+                if (c != null)
+                    break;
+            }
+            JObject premio = Reglas.Lista(copa, "premios").OfType<JObject>().FirstOrDefault(x => (int?)x["posmax"] == 0 || ((int)x["posmin"] <= pos && pos <= (int)x["posmax"]));
+            int nivel = Nivel(p);
+            Premiar(p, premio);
+            l["premiocoparecogido"] = true;
+            return new JObject { ["nivelsubido"] = Nivel(p) - nivel, ["habilidades"] = AreaJugador.Habilidades(p) };
+        }
+
+        static JToken SetAbandonarLiga(Peticion p)
+        {
+            JObject l = Datos(p);
+            Reglas.Lista(p.Estado, "partidosencurso").OfType<JObject>().Where(x => (string)x["tipo"] == "liga" || (string)x["tipo"] == "copa").ToList().ForEach(x => x.Remove());
+            NuevaTemporada(l, ((int?)l["temporada"] ?? 1) + 1);
+            return Liga(p);
+        }
+
+        static int Nivel(Peticion p)
+        {
+            return (int)Reglas.Recursos(p.Estado, p.Ahora)["nivel"];
+        }
+
+        static void Premiar(Peticion p, JObject premio)
+        {
+            if (premio == null)
+                return;
+            Reglas.DarRecompensa(p, new JObject
+            {
+                ["escudos"] = (int?)premio["escudos"] ?? 0,
+                ["fama"] = (int?)premio["fama"] ?? 0,
+                ["creditos"] = (int?)premio["creditos"] ?? 0,
+                ["phabilidad"] = (int?)premio["puntoshabilidad"] ?? 0
+            });
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,42 @@
+// Pruebas del arranque: Preloader -> Login -> Home, el cambio de escena por LoadScene y los códigos de estado del servidor.
+using UnityEngine;
+using Xunit;
+
+public class ArranqueTests : PruebaJuego
+{
+	// El juego arranca y llega a Home con los datos del jugador inventado en pantalla
+	[Fact]
+	public void ArrancaYLlegaAHomeConElJugador()
+	{
+		Servidor.Estado["dailybonus"]["ultimo"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		Arrancar();
+		Assert.Equal("Home", Escena);
+		string pantalla = Orden("ver");
+		Assert.Contains((string)Servidor.Estado["cuenta"]["nombreusuario"], pantalla);
+		Assert.Contains("25", Texto("ValorEscudos"));
+	}
+
+	// Cambiar de escena pasa por LoadScene y la escena anterior queda en LoadScene_Prev para volver
+	[Fact]
+	public void CambiaDeEscenaPorLoadSceneYVuelve()
+	{
+		Arrancar();
+		StateManager.Instance.LoadLevel("Opciones");
+		Esperar(() => Escena == "Opciones" && StateManager.Instance != null);
+		Assert.Equal("Home", PlayerPrefs.GetString("LoadScene_Prev"));
+
+		StateManager.Instance.LoadLevel(PlayerPrefs.GetString("LoadScene_Prev"));
+		Esperar(() => Escena == "Home" && Estado == "GUIPrincipal");
+	}
+
+	// Una versión obsoleta lleva al Preloader y una sesión cerrada a FatalError, como dice GUILogin.ServerStCallback
+	[Fact]
+	public void UnCodigoDeEstadoLlevaDondeDiceGUILogin()
+	{
+		Arrancar();
+		Servidor.StatusForzado = (int)ComunRed.ServerStatusCode.SESSION_CLOSED;
+		DatosJugador.ActualizarRecursos();
+		Esperar(() => Escena == "FatalError");
+		Assert.Equal(-8, PlayerPrefs.GetInt("BeALegend.StatusCode"));
+	}
+}

@@ -1,0 +1,70 @@
+// Base de las pruebas: el servidor sustituto en este proceso (puerto libre de 127.0.0.1), el motor sustituto
+// limpio, y el arranque del juego como lo hace el ejemplo (tabla de escenas, Preloader, fotogramas).
+using System;
+using System.Linq;
+using Example;
+using Servidor;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class PruebaJuego : IDisposable
+{
+	protected readonly ServidorJuego Servidor;
+	protected readonly Consola Consola = new Consola();
+
+	protected PruebaJuego()
+	{
+		EngineHost.Reset();
+		// Lo que UIFatalError.Reboot limpia del juego antes de volver a empezar
+		Config.ClearDatosCuenta();
+		DatosJugador.ClearDatosJugador();
+		Config.ConfigActual = null;
+		UtilidadesRedRegistro.TicketActual = null;
+		ComunRed.BaseURL = null;
+		ComunRed.ServerStatusCallback = null;
+		ColaMensajes.Vaciar();
+
+		Servidor = new ServidorJuego();
+		Servidor.Iniciar(0);
+		Escenas.Registrar();
+	}
+
+	/// <summary>Arranca el juego desde el Preloader hasta la primera pantalla.</summary>
+	protected void Arrancar()
+	{
+		Assert.True(Arranque.Iniciar(Servidor.UrlMaster), "el juego no llegó a ninguna pantalla");
+	}
+
+	protected string Escena { get { return Application.loadedLevelName; } }
+	protected string Estado { get { return StateManager.Instance != null ? StateManager.Instance.currentState : null; } }
+
+	/// <summary>Ejecuta una orden del ejemplo (ver, pulsar, escribir, esperar) y devuelve lo que muestra.</summary>
+	protected string Orden(string linea) { return Consola.Ejecutar(linea); }
+
+	/// <summary>Deja pasar fotogramas hasta que se cumpla la condición (o falla la prueba).</summary>
+	protected void Esperar(Func<bool> condicion, float maxSegundos = 20f)
+	{
+		Assert.True(EngineHost.RunUntil(condicion, maxSegundos), "no se cumplió la condición esperada");
+	}
+
+	/// <summary>El componente T activo en la escena cuyo objeto se llama así (o el primero, sin nombre).</summary>
+	protected static T Buscar<T>(string nombre = null) where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => nombre == null || c.gameObject.name == nombre);
+	}
+
+	/// <summary>El texto del UILabel activo con ese nombre de objeto ("" si no está).</summary>
+	protected static string Texto(string objeto)
+	{
+		UILabel l = Buscar<UILabel>(objeto);
+		return l != null ? l.text : "";
+	}
+
+	public virtual void Dispose()
+	{
+		Servidor.Detener();
+		EngineHost.Reset();
+	}
+}
