@@ -202,6 +202,17 @@ namespace Example
             }
             GameObject go = Objeto(nombre, raiz, clase);
             GUIPanelesFront panel = (GUIPanelesFront)go.GetComponent(clase);
+            // La ventana entra y sale con sus tweens (grupo 2), como en el prefab: escala y alfa del panel
+            TweenScale escala = panel.pMain.gameObject.AddComponent<TweenScale>();
+            escala.from = new Vector3(0.8f, 0.8f, 1f);
+            TweenPanelAlpha alfa = panel.pMain.gameObject.AddComponent<TweenPanelAlpha>();
+            alfa.from = 0f;
+            foreach (UITweener tw in new UITweener[] { escala, alfa })
+            {
+                tw.duration = 0.25f;
+                tw.tweenGroup = 2;
+                tw.enabled = false;
+            }
             foreach (TiposPanelesMensajes tipo in tipos)
             {
                 pf.lsPanelesFront.Add(new ParejaPaneleMensaje { tipo = tipo, panel = panel });

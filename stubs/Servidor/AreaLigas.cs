@@ -94,7 +94,10 @@ namespace Servidor
             int mio = IdMio(l);
             List<int> cuatro = new List<int> { mio };
             cuatro.AddRange(Equipos(l).Where(e => (int)e["id"] != mio).OrderByDescending(e => (int?)e["fuerza"] ?? 0).Take(3).Select(e => (int)e["id"]));
-            copa["rondas"] = cuatro.Count == 4 ? new JArray(new JArray(Cruce(cuatro[0], cuatro[3]), Cruce(cuatro[1], cuatro[2]))) : new JArray();
+            JArray rondas = new JArray();
+            if (cuatro.Count == 4)
+                rondas.Add(new JArray(Cruce(cuatro[0], cuatro[3]), Cruce(cuatro[1], cuatro[2])));
+            copa["rondas"] = rondas;
             copa["rondaactual"] = 0;
         }
 

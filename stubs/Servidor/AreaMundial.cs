@@ -157,7 +157,8 @@ namespace Servidor
             JObject info = MatchInfo(p, m, ronda, c);
             string nombre = (string)p.Estado["cuenta"]?["nombreusuario"];
             int mios = (int?)m["puntosjugador"]?[IdPartido(m, ronda, c[0]).ToString()] ?? 0;
-            JArray ranking = new JArray(new JArray(nombre, (string)Reglas.Recursos(p.Estado, p.Ahora)["nivel"], Reglas.IdUsuario(p.Estado).ToString(), mios.ToString(), "1"));
+            JArray ranking = new JArray();
+            ranking.Add(new JArray(nombre, (string)Reglas.Recursos(p.Estado, p.Ahora)["nivel"], Reglas.IdUsuario(p.Estado).ToString(), mios.ToString(), "1"));
             bool local = c[0] == (int)m["teamid"];
             return new JObject
             {

@@ -211,7 +211,7 @@ namespace Servidor
                 Reglas.Sumar(p.Estado, "creditos", (int?)oferta["creditos"] ?? 0);
                 Reglas.Sumar(p.Estado, "escudos", (int?)oferta["escudos"] ?? 0);
             }
-            return p.Estado["liga"]?.DeepClone();
+            return AreaLigas.Liga(p);
         }
     }
 }

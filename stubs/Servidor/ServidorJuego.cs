@@ -104,6 +104,14 @@ namespace Servidor
             AreaMisiones.Registrar(this);
             AreaTienda.Registrar(this);
             AreaVarios.Registrar(this);
+            AreaRetos.Registrar(this);
+            AreaTorneos.Registrar(this);
+            AreaLigas.Registrar(this);
+            AreaCarrera.Registrar(this);
+            AreaCrafting.Registrar(this);
+            AreaMundial.Registrar(this);
+            AreaVisitas.Registrar(this);
+            AreaSobres.Registrar(this);
         }
 
         static string LeerDatos(string ruta)
