@@ -25,13 +25,23 @@ namespace Example
             EngineHost.RegisterScene("LoadScene", CargaEscena);
             EngineHost.RegisterScene("FatalError", FatalError);
             EngineHost.RegisterScene("Login", Login);
-            EngineHost.RegisterScene("Home", Home);
-            EngineHost.RegisterScene("CreadorPersonaje", () => Pantallas("Ninguna", "GUICreadorPersonajes", "GUICreadorPersonajes",
-                "GUISeleccionarLiga", "GUIEquipoInicial:GUISeleccionarEquipo", "GUIFirmaContrato"));
-            EngineHost.RegisterScene("Retos", () => Pantallas("Retos", "GUIRetos", "GUIRetos", "GUISeleccionarRival", "GUIMenuRival", "GUILigas"));
-            EngineHost.RegisterScene("Tienda", () => Pantallas("Tienda", "GUITienda", "GUITienda", "GUILocker", "GUIPacksStore", "GUIMejoraObjetos"));
-            EngineHost.RegisterScene("Opciones", () => Pantallas("Opciones", "GUIOpciones", "GUIOpciones", "GUIMiCuenta", "GUIAbout",
-                "GUISoporte", "GUICodigosPromocionales", "GUIEnlazarPRINOTRAAccount", "GUIFans"));
+            EngineHost.RegisterScene("Home", EscenaHome);
+            EngineHost.RegisterScene("CreadorPersonaje", CreadorPersonaje);
+            EngineHost.RegisterScene("Oferta", Oferta);
+            EngineHost.RegisterScene("Prensa_1", Prensa);
+            EngineHost.RegisterScene("Retos", Retos);
+            EngineHost.RegisterScene("Carrera", EscenaCarrera);
+            EngineHost.RegisterScene("MinijuegoEntrenamiento", EscenaMinijuegoEntrenamiento);
+            EngineHost.RegisterScene("MinijuegoTragaperras", EscenaMinijuegoTragaperras);
+            EngineHost.RegisterScene("MinijuegoMedios", EscenaMinijuegoMedios);
+            EngineHost.RegisterScene("JugarReto", JugarReto);
+            EngineHost.RegisterScene("FinalReto", FinalReto);
+            foreach (string estadio in new[] { "Estadio_nivel1", "Estadio_nivel2", "Estadio_nivel3" }) EngineHost.RegisterScene(estadio, Estadio);
+            EngineHost.RegisterScene("Tienda", Tienda);
+            EngineHost.RegisterScene("Crafting", Crafting);
+            EngineHost.RegisterScene("Opciones", () => { Opciones(); EstadoNoticias(GameObject.Find("StateManager")); });
+            EngineHost.RegisterScene("Propiedades", EscenaPropiedades);
+            foreach (string casa in Casas) EngineHost.RegisterScene(casa, () => Casa(casa));
             EngineHost.RegisterScene("Estadio", () => { });
             EngineHost.RegisterScene("EnvSelector", EnvSelector);
             EngineHost.RegisterScene("DeveloperPanel", DeveloperPanel);
@@ -42,6 +52,8 @@ namespace Example
         static void Preloader()
         {
             Objeto("Preloader", null, typeof(Preloader));
+            // AppsFlyer's starter (DontDestroyOnLoad): the shop's purchases report to AppsflyerStart.instance
+            Objeto("AppsflyerStart", null, Tipo("AppsflyerStart"));
         }
 
         static void CargaEscena()
@@ -62,12 +74,15 @@ namespace Example
             GameObject select = Estado(sm, "GUILoginSelect");
             if (select != null)
             {
-                // Carga aditiva del estadio al entrar (sin aviso al terminar: no hay cámara que animar)
+                // Carga aditiva del estadio al entrar; cargado, FadeEstadio lleva la cámara por su camino
                 GameObject carga = Objeto("CargaEstadio", select, Tipo("LoadAdditive"));
                 Component la = carga.GetComponent(Tipo("LoadAdditive"));
                 Poner(la, "Level", "Estadio");
+                Poner(la, "InvokeTarget", select);
+                Poner(la, "InvokeMsg", "FadeEstadio");
                 ((Behaviour)la).enabled = false;
                 Poner(select.GetComponent(Tipo("GUILoginSelect")), "CargaEstadio", la);
+                CaminoCamara(select);
             }
             GameObject prinotra = Estado(sm, "GUILoginPRINOTRA");
             if (prinotra != null)
@@ -99,6 +114,7 @@ namespace Example
             Estado(sm, "GUIMisiones");
             Estado(sm, "GUIJugador");
             Estado(sm, "GUIInventario");
+            EstadosJugador(sm);
             Estado(sm, "GUIPhotos");
             GameObject bonus = Estado(sm, "GUIDailyBonus");
             if (bonus != null)
@@ -190,6 +206,8 @@ namespace Example
             Mensaje(pf, raiz, "EscudosGratis", Tipo("GUIEscudosGratis"), TiposPanelesMensajes.EscudosGratis);
             Mensaje(pf, raiz, "CompraGenerica", Tipo("GUICompraGenerica"), TiposPanelesMensajes.Tienda);
             Mensaje(pf, raiz, "CompraEscudos", Tipo("GUICompraEscudos"), TiposPanelesMensajes.TiendaDinero, TiposPanelesMensajes.TiendaEscudos);
+            PanelesTienda(pf, raiz);
+            PanelesPopups(pf);
             return raiz;
         }
 

@@ -43,7 +43,7 @@ public class MsjSubidaNvlController : GUIPanelesFront
         efectosSubida.Jugador = null;
         efectosSubida.CamaraJugador = null;
         Destroy(camaraInst);
-
+        base.OnCerrar();
     }
 
     public void Configure(MensajeGUI mensaje)

@@ -144,8 +144,9 @@ namespace Servidor
                 },
                 ["amigos"] = new JArray(new JObject
                 {
+                    // El propio jugador (sin Facebook): solo sus records; el mapa pone en las ciudades a los amigos
                     ["idfacebook"] = null,
-                    ["idciudad"] = c["idciudadactual"],
+                    ["idciudad"] = 0,
                     ["records"] = new JArray(records.Properties().Select(r => new JObject { ["minijuego"] = r.Name, ["record"] = r.Value }))
                 }),
                 ["infotrabajos"] = new JArray(Reglas.Lista(c, "infotrabajos").OfType<JObject>().Select(InfoCliente)),

@@ -72,7 +72,7 @@ namespace Servidor
                 {
                     ["regalos"] = Reglas.Lista(p.Estado, "regalos").DeepClone(),
                     ["mensajes"] = AreaMensajes.Mensajes(p),
-                    ["mensajesrecargas"] = Reglas.Lista(p.Estado, "mensajesrecarga").DeepClone(),
+                    ["mensajesrecargas"] = AreaMensajes.Recargas(p),
                     ["misiones"] = AreaMisiones.Actuales(p)
                 },
                 ["dailybonus"] = AreaJugador.DailyBonus(p, reclamarBonus),
@@ -85,9 +85,13 @@ namespace Servidor
         {
             string lang = p.Texto("lang", string.Empty);
             JObject idiomas = p.Estado["idiomas"] as JObject;
+            JObject loc = Reglas.Objeto(p.Estado, "localizacion");
+            // Los textos del idioma que se deja se guardan con los demás, para poder volver a él
+            string actual = (string)loc["idioma"];
+            if (idiomas != null && !string.IsNullOrEmpty(actual) && idiomas[actual] == null && loc["diccionario"] is JObject dActual)
+                idiomas[actual] = dActual.DeepClone();
             if (idiomas != null && idiomas[lang] is JObject dicc)
             {
-                JObject loc = Reglas.Objeto(p.Estado, "localizacion");
                 loc["idioma"] = lang;
                 loc["diccionario"] = dicc.DeepClone();
             }

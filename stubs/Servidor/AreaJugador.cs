@@ -150,9 +150,12 @@ namespace Servidor
             Reglas.DarRecompensa(p, hoy);
             Reglas.AvanzarMisiones(p.Estado, "dailybonus");
 
+            // Los días ya hechos (hasta hoy) y, al final, el premio del último día del ciclo, como los pinta el calendario
             JArray lista = new JArray();
             for (int i = 0; i < premios.Count; i++)
             {
+                if (i >= dia && i != premios.Count - 1)
+                    continue;
                 JObject pr = (JObject)premios[i].DeepClone();
                 pr["obtenidohoy"] = i == dia - 1;
                 lista.Add(pr);

@@ -1,7 +1,9 @@
 // Stand-in for the game's server: league and cup (ligas/*, copa/*: UtilidadesRedLigas). One division of
 // the state's teams plays a single round robin (circle method); the player's matches are played in the
 // client and signed (AreaRetos.LeerResultado), the others are simulated from each team's "fuerza".
-// After the league rounds listed in copa.jornadascopa a cup round is due (four-team knock-out).
+// After the league rounds listed in copa.jornadascopa a cup round is due (four-team knock-out). At the end of the
+// league two rivals offer a contract (the Oferta scene); collecting the prize applies promotion/relegation on the
+// ladder liga.divisiones (PremioLiga.ascensodescenso) and starts the next season.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,9 +41,18 @@ namespace Servidor
             int idActual = (int?)equipoActual["idequipo"] ?? 0;
             if ((int?)mio["id"] != idActual || l["calendario"] == null)
             {
+                // Fichado por un equipo de la división (una oferta): ese rival pasa a ser el antiguo equipo del jugador.
+                JObject rival = Equipos(l).FirstOrDefault(e => e != mio && (int?)e["id"] == idActual);
+                if (rival != null && mio["id"] != null)
+                {
+                    rival["id"] = mio["id"];
+                    rival["datosbaseequipo"] = mio["datosbaseequipo"]?.DeepClone();
+                }
                 mio["id"] = idActual;
                 mio["datosbaseequipo"] = equipoActual["datosbaseequipo"]?.DeepClone();
-                NuevaTemporada(l, l["calendario"] == null ? ((int?)l["temporada"] ?? 1) : ((int?)l["temporada"] ?? 1) + 1);
+                // Sin calendario o sin jornada jugada (recién empezada) sigue la misma temporada; a mitad, empieza otra.
+                int temporada = (int?)l["temporada"] ?? 1;
+                NuevaTemporada(l, l["calendario"] == null || Jornada(l) == 0 ? temporada : temporada + 1);
             }
             return l;
         }
@@ -89,6 +100,11 @@ namespace Servidor
                 ids.RemoveAt(n);
             }
             l["calendario"] = calendario;
+            // Los partidos sin el jugador ya tienen resultado (el cliente los juega en pantalla antes que el suyo).
+            for (int j = 0; j < calendario.Count; j++)
+                foreach (JObject c in ((JArray)calendario[j]).OfType<JObject>().Where(c => !Mio(l, c)))
+                    Simular(l, c, j, false);
+            l.Remove("ofertaspendientes");
 
             JObject copa = Reglas.Objeto(l, "copa");
             int mio = IdMio(l);
@@ -161,7 +177,6 @@ namespace Servidor
                 g1++; // en copa no hay empate
             c["r1"] = g1;
             c["r2"] = g2;
-            c["jugado"] = true;
         }
 
         static int Ganador(JObject c)
@@ -270,7 +285,7 @@ namespace Servidor
                 ["totaljornadas"] = total,
                 ["jornadaminima"] = minima,
                 ["partidos"] = new JArray(Calendario(l).OfType<JArray>().Skip(minima).Take(maxVisibles).Select(Partidos)),
-                ["ofertaspendientes"] = null,
+                ["ofertaspendientes"] = l["ofertaspendientes"]?.DeepClone(),
                 ["premiospendientes"] = Jornada(l) >= total && (bool?)l["premiorecogido"] != true
             };
         }
@@ -324,18 +339,22 @@ namespace Servidor
             mio["r1"] = local ? res.GolesFavor : res.GolesContra;
             mio["r2"] = local ? res.GolesContra : res.GolesFavor;
             mio["jugado"] = true;
-            JArray otros = new JArray();
             foreach (JObject c in jornada.OfType<JObject>().Where(c => c != mio))
             {
                 Simular(l, c, j, false);
-                otros.Add(new JObject { ["id1"] = c["id1"], ["id2"] = c["id2"], ["r1"] = c["r1"], ["r2"] = c["r2"] });
+                c["jugado"] = true;
             }
             l["jornadaactual"] = j + 1;
+            // Fin de liga: ofertas de los equipos de la división en la que jugará la próxima temporada.
+            if (j + 1 >= Calendario(l).Count)
+                l["ofertaspendientes"] = Ofertas(p, l);
             // Toca copa tras las jornadas de copa.jornadascopa mientras el jugador siga vivo en ella.
             int ronda = (int?)Copa(l)["rondaactual"] ?? 0;
             JArray jc = Reglas.Lista(Copa(l), "jornadascopa");
             l["tocacopa"] = ronda < jc.Count && (int)jc[ronda] == j + 1 && CruceMio(l, RondaCopa(l)) != null;
-            return Avance(l, recompensa, new JObject { [((string)l["iddivision"] ?? "0")] = otros }, JornadaLiga(l), j + 1 < Calendario(l).Count);
+            // Los resultados de la propia división ya los ha jugado el cliente en pantalla (sumarlos otra vez los contaría dos veces):
+            // solo irían los de otras divisiones, y aquí no hay más.
+            return Avance(l, recompensa, new JObject(), JornadaLiga(l), j + 1 < Calendario(l).Count);
         }
 
         static JObject Avance(JObject l, JObject recompensa, JObject resultados, JArray proxima, bool hayProxima)
@@ -348,7 +367,7 @@ namespace Servidor
                 ["resultados"] = resultados,
                 ["proximorival"] = rival != null ? AreaRetos.Rival(rival) : null,
                 ["proximorivaldetalles"] = rival != null ? AreaRetos.Detalle(rival) : null,
-                ["ofertas"] = null,
+                ["ofertas"] = l["ofertaspendientes"]?.DeepClone(),
                 ["recompensas"] = recompensa,
                 ["tocacopa"] = copa,
                 ["addproximajornada"] = false
@@ -380,6 +399,7 @@ namespace Servidor
                 {
                     Simular(l, c, ronda, true);
                     c["pasa"] = Ganador(c);
+                    c["jugado"] = true;
                 }
             }
             List<int> pasan = cruces.OfType<JObject>().Select(c => (int)c["pasa"]).ToList();
@@ -415,12 +435,16 @@ namespace Servidor
             JObject l = Datos(p);
             if (Jornada(l) < Calendario(l).Count || (bool?)l["premiorecogido"] == true)
                 throw new ErrorJuego(2, "La liga no ha terminado");
-            int pos = MiPosicion(l);
-            JObject premio = Reglas.Lista(l, "premios").OfType<JObject>().FirstOrDefault(x => (int?)x["posmax"] == 0 || ((int)x["posmin"] <= pos && pos <= (int)x["posmax"]));
+            JObject premio = PremioPosicion(l, MiPosicion(l));
             int nivel = Nivel(p);
             Premiar(p, premio);
+            JObject ofertas = new JObject { ["o"] = l["ofertaspendientes"]?.DeepClone() };
+            CambiarDivision(l, (string)premio?["ascensodescenso"]);
             l["premiorecogido"] = true;
             NuevaTemporada(l, ((int?)l["temporada"] ?? 1) + 1);
+            // Las ofertas de fin de temporada siguen pendientes hasta que el jugador elija (ligas/seleccionarOferta).
+            if (ofertas["o"] is JArray o && o.Count > 0)
+                l["ofertaspendientes"] = o;
             return new JObject { ["nivelsubido"] = Nivel(p) - nivel, ["habilidades"] = AreaJugador.Habilidades(p) };
         }
 
@@ -457,6 +481,80 @@ namespace Servidor
             NuevaTemporada(l, ((int?)l["temporada"] ?? 1) + 1);
             return Liga(p);
         }
+
+        #region Ascensos y ofertas
+        /// <summary>Divisiones de la liga de mejor a peor (liga.divisiones {iddivision, nombredivision}); sin escalera, solo la actual.</summary>
+        static List<JObject> Escalera(JObject l)
+        {
+            List<JObject> d = Reglas.Lista(l, "divisiones").OfType<JObject>().ToList();
+            return d.Count > 0 ? d : new List<JObject> { new JObject { ["iddivision"] = l["iddivision"], ["nombredivision"] = l["nombredivision"] } };
+        }
+
+        /// <summary>La división que toca tras un premio (PremioLigaAscensoDescenso): ascenso1 sube una, ascenso2 dos, descenso
+        /// baja una, nada se queda; sin pasar de la primera ni de la última.</summary>
+        public static JObject DivisionTras(JObject l, string ascensodescenso)
+        {
+            List<JObject> escalera = Escalera(l);
+            int actual = Math.Max(0, escalera.FindIndex(d => (string)d["iddivision"] == (string)l["iddivision"]));
+            int salto = ascensodescenso == "ascenso1" ? -1 : ascensodescenso == "ascenso2" ? -2 : ascensodescenso == "descenso" ? 1 : 0;
+            return escalera[Math.Min(escalera.Count - 1, Math.Max(0, actual + salto))];
+        }
+
+        static void CambiarDivision(JObject l, string ascensodescenso)
+        {
+            JObject d = DivisionTras(l, ascensodescenso);
+            l["iddivision"] = d["iddivision"];
+            l["nombredivision"] = d["nombredivision"];
+        }
+
+        /// <summary>El premio de la posición final del jugador en la liga.</summary>
+        static JObject PremioPosicion(JObject l, int pos)
+        {
+            return Reglas.Lista(l, "premios").OfType<JObject>().FirstOrDefault(x => (int?)x["posmax"] == 0 || ((int)x["posmin"] <= pos && pos <= (int)x["posmax"]));
+        }
+
+        /// <summary>Liga.OfertaEquipo[] de fin de temporada: los dos rivales que acabaron más cerca por encima del jugador (el campeón,
+        /// los dos siguientes) le ofrecen contrato para la división en la que jugará (tras su ascenso o descenso); se pueden rechazar.
+        /// Dinero: 100 por punto de fuerza del equipo.</summary>
+        static JArray Ofertas(Peticion p, JObject l)
+        {
+            List<JObject> tabla = Clasificacion(l).OfType<JObject>().ToList();
+            int mia = tabla.FindIndex(e => (int)e["id"] == IdMio(l));
+            JObject destino = DivisionTras(l, (string)PremioPosicion(l, mia + 1)?["ascensodescenso"]);
+            IEnumerable<JObject> encima = tabla.Take(mia).Reverse().Take(2);
+            IEnumerable<JObject> interesados = mia == 0 ? tabla.Skip(1).Take(2) : encima;
+            JArray ofertas = new JArray();
+            foreach (JObject t in interesados)
+            {
+                JObject e = Equipo(l, (int)t["id"]);
+                int fuerza = (int?)e["fuerza"] ?? 3;
+                ofertas.Add(new JObject
+                {
+                    ["idliga"] = l["idliga"],
+                    ["iddivision"] = destino["iddivision"],
+                    ["nombredivision"] = destino["nombredivision"],
+                    ["puesto"] = t["posicion"],
+                    ["imagenpais"] = l["imagenpais"]?.DeepClone(),
+                    ["rechazable"] = 1,
+                    ["temporadas"] = 1,
+                    ["creditos"] = 100 * fuerza,
+                    ["escudos"] = 0,
+                    ["costeescudos"] = 0,
+                    ["datosequipo"] = new JObject
+                    {
+                        ["idequipo"] = e["id"],
+                        ["niveldivision"] = destino["iddivision"],
+                        ["datosbaseequipo"] = e["datosbaseequipo"]?.DeepClone(),
+                        ["equipacionoficial"] = e["jugador"]?["equipacionoficial"]?.DeepClone(),
+                        ["imagenlow"] = e["jugador"]?["imagenlow"]?.DeepClone(),
+                        ["imagenultralow"] = e["jugador"]?["imagenultralow"]?.DeepClone(),
+                        ["bonusequipo"] = new JObject { ["ataque"] = fuerza / 3, ["defensa"] = fuerza / 3, ["velocidad"] = fuerza / 4, ["tecnica"] = fuerza / 4 }
+                    }
+                });
+            }
+            return ofertas;
+        }
+        #endregion
 
         static int Nivel(Peticion p)
         {

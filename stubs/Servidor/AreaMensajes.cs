@@ -14,7 +14,7 @@ namespace Servidor
             s.Registrar("mensajes/getMensajes", p => new JObject
             {
                 ["mensajes"] = Mensajes(p),
-                ["mensajesrecarga"] = Reglas.Lista(p.Estado, "mensajesrecarga").DeepClone()
+                ["mensajesrecarga"] = Recargas(p)
             });
             s.Registrar("mensajes/setLeido", SetLeido);
             s.Registrar("mensajes/setDelMensaje", SetDelMensaje);
@@ -23,11 +23,27 @@ namespace Servidor
             s.Registrar("amigos/setProcesarPeticiones", ProcesarPeticiones);
         }
 
-        /// <summary>Los MensajeMail del jugador, del más nuevo al más viejo.</summary>
+        /// <summary>Los MensajeMail del jugador, del más nuevo al más viejo; "fecha" va como los segundos que
+        /// hace que llegó (el cliente la muestra como "hace N días/horas/minutos" y ordena por ella).</summary>
         public static JArray Mensajes(Peticion p)
         {
-            return new JArray(Reglas.Lista(p.Estado, "mensajes").OfType<JObject>()
-                .OrderByDescending(m => (long?)m["fecha"] ?? 0).Select(m => m.DeepClone()));
+            return ConAntiguedad(p, Reglas.Lista(p.Estado, "mensajes"));
+        }
+
+        /// <summary>Las solicitudes y entregas de recargas de los amigos, con "fecha" como en los mensajes.</summary>
+        public static JArray Recargas(Peticion p)
+        {
+            return ConAntiguedad(p, Reglas.Lista(p.Estado, "mensajesrecarga"));
+        }
+
+        static JArray ConAntiguedad(Peticion p, JArray lista)
+        {
+            return new JArray(lista.OfType<JObject>().OrderByDescending(m => (long?)m["fecha"] ?? 0).Select(m =>
+            {
+                JObject c = (JObject)m.DeepClone();
+                c["fecha"] = Math.Max(0, p.Ahora - ((long?)m["fecha"] ?? p.Ahora));
+                return c;
+            }));
         }
 
         static JObject MensajePedido(Peticion p)

@@ -65,6 +65,20 @@ namespace Servidor
             if (p.Tarea == "setUsuarioAnonimo")
                 cuenta["credenciales"] = new JArray();
 
+            // Jugador nuevo: empieza con los recursos y habilidades de config.datosiniciales (lo que enseña el contrato).
+            if (p.Estado["config"]?["datosiniciales"] is JObject ini)
+            {
+                JObject rec = Reglas.Objeto(p.Estado, "recursos");
+                rec["creditos"] = (int?)ini["dinero"] ?? 0;
+                rec["escudos"] = (int?)ini["escudos"] ?? 0;
+                rec["ticketsactual"] = (int?)ini["tickets"] ?? (int?)rec["ticketsactual"] ?? 0;
+                rec["fama"] = 0;
+                rec["phabilidad"] = 0;
+                JObject hab = Reglas.Objeto(p.Estado, "habilidades");
+                foreach (string h in new[] { "ataque", "defensa", "velocidad", "tecnica", "energia" })
+                    hab[h] = (int?)ini[h] ?? 0;
+            }
+
             // Equipo elegido entre las ofertas iniciales: su equipo pasa a ser el actual y da su dinero y escudos.
             int idequipo = p.Entero("idequipo");
             JObject oferta = Reglas.Lista(p.Estado, "ofertasiniciales").OfType<JObject>()
@@ -197,20 +211,24 @@ namespace Servidor
             return cred.DeepClone();
         }
 
-        /// <summary>Acepta (o rechaza) la oferta de un equipo: pasa a ser el equipo actual. Devuelve la liga si la hay.</summary>
+        /// <summary>Acepta (o rechaza) la oferta de un equipo (de las pendientes de la liga o de las iniciales): el aceptado pasa
+        /// a ser el equipo actual y da su dinero y escudos, menos los escudos que cueste. Las ofertas pendientes se acaban. Devuelve la liga.</summary>
         static JToken SeleccionarOferta(Peticion p)
         {
+            JObject liga = Reglas.Objeto(p.Estado, "liga");
             if (p.Entero("aceptado") == 1)
             {
                 int idequipo = p.Entero("idequiponuevo");
-                JObject oferta = Reglas.Lista(p.Estado, "ofertasiniciales").OfType<JObject>()
+                JObject oferta = Reglas.Lista(liga, "ofertaspendientes").Concat(Reglas.Lista(p.Estado, "ofertasiniciales")).OfType<JObject>()
                     .FirstOrDefault(o => (int?)o["datosequipo"]?["idequipo"] == idequipo);
                 if (oferta == null)
                     throw new ErrorJuego(1, "Oferta desconocida");
+                Reglas.Gastar(p, "escudos", (int?)oferta["costeescudos"] ?? 0, Reglas.SinEscudos, "sin_escudos");
                 Reglas.Objeto(p.Estado, "cuenta")["equipoactual"] = oferta["datosequipo"].DeepClone();
                 Reglas.Sumar(p.Estado, "creditos", (int?)oferta["creditos"] ?? 0);
                 Reglas.Sumar(p.Estado, "escudos", (int?)oferta["escudos"] ?? 0);
             }
+            liga.Remove("ofertaspendientes");
             return AreaLigas.Liga(p);
         }
     }

@@ -150,6 +150,7 @@ namespace Servidor
                 {
                     ["minuto"] = minuto,
                     ["zona"] = azar.Next(1, 4),
+                    ["textofijo"] = ataco ? "¡Ocasión!" : "¡Te atacan!",
                     ["acciones"] = new JObject
                     {
                         ["jugador11"] = (float?)habMias[hab] ?? 10f,
@@ -164,7 +165,28 @@ namespace Servidor
                     ["companero"] = "Compañero",
                     ["rival"] = (string)rival["nombre"]
                 });
+                // Si la acción acaba en gol, el cliente enseña esta línea (afavor / encontra; $1 = quien marca)
+                lineas.Add(new JObject { ["minuto"] = minuto, ["gol"] = true, ["afavor"] = "¡Gol de $1!", ["encontra"] = "¡Gol del rival!" });
             }
+            // Jugadas especiales (LineaEspecial.tipo: 1 penalti, 2 falta, 3 córner): tiempos de las barras, precisión
+            // mínima de cada una y probabilidad de gol si se acierta
+            JArray especiales = rp["especiales"] as JArray ?? new JArray(2, 3, 1);
+            for (int i = 0; i < especiales.Count; i++)
+            {
+                lineas.Add(new JObject
+                {
+                    ["minuto"] = 82 + 2 * i,
+                    ["zona"] = 2,
+                    ["especial"] = new JObject
+                    {
+                        ["tipo"] = (int)especiales[i],
+                        ["tiempos"] = new JArray(1f, 1f),
+                        ["precisiones"] = new JArray(50f, 50f),
+                        ["probabilidadgol"] = (float?)rp["probabilidadgolespecial"] ?? 60f
+                    }
+                });
+            }
+            enCurso["jugables"] = acciones + especiales.Count;
             lineas.Add(new JObject { ["minuto"] = 90, ["zona"] = 2, ["textofijo"] = (string)rp["textofinal"] ?? "¡Final del partido!" });
 
             JObject cuenta = Reglas.Objeto(p.Estado, "cuenta");
@@ -220,7 +242,8 @@ namespace Servidor
             };
             string firma = Reglas.Md5(string.Format("{0}_{1}_{2}_{7}_{3}:{4}_{5}_{6}_{8}:{9}", clave, (int?)partido["idrival"] ?? 0,
                 Reglas.IdUsuario(p.Estado), gf, gc, r.Ganadas, r.Perdidas, id, pf, pc));
-            int maxGoles = ((int?)p.Estado["reglas"]?["partido"]?["acciones"] ?? 6) + 2;
+            // Como mucho un gol por jugada (acciones y especiales), el balón a la olla y una revancha del rival
+            int maxGoles = ((int?)partido["jugables"] ?? ((int?)p.Estado["reglas"]?["partido"]?["acciones"] ?? 6)) + 2;
             if (!string.Equals(firma, p.Texto("firma", string.Empty), StringComparison.OrdinalIgnoreCase)
                 || gf > maxGoles || gc > maxGoles || ((int?)acciones["golesfavor"] ?? gf) != gf || ((int?)acciones["golescontra"] ?? gc) != gc)
                 throw new ErrorJuego(FirmaIncorrecta, "Firma del partido no válida");

@@ -47,20 +47,50 @@ namespace Servidor
             JArray pag = new JArray();
             foreach (JObject o in deCategoria.Skip((pagina - 1) * porPagina).Take(porPagina))
             {
-                JObject c = (JObject)o.DeepClone();
+                JObject c = ParaCliente(o);
                 c["comprado"] = Poseido(p, (int)o["idobjeto"]);
                 pag.Add(c);
             }
             return new JObject { ["objetos"] = pag, ["totalpercategory"] = deCategoria.Count, ["elementsperpage"] = porPagina };
         }
 
-        /// <summary>Los packs aún a la venta (sin caducar ni agotar).</summary>
+        /// <summary>Un objeto de la tienda como lo lee el cliente (Item): moneda (tiendaprecio), precio en esa moneda y
+        /// la suma de sus incrementos (totalincrementos).</summary>
+        static JObject ParaCliente(JObject o)
+        {
+            JObject c = (JObject)o.DeepClone();
+            int escudos = (int?)o["costeEscudos"] ?? 0;
+            c["tiendaprecio"] = escudos > 0 ? "Shields" : "Cash";
+            c["precio"] = escudos > 0 ? escudos : ((int?)o["costeCreditos"] ?? (int?)o["precio"] ?? 0);
+            c["totalincrementos"] = (o["incremento"] as JObject)?.Properties().Sum(x => (int?)x.Value ?? 0) ?? 0;
+            return c;
+        }
+
+        /// <summary>Los packs aún a la venta (sin caducar ni agotar), con sus segundos de oferta (timeleft) si caducan.</summary>
         static JArray Packs(Peticion p)
         {
-            return new JArray(Reglas.Lista(Tienda(p), "packs").OfType<JObject>()
+            JArray r = new JArray();
+            foreach (JObject k in Reglas.Lista(Tienda(p), "packs").OfType<JObject>()
                 .Where(k => ((long?)k["caducidad"] ?? 0) == 0 || (long)k["caducidad"] > p.Ahora)
-                .Where(k => k["stock"] == null || (int)k["stock"] > 0)
-                .Select(k => k.DeepClone()));
+                .Where(k => k["stock"] == null || (int)k["stock"] > 0))
+            {
+                JObject c = (JObject)k.DeepClone();
+                long cad = (long?)k["caducidad"] ?? 0;
+                c["timeleft"] = cad == 0 ? 0 : cad - p.Ahora;
+                c["objetos"] = new JArray(Reglas.Lista(k, "objetos").OfType<JObject>().Select(ParaCliente));
+                r.Add(c);
+            }
+            return r;
+        }
+
+        /// <summary>Coste en escudos de un pack con la potencia dada (como PackTienda.GetCoste del cliente): su precio ya
+        /// rebajado más, por punto de potencia, incrementomejora puntos por objeto a costebasemejoraobjetos cada uno, rebajados.</summary>
+        static int CostePack(Peticion p, JObject pack, int potencia)
+        {
+            double factor = 1.0 - ((double?)pack["descuento"] ?? 0);
+            int numObjetos = Reglas.Lista(pack, "objetos").Count;
+            double extra = Math.Max(0, potencia) * ((int?)pack["incrementomejora"] ?? 0) * numObjetos * Reglas.Config(p.Estado, "costebasemejoraobjetos");
+            return (int)Math.Round(((int?)pack["price"] ?? 0) + extra * (factor > 0 ? factor : 1.0), MidpointRounding.AwayFromZero);
         }
 
         /// <summary>Cobra el objeto (escudos si tiene coste en escudos, si no créditos), se lo da y lo equipa.</summary>
@@ -129,25 +159,30 @@ namespace Servidor
             }
             float potencia;
             float.TryParse(p.Texto("potencia", "0"), NumberStyles.Float, CultureInfo.InvariantCulture, out potencia);
-            JArray costes = pack["costes"] as JArray ?? new JArray(0);
-            int coste = costes.Count == 0 ? 0 : (int)costes[Math.Max(0, Math.Min(costes.Count - 1, (int)potencia))];
-            Reglas.Gastar(p, "escudos", coste, Reglas.SinEscudos, "sin_escudos");
+            Reglas.Gastar(p, "escudos", CostePack(p, pack, (int)potencia), Reglas.SinEscudos, "sin_escudos");
             if (pack["stock"] != null)
                 pack["stock"] = (int)pack["stock"] - 1;
 
             JObject r = (JObject)pack.DeepClone();
             JArray nuevos = new JArray();
+            int puntos = (int)potencia * ((int?)pack["incrementomejora"] ?? 0);
             foreach (JObject o in Reglas.Lista(pack, "objetos").OfType<JObject>())
             {
                 JObject n = AreaEquipacion.AnadirObjeto(p, o);
+                // potenciado: cada objeto suma esos puntos a cada uno de sus incrementos
+                if (puntos > 0)
+                    foreach (JProperty inc in Reglas.Objeto(n, "incremento").Properties().ToList())
+                        inc.Value = ((int?)inc.Value ?? 0) + puntos;
                 AreaEquipacion.Equipar(p, n);
-                nuevos.Add(n.DeepClone());
+                nuevos.Add(ParaCliente(n));
             }
             r["objetos"] = nuevos;
             return r;
         }
 
-        /// <summary>Mejora un objeto propio con incrementos (DatoIncremento: Atributo, Mejora) pagando créditos; devuelve el Item.</summary>
+        /// <summary>Mejora un objeto propio con incrementos (DatoIncremento: Atributo, Mejora = puntos a sumar) pagando escudos
+        /// (como WidgetsSliderMejoraItem.GetCosteMejora: puntos x costebasemejoraobjetos x max(1, nivel del atributo /
+        /// incrementocostemejoraobjeto)); devuelve el Item.</summary>
         static JToken MejorarObjeto(Peticion p)
         {
             JObject o = AreaEquipacion.BuscarObjeto(p, p.Entero("idmiobjeto", -1));
@@ -156,18 +191,25 @@ namespace Servidor
             JArray mejoras;
             try { mejoras = JArray.Parse(p.Texto("mejoras", "[]")); }
             catch (Exception) { throw new ErrorJuego(1, "Mejoras mal formadas"); }
-            int nivel = (int?)o["nivel"] ?? 1;
-            int coste = Reglas.Config(p.Estado, "costebasemejoraobjetos") + nivel * Reglas.Config(p.Estado, "incrementocostemejoraobjeto");
-            Reglas.Gastar(p, "creditos", coste, Reglas.SinDinero, "sin_dinero");
             JObject inc = Reglas.Objeto(o, "incremento");
+            double costeBase = Reglas.Config(p.Estado, "costebasemejoraobjetos");
+            int paso = Math.Max(1, Reglas.Config(p.Estado, "incrementocostemejoraobjeto"));
+            double coste = 0;
             foreach (JObject m in mejoras.OfType<JObject>())
             {
                 string atributo = ((string)m["Atributo"] ?? string.Empty).ToLowerInvariant();
-                if (atributo.Length > 0)
-                    inc[atributo] = ((int?)inc[atributo] ?? 0) + ((int?)m["Mejora"] ?? 0);
+                int mejora = (int?)m["Mejora"] ?? 0;
+                if (atributo.Length == 0 || mejora <= 0)
+                    throw new ErrorJuego(1, "Mejoras mal formadas");
+                coste += Math.Ceiling(mejora * costeBase * Math.Max(1.0, ((int?)inc[atributo] ?? 0) / (double)paso));
             }
-            o["nivel"] = nivel + 1;
-            return o.DeepClone();
+            Reglas.Gastar(p, "escudos", (int)coste, Reglas.SinEscudos, "sin_escudos");
+            foreach (JObject m in mejoras.OfType<JObject>())
+            {
+                string atributo = ((string)m["Atributo"]).ToLowerInvariant();
+                inc[atributo] = ((int?)inc[atributo] ?? 0) + (int)m["Mejora"];
+            }
+            return ParaCliente(o);
         }
 
         /// <summary>Empieza una compra con dinero real de un paquete del catálogo: Tienda.Transaccion {idtransaccion}.</summary>
@@ -175,14 +217,15 @@ namespace Servidor
         {
             string producto = p.Texto("idproducto", string.Empty);
             JObject paquete = Reglas.Lista(Tienda(p), catalogo).OfType<JObject>().FirstOrDefault(c => (string)c["product"] == producto || ((string)c["id"]) == producto);
-            if (paquete == null)
+            // los paquetes de escudos gratis (escudosgratis) no se compran: llevan a la ventana de escudos gratis
+            if (paquete == null || ((int?)paquete["escudosgratis"] ?? 0) != 0)
                 throw new ErrorJuego(1, "Producto desconocido");
             int id = Reglas.NuevoId(p.Estado);
             Reglas.Lista(p.Estado, "transacciones").Add(new JObject
             {
                 ["idtransaccion"] = id,
                 ["recurso"] = recurso,
-                ["cantidad"] = ((int?)paquete["cantidad"] ?? 0) + ((int?)paquete["escudosgratis"] ?? 0),
+                ["cantidad"] = (int?)paquete["cantidad"] ?? 0,
                 ["estado"] = "pendiente"
             });
             return new JObject { ["idtransaccion"] = id };
@@ -197,18 +240,27 @@ namespace Servidor
             return t;
         }
 
-        /// <summary>Cierra una transacción pendiente: con recibo da lo comprado (una sola vez).</summary>
+        /// <summary>Cierra una transacción pendiente: con recibo (cifrado con la clave global) y firma correctos
+        /// (md5 de deviceuid + recibo + idusuario + clave de firma + estado, como PurchaseManager) da lo comprado, una sola vez.</summary>
         static JToken ValidarCompra(Peticion p)
         {
             JObject t = Transaccion(p);
             if ((string)t["estado"] != "pendiente")
                 throw new ErrorJuego(1, "Transacción ya cerrada");
-            if (string.IsNullOrEmpty(p.Texto("recibo")))
+            string recibo = Reglas.Descifrar(p.Texto("recibo"), Reglas.ClaveGlobal(p.Estado));
+            if (string.IsNullOrEmpty(recibo))
                 throw new ErrorJuego(1, "Falta el recibo");
+            string firma = Reglas.Md5(p.DeviceUid + recibo + Reglas.IdUsuario(p.Estado) + ClaveFirma + p.Texto("estado", string.Empty));
+            if (firma != p.Texto("firma") || p.Texto("estado") != "1")
+                throw new ErrorJuego(1, "Recibo no válido");
+            t["recibo"] = recibo;
             t["estado"] = "validada";
             Reglas.Sumar(p.Estado, (string)t["recurso"], (int?)t["cantidad"] ?? 0);
             return null;
         }
+
+        /// <summary>Clave de firma de las compras que comparte el cliente (PurchaseManager).</summary>
+        const string ClaveFirma = "YOUR_SIGNATURE_KEY";
 
         static JToken CancelarCompra(Peticion p)
         {

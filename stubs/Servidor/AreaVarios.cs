@@ -203,6 +203,7 @@ namespace Servidor
             c["usado"] = true;
             JObject rec = c["recompensa"] as JObject ?? new JObject();
             Reglas.DarRecompensa(p, rec);
+            p.Aviso("cupon_canjeado");
             return rec.DeepClone();
         }
 

@@ -115,8 +115,8 @@ namespace Servidor
                 ["famasnivel"] = famaSiguiente,
                 ["nivel"] = nivel,
                 ["phabilidad"] = (int?)r["phabilidad"] ?? 0,
-                ["tipoofertatienda"] = 0,
-                ["ofertaespecial"] = 0,
+                ["tipoofertatienda"] = (int?)r["tipoofertatienda"] ?? 0,
+                ["ofertaespecial"] = (long?)r["ofertaespecial"] ?? 0,
                 ["levelup"] = (bool?)pendiente["levelup"] ?? false,
                 ["coinsearned"] = (int?)pendiente["coinsearned"] ?? 0,
                 ["newobjects"] = pendiente["newobjects"]
@@ -188,7 +188,11 @@ namespace Servidor
             if (tiene < cantidad)
             {
                 JObject m = Mensaje(p.Estado, claveMensaje);
-                throw new ErrorJuego(codigoError, (string)m["mensaje"], (string)m["titulo"]);
+                // Sin tickets o sin energía el cliente abre la recarga (EErroresEspeciales.Mensaje_Tickets / Mensaje_Energia)
+                throw new ErrorJuego(codigoError, (string)m["mensaje"], (string)m["titulo"])
+                {
+                    TipoEspecial = recurso == "ticketsactual" ? 3 : recurso == "energiaactual" ? (int?)1 : null
+                };
             }
             r[recurso] = tiene - cantidad;
         }

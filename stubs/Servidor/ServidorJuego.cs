@@ -19,6 +19,8 @@ namespace Servidor
     {
         public int Codigo;
         public string Titulo;
+        /// <summary>ErrorRedBase.tipoespecial (EErroresEspeciales: 1 energía, 3 tickets): el cliente abre la recarga en vez del mensaje.</summary>
+        public int? TipoEspecial;
 
         public ErrorJuego(int codigo, string mensaje, string titulo = null) : base(mensaje)
         {
@@ -223,6 +225,8 @@ namespace Servidor
                 int codigo = 200;
                 if (ruta == "/master" || ruta.StartsWith("/master/", StringComparison.Ordinal))
                     texto = Master(campos);
+                else if (ruta == AreaSoporte.Ruta)
+                    texto = AreaSoporte.Crear(this, campos);
                 else if (ruta.EndsWith("index.php", StringComparison.Ordinal) || ctx.Request.HttpMethod == "POST")
                     texto = Procesar(campos, ficheros);
                 else
@@ -326,6 +330,8 @@ namespace Servidor
                         error["codigo"] = e.Codigo;
                         error["mensaje"] = e.Message;
                         error["titulo"] = e.Titulo ?? "ERROR";
+                        if (e.TipoEspecial.HasValue)
+                            error["tipoespecial"] = e.TipoEspecial.Value;
                         respuesta = null;
                     }
                 }

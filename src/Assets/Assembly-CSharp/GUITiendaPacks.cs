@@ -110,8 +110,8 @@ public class GUITiendaPacks : GUIEstadoBase
 		EfectoPackCompradoActual = gameObject.GetComponent<EfectoPackObtenido>();
 		EfectoPackCompradoActual.receptorEventosFinAnimacion = base.gameObject;
 		EfectoPackCompradoActual.receptorEventosTextura = base.gameObject;
-		EfectoPackCompradoActual.llamarAlTerminarAnimacion = "PackAnimationFinished";
-		EfectoPackCompradoActual.llamarAlTerminarTextura = "PackTexturesLoaded";
+		EfectoPackCompradoActual.llamarAlTerminarAnimacion = "AnimacionEntradaAcabada";
+		EfectoPackCompradoActual.llamarAlTerminarTextura = "TexturasCargadas";
 		EfectoPackCompradoActual.LoadTextures(Config.CDN, list.ToArray());
 		strRopaOriginalPersonaje = PersonajeVestible.GetConfigString();
 	}

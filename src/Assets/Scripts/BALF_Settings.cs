@@ -54,6 +54,32 @@ public class BALF_Settings : ScriptableObject
     /// <summary>Identificador de la aplicación de Facebook.</summary>
     public string FacebookID = string.Empty;
 
+    /// <summary>URL del formulario de soporte (Zendesk). Vacía = la de la variable de entorno BALF_SOPORTE_URL o, si
+    /// hay MasterURL, "soporte/requests/mobile_api/create/" en ese mismo servidor.</summary>
+    public string SoporteURL = string.Empty;
+
+    /// <summary>
+    /// URL a la que se envían los tickets de soporte: la del ajuste SoporteURL (ver arriba) o, sin ajuste, porDefecto.
+    /// </summary>
+    public string GetSoporteURL(string porDefecto)
+    {
+        if (!string.IsNullOrEmpty(SoporteURL))
+        {
+            return SoporteURL;
+        }
+        string entorno = Environment.GetEnvironmentVariable("BALF_SOPORTE_URL");
+        if (!string.IsNullOrEmpty(entorno))
+        {
+            return entorno;
+        }
+        Uri master;
+        if (!string.IsNullOrEmpty(MasterURL) && Uri.TryCreate(MasterURL, UriKind.Absolute, out master))
+        {
+            return new Uri(master, "/soporte/requests/mobile_api/create/").ToString();
+        }
+        return porDefecto;
+    }
+
     /// <summary>
     /// Versión en texto: "1.21.0", o con el número de build "1.21.0.0" si completa.
     /// </summary>

@@ -119,7 +119,9 @@ public class StateManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Si no se está mostrando ningún mensaje, muestra el siguiente de la cola de mensajes.
+    /// Si no se está mostrando ningún mensaje, muestra el siguiente de la cola de mensajes; sin ninguno
+    /// pendiente, el siguiente de la cola de misiones (la ficha de una misión tocada en GUIMisiones, la
+    /// bienvenida de GUILigas...).
     /// </summary>
     void MostrarMensajesPendientes()
     {
@@ -130,6 +132,11 @@ public class StateManager : MonoBehaviour
         if (_paneles != null && !_paneles.IsMostrandoMensaje() && ColaMensajes.TieneMensajesPendientes())
         {
             _paneles.MostrarMensaje(ColaMensajes.GetSiguienteError());
+        }
+        else if (_paneles != null && !_paneles.IsMostrandoMensaje() && ColaMensajes.TieneMensajesPendientesMisiones())
+        {
+            MensajeGUI mm = ColaMensajes.GetSiguienteErrorMisiones(); System.IO.File.AppendAllText("/tmp/home_dbg.txt", loadedLevelName + " " + currentState + " " + mm.GetType().Name + " " + mm.titulo + "\n"); // DEPURAR
+            _paneles.MostrarMensaje(mm);
         }
     }
 
@@ -170,6 +177,15 @@ public class StateManager : MonoBehaviour
         {
             estado.BeginState();
         }
+    }
+
+    /// <summary>
+    /// Componente de un estado de la escena, sea o no el actual (los estados se consultan unos a otros:
+    /// GUIFirmaContrato lee lo elegido en GUICreadorPersonajes, GUISeleccionarEquipo la liga de GUISeleccionarLiga...).
+    /// </summary>
+    public new T GetComponentInChildren<T>()
+    {
+        return base.GetComponentInChildren<T>(true);
     }
 
     /// <summary>

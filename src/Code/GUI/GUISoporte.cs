@@ -71,7 +71,7 @@ public class GUISoporte : GUIEstadoBase
         
         string set_tags = GetPlatform();
 
-        string zendesk_url = "http://helpdesk.example/requests/mobile_api/create/";
+        string zendesk_url = BALF_Settings.Instance.GetSoporteURL("http://helpdesk.example/requests/mobile_api/create/");
 
         wwwData.AddField("set_tags", WWW.EscapeURL(set_tags));
 

@@ -590,10 +590,15 @@ namespace UnityEngine
             }
         }
 
+        static float s_FixedPendiente;
+
         internal static void Frame(float dt)
         {
             Time.Advance(dt);
             RunStarts();
+            // Physics: the fixed steps that fit in this frame
+            for (s_FixedPendiente += dt * Time.timeScale; s_FixedPendiente >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f; s_FixedPendiente -= Time.fixedDeltaTime)
+                RunMessage("FixedUpdate");
             RunMessage("Update");
             RunInvokes();
             RunCoroutines(false);

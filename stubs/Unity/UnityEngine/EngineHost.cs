@@ -59,6 +59,12 @@ namespace UnityEngine
             while (WWW.s_InFlight > 0 && sw.Elapsed.TotalSeconds < 30) Thread.Sleep(1);
         }
 
+        /// <summary>The fingers on the screen from now on (none: lifted); Input reads them as a phone would.</summary>
+        public static void SetTouches(params Touch[] touches)
+        {
+            Input.s_Toques = touches ?? new Touch[0];
+        }
+
         public static void Run(float seconds)
         {
             double end = Time.s_UnscaledTime + seconds - 1e-6;
@@ -83,6 +89,7 @@ namespace UnityEngine
             PlayerPrefs.Clear();
             Resources.ClearCache();
             Time.Reset();
+            Input.s_Toques = new Touch[0];
             Application.s_LoadedLevelName = "";
             Application.s_LoadedLevel = -1;
             QuitRequested = false;

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine (Unity engine): plain, enough for the game's code to run. Input: there is no mouse,
-// keyboard, touch screen or accelerometer here, so every question is answered "no input".
+// keyboard or accelerometer here: every question is answered "no input", except the touches the host puts on the
+// screen (EngineHost.SetTouches), which, as on a phone, also stand for mouse button 0 (simulateMouseWithTouches).
 using System;
 
 namespace UnityEngine
@@ -18,6 +19,7 @@ namespace UnityEngine
     public static class Input
     {
         static readonly Touch[] sinToques = new Touch[0];
+        internal static Touch[] s_Toques = sinToques;
 
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool simulateMouseWithTouches { get; set; } = true;
@@ -33,14 +35,15 @@ namespace UnityEngine
         public static Vector3 acceleration { get { return Vector3.zero; } }
         public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Unknown; } }
 
-        public static int touchCount { get { return 0; } }
-        public static Touch[] touches { get { return sinToques; } }
+        public static int touchCount { get { return s_Toques.Length; } }
+        public static Touch[] touches { get { return (Touch[])s_Toques.Clone(); } }
         public static Touch GetTouch(int index)
         {
-            throw new ArgumentException("Index out of bounds.");
+            if (index < 0 || index >= s_Toques.Length) throw new ArgumentException("Index out of bounds.");
+            return s_Toques[index];
         }
 
-        public static bool GetMouseButton(int button) { return false; }
+        public static bool GetMouseButton(int button) { return button == 0 && simulateMouseWithTouches && s_Toques.Length > 0; }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }
         public static bool GetKey(KeyCode key) { return false; }

@@ -38,7 +38,7 @@ public class GUITienda : GUIEstadoBase {
 	
 	public void OnItems()
 	{
-		StateManager.Instance.currentState = "GUITiendaItems";
+		StateManager.Instance.currentState = "GUITiendaObjetos";
 	}
 	
 	public void OnObjetos()

@@ -229,7 +229,7 @@ public class GUITiendaObjetos: GUIEstadoBase {
 		
 		bool itemsal = false;
 
-		List<Item> misItems = new List<Item>();
+		List<Item> misItems = new List<Item>(DatosJugador.GetStoreCatalogForCategory(filtroActual) != null ? DatosJugador.GetStoreCatalogForCategory(filtroActual).Values : new List<Item>());
 		
 		List<Item> items = misItems.FindAll( delegate(Item x) { return x.GetCategoria() == this.filtroActual; } );
 		

@@ -11,6 +11,13 @@ public class Torneos
 	public class Torneo
 	{
 		public int idtorneo;
+		public string nombre;
+		public string descripcion;
+		public int victorias;				// Retos ganados mientras el torneo está abierto
+		public int victoriasnecesarias;		// Retos que hay que ganar para acabarlo
+		public long segundosrestantes;		// -1 si no acaba nunca
+		public bool finalizado;				// Acabado: se puede recoger el premio
+		public ImagenCacheable imagen;
 	}
 
 	/// <summary>Torneo que se está jugando (null si no se juega ninguno).</summary>

@@ -317,6 +317,29 @@ public class GUIFinalReto : GUIEstadoBase {
         ActualizarResultadoFinal();
         ActualizarEstadisticas();
         ActualizarDatosJugadores();
+		ActualizarTableroGoles();
+	}
+
+	// Una línea por gol del partido (minuto y quien marca, a favor o en contra); sin goles, el cartel
+	public void ActualizarTableroGoles()
+	{
+		int goles = 0;
+		if (Retos.HistorialGolesActual != null)
+		{
+			foreach (Retos.HistoriaGoles.Gol gol in Retos.HistorialGolesActual.goles)
+			{
+				GameObject go = NGUITools.AddChild(TableroGoles.gameObject, PrefabLineaGol);
+				UILineaGolFinReto linea = go.GetComponent<UILineaGolFinReto>();
+				linea.LabelMinuto.text = string.Format("{0}'", gol.minuto);
+				linea.LabelJugadorFavor.text = gol.afavor ? gol.autor.ToUpper() : string.Empty;
+				linea.LabelJugadorContra.text = gol.afavor ? string.Empty : gol.autor.ToUpper();
+				NGUITools.SetActive(linea.IconoFavor.gameObject, gol.afavor);
+				NGUITools.SetActive(linea.IconoContra.gameObject, !gol.afavor);
+				goles++;
+			}
+		}
+		NGUITools.SetActive(lbCartelNoGoles.gameObject, goles == 0);
+		TableroGoles.Reposition();
 	}
 
 	public void TexturaObjetoObtenidoLista(){
@@ -352,6 +375,7 @@ public class GUIFinalReto : GUIEstadoBase {
 
         float mediaCalidad = 0.0f;
         float estrellas = Config.ConfigActual.config.GetCalidad(porcent, out mediaCalidad);
+		EstrellasCalidad.Actualizar(estrellas, estrellas >= 2.5f);
 		Debug.Log(string.Format("CalcularEstrellasCalidad: Porcentaje {0} Estrellas {1} Media {2}", porcent, estrellas, mediaCalidad));
         
         return mediaCalidad;

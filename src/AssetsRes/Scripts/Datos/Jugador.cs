@@ -8,7 +8,8 @@ using System;
 /// </summary>
 public class Jugador
 {
-	public Jugador_Recursos recursos;
+	/// <summary>Empieza a cero (IsZero: nivel 0) hasta que llega home/getRecursos; las barras y DatosJugador.AsignarRecursos cuentan con que no sea null.</summary>
+	public Jugador_Recursos recursos = new Jugador_Recursos();
 	public Jugador_Habilidades habilidades;
 	public Jugador_Fisico fisico;
 

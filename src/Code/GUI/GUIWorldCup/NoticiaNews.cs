@@ -6,6 +6,9 @@ using System.Collections.Generic;
 /// </summary>
 public class NoticiaNews
 {
+    public string titulo;
+    public string texto;
+    public ImagenCacheable imagen;
     public string seccion;
     public string subseccion;
     public string subseccionextra;
@@ -17,6 +20,7 @@ public class NoticiaNews
 /// </summary>
 public class BannerPublicidadNoticias
 {
+    public ImagenCacheable imagen;
     public string enlace;
 }
 

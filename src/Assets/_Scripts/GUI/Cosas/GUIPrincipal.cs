@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -19,7 +20,19 @@ public class GUIPrincipal : GUIEstadoBase
     /// <summary>Cada cuántos segundos se refrescan los textos.</summary>
     public float IntervaloActualizacion = 1f;
 
+    /// <summary>Aviso del buzón: parpadea y muestra los mensajes sin leer.</summary>
+    public EfectosMailPrincipal EfectosMail;
+
+    /// <summary>Paquete de regalo (PaqueteRegalo) que se coloca en la casa por cada regalo pendiente.</summary>
+    public GameObject PrefabRegalo;
+    /// <summary>Padre de los HUD (HudRegaloHome) que se tocan para abrir cada regalo.</summary>
+    public GameObject HudRegalos;
+    public Camera CamaraHUD;
+    public Camera CamaraEscena;
+
     float _siguienteActualizacion;
+    int _mensajesMostrados = -1;
+    readonly Dictionary<int, PaqueteRegalo> _paquetes = new Dictionary<int, PaqueteRegalo>();
 
     public override void BeginState()
     {
@@ -53,6 +66,7 @@ public class GUIPrincipal : GUIEstadoBase
         }
 
         ActualizarTextos();
+        ColocarRegalos();
 
         // Bonus diario recibido con los datos iniciales
         if (DatosJugador.Jugador.PrimerDailyBonus != null && StateManager.Instance.GetStateObject("GUIDailyBonus") != null)
@@ -69,6 +83,7 @@ public class GUIPrincipal : GUIEstadoBase
         {
             _siguienteActualizacion = Time.time + IntervaloActualizacion;
             ActualizarTextos();
+            ColocarRegalos();
         }
 
         // Los mensajes de misiones, consejos y ofertas se muestran en la home cuando no hay otro mensaje
@@ -98,11 +113,79 @@ public class GUIPrincipal : GUIEstadoBase
 
         if (DatosJugador.Jugador.mensajesMail != null)
         {
-            PonerTexto(lbMensajes, DatosJugador.Jugador.mensajesMail.GetCuentaMensajesTotalesSinLeer().ToString());
+            int mensajes = DatosJugador.Jugador.mensajesMail.GetCuentaMensajesTotalesSinLeer();
+            PonerTexto(lbMensajes, mensajes.ToString());
+            AvisarMensajes(mensajes);
         }
         if (DatosJugador.Jugador.regalos != null && DatosJugador.Jugador.regalos.listado != null)
         {
             PonerTexto(lbRegalos, DatosJugador.Jugador.regalos.listado.Count.ToString());
+        }
+    }
+
+    /// <summary>El aviso del buzón: la primera vez parpadea si hay mensajes, luego anima solo cuando llegan nuevos.</summary>
+    void AvisarMensajes(int mensajes)
+    {
+        if (EfectosMail == null || mensajes == _mensajesMostrados)
+        {
+            return;
+        }
+        if (_mensajesMostrados < 0 && mensajes > 0)
+        {
+            EfectosMail.StartEfectoMensajes(mensajes);
+        }
+        else if (_mensajesMostrados >= 0 && mensajes > _mensajesMostrados)
+        {
+            EfectosMail.StartEfectoMensajesNuevos(_mensajesMostrados, mensajes);
+        }
+        else
+        {
+            EfectosMail.AjustarSinAnimar(mensajes);
+        }
+        _mensajesMostrados = mensajes;
+    }
+
+    /// <summary>
+    /// Un paquete por cada regalo pendiente, en su posición, con su HUD para abrirlo; los paquetes de los
+    /// regalos ya recogidos se quitan.
+    /// </summary>
+    void ColocarRegalos()
+    {
+        if (PrefabRegalo == null || DatosJugador.Jugador.regalos == null || DatosJugador.Jugador.regalos.listado == null)
+        {
+            return;
+        }
+        List<Regalo> regalos = DatosJugador.Jugador.regalos.listado;
+        foreach (int id in new List<int>(_paquetes.Keys))
+        {
+            if (!regalos.Exists(r => r.id == id))
+            {
+                if (_paquetes[id] != null)
+                {
+                    Destroy(_paquetes[id].gameObject);
+                }
+                foreach (HudRegaloHome hud in HudRegalos.GetComponentsInChildren<HudRegaloHome>())
+                {
+                    if (hud.regalo != null && hud.regalo.id == id)
+                    {
+                        Destroy(hud.gameObject);
+                    }
+                }
+                _paquetes.Remove(id);
+            }
+        }
+        foreach (Regalo regalo in regalos)
+        {
+            if (_paquetes.ContainsKey(regalo.id))
+            {
+                continue;
+            }
+            GameObject obj = (GameObject)Instantiate(PrefabRegalo);
+            obj.name = "Regalo" + regalo.id;
+            obj.transform.position = new Vector3(regalo.x, PaqueteRegalo.alturaBase, PaqueteRegalo.profundidadBase);
+            PaqueteRegalo paquete = obj.GetComponent<PaqueteRegalo>();
+            paquete.CrearHud(HudRegalos, CamaraHUD, CamaraEscena, this, regalo);
+            _paquetes[regalo.id] = paquete;
         }
     }
 

@@ -2547,7 +2547,6 @@ public class GUIJugarReto : GUIEstadoBase
 
     void OnFinalizarVideoAd(ShowResult result)
     {
-        _videoshown = true;
         _compraActiva = false;
 
         switch (result)
@@ -2559,6 +2558,8 @@ public class GUIJugarReto : GUIEstadoBase
             case ShowResult.Finished:
                 GA.API.Design.NewEvent("Video:Mostrado:Escudos");
                 GA.API.Design.NewEvent("Video:Terminado:Escudos");
+                // Sólo un vídeo visto entero paga el lanzamiento (EnviarDatosPartido no cobra entonces los escudos)
+                _videoshown = true;
                 _balonALaOllaSeleccionado = true;
                 break;
             case ShowResult.Skipped:

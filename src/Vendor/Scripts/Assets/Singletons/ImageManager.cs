@@ -66,8 +66,9 @@ public class ImageManager : MonoBehaviour {
   DriveInfo[] _drives = null;
   private void PrepopulateCacheEntries () {
     _cachePath = Application.persistentDataPath + "/ImageManagerCache/";
-    _drives = DriveInfo.GetDrives();
     DirectoryInfo di = Directory.CreateDirectory (_cachePath);
+    // La unidad donde está la caché (la primera de GetDrives puede ser otra, p. ej. /proc, sin espacio libre)
+    _drives = new DriveInfo[] { new DriveInfo (di.FullName) };
     DirectoryInfo dinfo = new DirectoryInfo (_cachePath);
     _cachePath = dinfo.FullName;
     _imageCache = new Dictionary<string, CacheEntry> ();

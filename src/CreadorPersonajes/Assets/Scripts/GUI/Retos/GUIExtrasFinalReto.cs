@@ -102,6 +102,11 @@ public class GUIExtrasFinalReto : GUIEstadoBase {
                     {
                         estadoActual = EPantallasExtraFinalReto.DesbloqueoCiudad;
                     }
+                    else
+                    {
+                        // Era la última ciudad: no hay nada que desbloquear
+                        OnCerrar();
+                    }
                 } break;
             case EPantallasExtraFinalReto.DesbloqueoPais:
                 {

@@ -652,7 +652,7 @@ public class GUISeleccionarEquipo : GUIEstadoBase
 
 			Liga.ProcesarOfertas(liga);
 			PlayerPrefs.SetString("StateManager_InitialState", "GUILigas");
-			var presentacion = FindObjectOfType<GUIPresentacionEquipo>();
+			var presentacion = StateManager.Instance.GetComponentInChildren<GUIPresentacionEquipo>();
 			if (presentacion != null)
 			{
 				presentacion.Setup(Config.Cuenta.nombreusuario, OfertaSeleccionada.datosequipo.datosbaseequipo.nombreequipo, OfertaSeleccionada.datosequipo.niveldivision);

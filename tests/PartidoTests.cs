@@ -1,0 +1,201 @@
+// Pruebas del partido: jugar un reto por sus eventos (opciones, falta, córner, penalti) hasta el resultado cifrado y
+// firmado que acepta el servidor, el balón a la olla pagado con escudos (el vídeo lo rechaza el sustituto de anuncios),
+// la pantalla del resultado (marcador, goles, estrellas, premios, ficha del rival) y lo que sigue; y las reglas de la
+// puntuación de las jugadas.
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+public class PartidoTests : PruebaJuego
+{
+	JToken Recursos { get { return Servidor.Estado["recursos"]; } }
+	JObject ReglasPartido { get { return (JObject)Servidor.Estado["reglas"]["partido"]; } }
+
+	/// <summary>Arranca, entra en Retos, elige el rival de la celda n y empieza el partido.</summary>
+	void EmpezarReto(int n)
+	{
+		Servidor.Estado["dailybonus"]["ultimo"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		Arrancar();
+		Esperar(() => Estado == "GUIPrincipal");
+		Orden("pulsar OnClick btnRetos");
+		Esperar(() => Escena == "Retos" && Estado == "GUIRetos");
+		Orden("pulsar GoRetos");
+		Esperar(() => Estado == "GUISeleccionarRival");
+		Orden("pulsar GoSelectRival");
+		Esperar(() => Estado == "GUIMenuRival" && Texto("LabelNombre") != "");
+		Orden("pulsar SelectRival" + n);
+		Esperar(() => Estado == "GUISeleccionarRival" && Retos.DetallesRival != null);
+		Orden("pulsar GoPlayChallenge");
+		Esperar(() => Escena == "JugarReto" && Estado == "JugarReto", 30f);
+	}
+
+	/// <summary>Deja correr el partido pulsando (o no) el botón izquierdo cada poco hasta la pantalla del resultado.</summary>
+	void JugarHastaElFinal(bool pulsar)
+	{
+		float t = 0f;
+		while (Escena == "JugarReto" && t < 400f)
+		{
+			if (pulsar && Estado == "JugarReto")
+				Orden("pulsar SeleccionarOpcion1");
+			EngineHost.Run(0.3f);
+			t += 0.3f;
+		}
+		Esperar(() => Escena == "FinalReto" && Estado == "GUIFinalReto");
+		EngineHost.Run(0.5f);
+	}
+
+	static string TextoEn(string ruta, string label)
+	{
+		GameObject go = Example.Consola.Buscar(ruta);
+		if (go == null) return "";
+		foreach (UILabel l in go.GetComponentsInChildren<UILabel>())
+		{
+			if (l.gameObject.name == label) return l.text;
+		}
+		return "";
+	}
+
+	// Un reto jugado por sus eventos (seis jugadas, falta, córner y penalti) acaba en un resultado que el servidor
+	// acepta y da su premio; la pantalla del resultado lo enseña (el tuit se rechaza) y al seguir se vuelve al menú de retos
+	[Fact]
+	public void JugarUnRetoHastaElResultado()
+	{
+		int creditos = (int)Recursos["creditos"];
+		EmpezarReto(1);
+		Assert.Equal(17, Retos.PartidoJugado.partido.Length); // inicio, 6 jugadas con su línea de gol, 3 especiales, final
+		JugarHastaElFinal(true);
+
+		// El servidor comprobó la firma y quitó el partido en curso; la recompensa sale del marcador
+		Retos.DataSetPartido h = Retos.HistorialPartido;
+		Assert.NotNull(Retos.ResultadoPartido);
+		Assert.Empty(Servidor.Estado["partidosencurso"]);
+		Assert.Equal(9, h.ganadas + h.perdidas);
+		string caso = h.golesfavor > h.golescontra ? "victoria" : h.golesfavor == h.golescontra ? "empate" : "derrota";
+		int premio = (int)ReglasPartido["creditos" + caso] + h.golesfavor * (int)ReglasPartido["creditosgol"];
+		Assert.Equal(premio, Retos.ResultadoPartido.creditos);
+		Assert.Equal(creditos + premio, (int)Recursos["creditos"]);
+
+		// Marcador, resultado, una línea por gol, estrellas
+		Assert.Equal(h.golesfavor.ToString(), Texto("LabelResultadoJugador"));
+		Assert.Equal(h.golescontra.ToString(), Texto("LabelResultadoOponente"));
+		Assert.Equal(I18N.GetString(caso).ToUpper(), Texto("LabelResultadoFinal"));
+		Assert.Equal(Retos.HistorialGolesActual.goles.Count, Buscar<UIGrid>("TableroGoles").transform.childCount);
+		Assert.Equal(h.golesfavor + h.golescontra, Retos.HistorialGolesActual.goles.Count);
+		Assert.NotEqual("", Texto("LabelActuacion"));
+
+		// La ficha del rival y vuelta
+		Buscar<GUIFinalReto>().CloseAndGotoState("GUIDetallesJugador");
+		Esperar(() => Estado == "GUIDetallesJugador");
+		Assert.Equal("MARCOS VIDAL", Texto("LabelTituloVentana"));
+		Orden("pulsar OnCerrar");
+		Esperar(() => Estado == "GUIFinalReto");
+
+		// Twittear el resultado: el sustituto de Twitter no inicia sesión y sale el aviso
+		Orden("pulsar GoTwitter");
+		Esperar(() => TextoEn("MensajeBasico/pMain", "lbTitulo") == I18N.GetString("tweet_fallido_titulo").ToUpper(), 60f);
+		Orden("pulsar OnCerrar MensajeBasico");
+		Esperar(() => Example.Consola.Buscar("MensajeBasico/pMain") == null);
+
+		// Seguir: los premios animados, luego los extras (un reto no tiene) y de vuelta al menú de retos
+		Orden("pulsar GoContinuar");
+		Esperar(() => Example.Consola.Buscar("MensajeRecompensas/pMain/btnAceptar") != null);
+		Orden("pulsar OnAceptarRecompensa MensajeRecompensas");
+		Esperar(() => Escena == "Retos" && Estado == "GUIRetos", 30f);
+	}
+
+	// El balón a la olla del final: el vídeo gratis no se ve (anuncios rechazados); pagando los escudos se lanza y,
+	// con la probabilidad al cien, es gol: el servidor cobra los escudos con el resultado
+	[Fact]
+	public void BalonALaOllaPagadoConEscudos()
+	{
+		ReglasPartido["acciones"] = 1;
+		ReglasPartido["especiales"] = new JArray();
+		ReglasPartido["probabilidadolla"] = 100;
+		int escudos = (int)Recursos["escudos"];
+		EmpezarReto(1);
+
+		// Sin pulsar: la única jugada se pierde y el final trae el balón a la olla (empate o perdiendo de uno)
+		UIBalonALaOlla olla = null;
+		Esperar(() => (olla = Buscar<UIBalonALaOlla>()) != null, 120f);
+		Esperar(() => olla.LabelCantidad.text == "2");
+		Orden("pulsar OnBalonALaOllaVideo");
+		EngineHost.Run(0.5f);
+		Assert.NotNull(Buscar<UIBalonALaOlla>());
+		Orden("pulsar OnBalonALaOlla");
+		JugarHastaElFinal(false);
+
+		Assert.Equal(1, Retos.HistorialPartido.golesfavor);
+		Assert.Equal(escudos - 2, (int)Recursos["escudos"]);
+		Assert.NotNull(Retos.ResultadoPartido);
+		Assert.Equal("1", Texto("LabelResultadoJugador"));
+	}
+
+	// Puntuación de una jugada: la opción elegida suma su valor (más los bonus de rapidez y precisión) y gana si no
+	// queda por debajo del valor del rival; sólo se marca en jugadas ganadas y sólo encaja en las perdidas
+	[Theory]
+	[InlineData(1)]
+	[InlineData(99)]
+	public void JugadaGanadaSiNoQuedaPorDebajoDelRival(int habilidadRival)
+	{
+		ReglasPartido["acciones"] = 4;
+		ReglasPartido["especiales"] = new JArray();
+		ReglasPartido["probabilidadolla"] = 0;
+		foreach (string h in new[] { "ataque", "defensa", "velocidad", "tecnica" })
+			Servidor.Estado["rivales"][0]["habilidades"][h] = habilidadRival;
+		EmpezarReto(1);
+		JugarHastaElFinal(true);
+
+		Retos.DataSetPartido d = Retos.HistorialPartido;
+		bool gana = habilidadRival == 1;
+		Assert.Equal(gana ? 4 : 0, d.ganadas);
+		Assert.Equal(gana ? 0 : 4, d.perdidas);
+		Assert.Equal(0, gana ? d.golescontra : d.golesfavor);
+		Assert.NotNull(Retos.ResultadoPartido);
+	}
+
+	// El jefe de la carrera (como lo abre la ciudad): ganado, el resultado va a carrera/setTrabajoFinal y los extras
+	// enseñan la ciudad completada y luego la siguiente desbloqueada
+	[Fact]
+	public void JefeGanadoDesbloqueaLaCiudad()
+	{
+		Servidor.Estado["carrera"]["dia"] = 3; // día de partido
+		Servidor.Estado["config"]["partido"]["porcentajebasemarcargol"] = 100;
+		ReglasPartido["especiales"] = new JArray();
+		JObject jefe = (JObject)Servidor.Estado["carrera"]["paises"][0]["ciudades"][0]["jefe"];
+		foreach (string h in new[] { "ataque", "defensa", "velocidad", "tecnica" })
+			jefe["habilidades"][h] = 1;
+		Servidor.Estado["dailybonus"]["ultimo"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		Arrancar();
+		Esperar(() => Estado == "GUIPrincipal");
+		// La carrera (como al entrar en ella) y el partido de su ciudad (como GUICiudad.OnEmpezarPartido)
+		DatosJugador.ActualizarCarreraCompleta();
+		Esperar(() => DatosJugador.Jugador.carrera != null && DatosJugador.Jugador.carrera.proximoenfrentamiento != null);
+		Carrera carrera = DatosJugador.Jugador.carrera;
+		Retos.LimpiarDatos();
+		Retos.isDeCarrera = true;
+		Retos.energiaTrabajo = carrera.proximoenfrentamiento.costeenergia;
+		Retos.RivalSeleccionado = carrera.proximoenfrentamiento.rival;
+		PlayerPrefs.SetString("StateManager_InitialState", "GUISeleccionarRival");
+		StateManager.Instance.LoadLevel("Retos");
+		Esperar(() => Escena == "Retos" && Estado == "GUISeleccionarRival" && Retos.DetallesRival != null);
+		int energia = (int)Recursos["energiaactual"];
+		Orden("pulsar GoPlayChallenge");
+		Esperar(() => Escena == "JugarReto" && Estado == "JugarReto", 30f);
+		Assert.Equal(energia - 2, (int)Recursos["energiaactual"]);
+		JugarHastaElFinal(true);
+
+		Assert.True(Retos.HistorialPartido.golesfavor > Retos.HistorialPartido.golescontra);
+		Assert.Equal(2, (int)Servidor.Estado["carrera"]["idciudadactual"]);
+		Orden("pulsar GoContinuar");
+		Esperar(() => Example.Consola.Buscar("MensajeRecompensas/pMain/btnAceptar") != null);
+		Orden("pulsar OnAceptarRecompensa MensajeRecompensas");
+		Esperar(() => Estado == "GUIExtrasFinalReto");
+		EngineHost.Run(0.5f);
+		Assert.Equal(I18N.GetString("retos_ciudadcompletada").ToUpper(), Texto("lbSubtitulo"));
+		Assert.Equal("Ribera", Texto("lbElementosDesbloqueado"));
+		Orden("pulsar OnContinuar");
+		EngineHost.Run(0.5f);
+		Assert.NotEqual("Ribera", Texto("lbElementosDesbloqueado"));
+		Assert.Equal(2, DatosJugador.Jugador.carrera.idciudadactual);
+	}
+}
