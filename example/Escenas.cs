@@ -23,9 +23,10 @@ namespace Example
         {
             EngineHost.RegisterScene("Preloader", Preloader);
             EngineHost.RegisterScene("LoadScene", CargaEscena);
-            EngineHost.RegisterScene("FatalError", FatalError);
+            EngineHost.RegisterScene("FatalError", PantallaErrorFatal);
             EngineHost.RegisterScene("Login", Login);
-            EngineHost.RegisterScene("Home", EscenaHome);
+            EngineHost.RegisterScene("Home", () => { EscenaHome(); EstadoFans(); });
+            EngineHost.RegisterScene("HomeVisita", HomeVisita);
             EngineHost.RegisterScene("CreadorPersonaje", CreadorPersonaje);
             EngineHost.RegisterScene("Oferta", Oferta);
             EngineHost.RegisterScene("Prensa_1", Prensa);
@@ -34,13 +35,15 @@ namespace Example
             EngineHost.RegisterScene("MinijuegoEntrenamiento", EscenaMinijuegoEntrenamiento);
             EngineHost.RegisterScene("MinijuegoTragaperras", EscenaMinijuegoTragaperras);
             EngineHost.RegisterScene("MinijuegoMedios", EscenaMinijuegoMedios);
+            EngineHost.RegisterScene("MinijuegoEquipo", EscenaMinijuegoEquipo);
             EngineHost.RegisterScene("JugarReto", JugarReto);
             EngineHost.RegisterScene("FinalReto", FinalReto);
             foreach (string estadio in new[] { "Estadio_nivel1", "Estadio_nivel2", "Estadio_nivel3" }) EngineHost.RegisterScene(estadio, Estadio);
             EngineHost.RegisterScene("Tienda", Tienda);
             EngineHost.RegisterScene("Crafting", Crafting);
-            EngineHost.RegisterScene("Opciones", () => { Opciones(); EstadoNoticias(GameObject.Find("StateManager")); });
+            EngineHost.RegisterScene("Opciones", () => { Opciones(); EstadoNoticias(GameObject.Find("StateManager")); EstadoFans(); });
             EngineHost.RegisterScene("Propiedades", EscenaPropiedades);
+            EngineHost.RegisterScene("WorldCup", EscenaMundial);
             foreach (string casa in Casas) EngineHost.RegisterScene(casa, () => Casa(casa));
             EngineHost.RegisterScene("Estadio", () => { });
             EngineHost.RegisterScene("EnvSelector", EnvSelector);

@@ -28,6 +28,9 @@ namespace Example
                 foreach (string pais in PaisesMapa)
                     Objeto(pais, mapa, typeof(MeshRenderer));
                 ((Component)Campo(gc, "FaderMapa")).gameObject.AddComponent<TweenAlpha>();
+                // Hasta dónde se puede llevar el mapa arrastrando (lejos y con un país acercado)
+                Poner(gc, "Limites", new Vector2(10f, 10f));
+                Poner(gc, "LimitesZoom", new Vector2(5f, 5f));
                 // El arrastre sobre el mapa (MapaScroll) mueve el mapa del controlador
                 Component scroll = Objeto("MapaScroll", carrera, Tipo("MapaScroll")).GetComponent(Tipo("MapaScroll"));
                 Poner(scroll, "Controller", gc);
@@ -154,8 +157,10 @@ namespace Example
             GameObject jugador = Avatar("JugadorEntrenamiento", go, "jugador");
             Animation anim = jugador.GetComponentInChildren<Animation>(true);
             foreach (string clip in new[] { "toque-pie-izq", "toque-pie-der", "toque-muslo-der", "toque-muslo-izq", "toque-cabeza", "toque-respirar", "toque-fallo" })
-                anim.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
+                anim.AddClip(new AnimationClip { name = clip, length = 0.4f }, clip);
             Reponer(control, "Jugador", jugador.GetComponent(Tipo("Character")));
+            // Un hueso de contacto por animación de toque (pies, muslos, cabeza)
+            Poner(control, "BoneNames", new[] { "Bip001 L Foot", "Bip001 R Foot", "Bip001 R Thigh", "Bip001 L Thigh", "Bip001 Head" });
             // El balón: cae con su gravedad y avisa al control al tocar el suelo
             Component balon = Objeto("Balon", go, Tipo("ControlBalonEntrenamiento")).GetComponent(Tipo("ControlBalonEntrenamiento"));
             Poner(balon, "ObjetoContacto", go);
@@ -164,7 +169,44 @@ namespace Example
             // El pie llega al balón a mitad del toque; la fuerza crece con lo que se mantiene pulsado
             Poner(control, "CurvaContacto", AnimationCurve.Linear(0f, 0f, 1f, 1f));
             Poner(control, "CurvaFuerza", AnimationCurve.Linear(0f, 0f, 1f, 1f));
-            Poner(control, "SonidosBalon", new AudioClip[0]);
+            Poner(control, "SonidosBalon", new[] { new AudioClip { name = "balon" } });
+        }
+
+        /// <summary>MinijuegoEquipo: penalty/free kick/corner (ControlMinijuegoEquipo) with the player, its camera anchor,
+        /// the match HUD widgets (option buttons sending to the control, success messages, score marker, fader) and the
+        /// RetosPlayer with the match's 3D play scenes; it loads the stadium itself.</summary>
+        static void EscenaMinijuegoEquipo()
+        {
+            Type tControl = Tipo("ControlMinijuegoEquipo");
+            GameObject go = Objeto("MinijuegoEquipo", null, tControl);
+            Component control = go.GetComponent(tControl);
+            GameObject jugador = Avatar("JugadorEquipo", go, "jugador");
+            GameObject oponente = Avatar("PorteroEquipo", go, "rival");
+            Reponer(control, "Jugador", jugador.GetComponent(Tipo("Character")));
+            CamposJuego(control, 0);
+            // El marcador: una casilla (y su brillo) por cada una de las tres rondas
+            Component marcador = (Component)Campo(control, "UIMinijuego");
+            Lista(marcador, "Marcadores", 3);
+            Lista(marcador, "Brillos", 3);
+            Poner(control, "GradienteColorFlecha", new Gradient());
+            Poner(control, "PrefabFlechaCorner", Objeto("PrefabFlechaCorner", EngineHost.CreateSceneObject("Prefabs", go, false), typeof(MeshRenderer)));
+            Poner(control, "PrefabFlechaSombra", Objeto("PrefabFlechaSombra", go.transform.Find("Prefabs").gameObject, typeof(MeshRenderer)));
+            // Los botones de las opciones avisan al control, como sus UIButtonMessage
+            Component botones = (Component)Campo(control, "UIBotones");
+            Poner(botones, "ReceptorEventos", go);
+            Poner(botones, "MensajeBotonIzquierdo", "BotonIzquierdoPulsado");
+            Poner(botones, "MensajeBotonDerecho", "BotonDerechoPulsado");
+            Component player = (Component)Campo(control, "RetosPlayer");
+            Poner(player, "Jugador", jugador.transform);
+            Poner(player, "Oponente", oponente.transform);
+            Poner(player, "PrefabsEscena", EscenasDeJuego(go));
+            Poner(player, "PrefabsJugadores", new GameObject[0]);
+            foreach (GameObject perso in new[] { jugador, oponente })
+            {
+                Animation anim = perso.GetComponentInChildren<Animation>(true);
+                foreach (string pose in new[] { "pose", "regate", "disparo", "celebracion" })
+                    anim.AddClip(new AnimationClip { name = pose, length = 2f }, pose);
+            }
         }
 
         /// <summary>MinijuegoTragaperras: the slot machine (lever, three reels, exit button with its UIButtonMessage).</summary>

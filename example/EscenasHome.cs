@@ -96,15 +96,16 @@ namespace Example
         {
             Type tipo = Tipo("EfectosMailPrincipal");
             if (tipo == null) return;
-            GameObject go = Objeto("EfectosMail", principal, tipo);
-            Component em = go.GetComponent(tipo);
+            // Sus piezas primero, luego el componente que las usa (sin los objetos de relleno del motor)
+            GameObject go = Objeto("EfectosMail", principal);
             GameObject boton = Objeto("anBoton", go, typeof(TweenAlpha));
             Objeto("Sprite", boton, typeof(UISprite));
-            Poner(em, "anBoton", boton.GetComponent<TweenAlpha>());
             GameObject burbuja = Objeto("anBurbuja", go, typeof(TweenScale));
-            Poner(em, "anBurbuja", burbuja.GetComponent<TweenScale>());
             GameObject etiqueta = Objeto("goLabelBurbuja", burbuja, typeof(TweenScale));
             Objeto("lbBurbuja", etiqueta, typeof(UILabel));
+            Component em = go.AddComponent(tipo);
+            Poner(em, "anBoton", boton.GetComponent<TweenAlpha>());
+            Poner(em, "anBurbuja", burbuja.GetComponent<TweenScale>());
             Poner(em, "goLabelBurbuja", etiqueta);
             Poner(gp, "EfectosMail", em);
         }

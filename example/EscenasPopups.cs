@@ -24,6 +24,16 @@ namespace Example
             }
         }
 
+        /// <summary>"FatalError" scene: the error screen with its pictures (server error, maintenance).</summary>
+        static void PantallaErrorFatal()
+        {
+            FatalError();
+            UIFatalError error = GameObject.Find("FatalError").GetComponent<UIFatalError>();
+            error.imagenDefault = new Texture2D(1, 1) { name = "error_servidor" };
+            error.imagenMantenimiento = new Texture2D(1, 1) { name = "mantenimiento" };
+            error.spImagen.mainTexture = error.imagenDefault;
+        }
+
         /// <summary>What a popup shows lives inside its pMain panel (shown and hidden by OnActivar/OnCerrar); prefabs
         /// that it instantiates go to an inactive holder.</summary>
         static void DentroDePMain(GUIPanelesFront panel)

@@ -116,7 +116,7 @@ namespace Example
             Objeto("prensa_panel_logo", null, typeof(MeshRenderer));
         }
 
-        /// <summary>GUISeleccionarEquipo's scene fields: the player, three offer cards, the panels' crests.</summary>
+        /// <summary>GUISeleccionarEquipo's scene fields: the player, three offer cards, the crests' remote images.</summary>
         static void SeleccionEquipo(GameObject estado, Character personaje, ControlesJugador controles, bool standalone)
         {
             GUISeleccionarEquipo ge = estado.GetComponent<GUISeleccionarEquipo>();
@@ -131,10 +131,8 @@ namespace Example
                 EscudoRegistro("Escudo", se.Escudo);
                 ge.SelectoresEquipo[i] = se;
             }
-            ge.PanelOfertaSimple.Escudo = EscudoRegistro("EscudoOferta", ge.PanelOfertaSimple.Panel);
-            ge.PanelOfertaSimple.TexturaPais = Objeto("TexturaPais", ge.PanelOfertaSimple.Panel, typeof(UIRemoteTexture)).GetComponent<UIRemoteTexture>();
-            ge.PanelEquipoActual.Escudo = EscudoRegistro("EscudoActual", ge.PanelEquipoActual.Panel);
-            ge.PanelEquipoActual.TexturaPais = Objeto("TexturaPais", ge.PanelEquipoActual.Panel, typeof(UIRemoteTexture)).GetComponent<UIRemoteTexture>();
+            Campos(ge.PanelOfertaSimple.Escudo, "spIcono");
+            Campos(ge.PanelEquipoActual.Escudo, "spIcono");
         }
 
         /// <summary>A team crest under parent: UIEscudoConfigurable with its remote image.</summary>

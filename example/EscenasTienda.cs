@@ -19,7 +19,7 @@ namespace Example
             GameObject sm = GestorEstados("GUITienda");
 
             GameObject hub = Estado(sm, "GUITienda");
-            Poner(Componente(hub, "GUITienda"), "ControlesJugador", controles);
+            Reponer(Componente(hub, "GUITienda"), "ControlesJugador", controles);
 
             GameObject packs = Estado(sm, "GUIPacksStore");
             if (packs != null)
@@ -30,7 +30,7 @@ namespace Example
                 Component vc = (Component)Campo(gps, "ViewController");
                 Serializados(vc, vc.gameObject, 0);
                 Poner(vc, "Controller", gps);
-                Poner(vc, "Player", jugador);
+                Reponer(vc, "Player", jugador);
                 GameObject pack = Prefab(vc.gameObject, "PackItemPrefab", Tipo("StorePackView"));
                 Lista(pack.GetComponent(Tipo("StorePackView")), "RemoteTextures", 4);
                 Poner(pack.GetComponent(Tipo("StorePackView")), "DragPanelContents", pack.AddComponent<UIDragPanelContents>());
@@ -42,7 +42,7 @@ namespace Example
             if (viejos != null)
             {
                 Component gtp = Componente(viejos, "GUITiendaPacks");
-                Poner(gtp, "PersonajeVestible", personaje);
+                Reponer(gtp, "PersonajeVestible", personaje);
                 Prefab(viejos, "PrefabPacks", Tipo("WidgetsPackTienda"));
                 GameObject detalle = Prefab(viejos, "PrefabItemsPack", Tipo("WidgetsDetallesItemPack"));
                 Campos(detalle.GetComponent(Tipo("WidgetsDetallesItemPack")), "txIcono");
@@ -53,7 +53,7 @@ namespace Example
             if (objetos != null)
             {
                 Component gto = Componente(objetos, "GUITiendaObjetos");
-                Poner(gto, "PersonajeVestible", personaje);
+                Reponer(gto, "PersonajeVestible", personaje);
                 Prefab(objetos, "PrefabItems", Tipo("ObjetoComprableTienda"));
                 Prefab(objetos, "PrefabItemsLimitados", Tipo("ObjetoComprableTienda"));
             }
@@ -67,7 +67,7 @@ namespace Example
                 Component vc = (Component)Campo(gl, "ViewController");
                 Serializados(vc, vc.gameObject, 0);
                 Poner(vc, "Controller", gl);
-                Poner(vc, "Player", jugador);
+                Reponer(vc, "Player", jugador);
                 Lista(vc, "NewCheckboxSprites", 5);
                 Campos(vc, "PageController");
                 Component pc = (Component)Campo(vc, "PageController");
@@ -83,7 +83,7 @@ namespace Example
             if (mejora != null)
             {
                 Component gmo = Componente(mejora, "GUIMejoraObjetos");
-                Poner(gmo, "PersonajeVestible", personaje);
+                Reponer(gmo, "PersonajeVestible", personaje);
                 // El selector de atributo: casillas de opción única dentro de su panel
                 GameObject selector = (GameObject)Campo(gmo, "pnSelectorAtributo");
                 foreach (string cb in new[] { "cbAtaque", "cbDefensa", "cbMoral", "cbTecnica", "cbVelocidad" })
@@ -150,7 +150,11 @@ namespace Example
                 Component menu = (Component)Campo(panel, "menu");
                 Serializados(menu, menu.gameObject, 0);
                 Lista(menu, "PageMarkers", 3);
-                Poner(menu, "InvokeTarget", panel.gameObject);
+                foreach (UICheckbox marca in (UICheckbox[])Campo(menu, "PageMarkers"))
+                {
+                    marca.radioButtonRoot = menu.transform;
+                }
+                Reponer(menu, "InvokeTarget", panel.gameObject);
                 Poner(menu, "InvokeMessage", "OnCambiar");
                 UIGrid grid = (UIGrid)Campo(menu, "Grid");
                 string[] botones = { "BotonPRINOTRA", "BotonVerVideo", "BotonTapjoy" };

@@ -77,6 +77,10 @@ public class CarreraTests : PruebaJuego
 		Assert.Equal("TRABAJOS PENDIENTES", TextoEn("panelDerecho/lbTituloRestante"));
 		Assert.Matches(@"^23:59:\d\d$", TextoEn("panelDerecho/lbTiempoRestante"));
 		Assert.Null(Example.Consola.Buscar("RaizCiudades/ES_1/btnMinimizado"));
+		// El camino de España a Reino Unido (un segmento que va de un nodo al otro)
+		GameObject segmento = Example.Consola.Buscar("SegmentoaPais ES 0");
+		Assert.NotNull(segmento);
+		Assert.True(segmento.transform.Find("Grafico").localScale.x > 0f);
 
 		Orden("pulsar Maximizar RaizCiudades/ES");
 		Assert.Equal("ESPAÑA", TextoEn("GUICarrera/Titulo"));
@@ -87,6 +91,12 @@ public class CarreraTests : PruebaJuego
 		// El país siguiente está en el mapa; sus ciudades no, hasta llegar a él
 		Assert.NotNull(Example.Consola.Buscar("RaizCiudades/GB"));
 		Assert.Null(Example.Consola.Buscar("RaizCiudades/GB_3"));
+
+		// Arrastrar el mapa lo desplaza
+		Vector3 antes = Example.Consola.Buscar("GUICarrera/MapaMundi").transform.localPosition;
+		Buscar<MapaScroll>().gameObject.SendMessage("OnDrag", new Vector2(-3000f, 0f));
+		EngineHost.Run(0.5f);
+		Assert.NotEqual(antes.x, Example.Consola.Buscar("GUICarrera/MapaMundi").transform.localPosition.x);
 
 		// Pellizco: dos dedos que se acercan
 		EngineHost.SetTouches(Dedo(100f, 20f), Dedo(300f, -20f));
@@ -134,13 +144,12 @@ public class CarreraTests : PruebaJuego
 		Assert.NotNull(Example.Consola.Buscar("GUICiudad/btnRecoger"));
 
 		Orden("pulsar OnRecoger");
-		EngineHost.Run(2f);
-		System.IO.File.WriteAllText("/tmp/carrera_ver.txt", Orden("ver"));
 		Esperar(() => (bool)CarreraServidor["jornadaresuelta"] && Visible("MensajeRecompensas"));
 		Assert.Equal(creditos + 50, (int)Recursos["creditos"]);
-		Orden("pulsar OnCerrar MensajeRecompensas");
-		Esperar(() => Texto("lbMensajeRecompensasRecogidas").StartsWith("RECOMPENSAS RECOGIDAS"));
-		Assert.Equal("50", Texto("lbCreditos"));
+		EngineHost.Run(3f);
+		Orden("pulsar OnAceptarRecompensa MensajeRecompensas");
+		Esperar(() => TextoEn("GUICiudad/lbMensajeRecompensasRecogidas").StartsWith("RECOMPENSAS RECOGIDAS"));
+		Assert.Equal("+50", TextoEn("blRecompensasRecogidas/lbCreditos"));
 
 		Orden("pulsar OnCerrarRecompensasPagando");
 		Esperar(() => Estado == "GUICarrera" && (int)CarreraServidor["dia"] == 2);
@@ -178,7 +187,6 @@ public class CarreraTests : PruebaJuego
 		Assert.Equal("DÍA DE PARTIDO", Texto("lbTituloRestante"));
 		Orden("pulsar ActivarCiudad");
 		Esperar(() => Estado == "GUICiudad");
-		System.IO.File.WriteAllText("/tmp/carrera_ver.txt", Orden("ver"));
 		Assert.Equal("Toni Carrasco", TextoEn("GUICiudad/bloquePartidoHoy/lbNombre"));
 		Assert.Null(Example.Consola.Buscar("GUICiudad/VentanaAsignar"));
 

@@ -49,6 +49,12 @@ public class LigasTests : PruebaJuego
 			: (string)LigaServidor["equipos"].First(e => (int?)e["id"] == id)["datosbaseequipo"]["nombreequipo"];
 	}
 
+	static string TextoEn(string ruta, string label)
+	{
+		GameObject go = Example.Consola.Buscar(ruta);
+		return go == null ? "" : go.GetComponentsInChildren<UILabel>().Where(l => l.gameObject.name == label).Select(l => l.text).FirstOrDefault() ?? "";
+	}
+
 	static bool Visible(string panel)
 	{
 		return Example.Consola.Buscar(panel + "/pMain") != null;
@@ -149,6 +155,7 @@ public class LigasTests : PruebaJuego
 		PlayerPrefs.SetString("StateManager_InitialState", "GUILigas");
 		StateManager.Instance.LoadLevel("Retos");
 		Esperar(() => Escena == "Retos" && Estado == "GUILigas" && Texto("lbPuntos") == "3", 30f);
+		EngineHost.Run(0.5f);
 
 		Assert.False(PlayerPrefs.HasKey("PartidoLigaActual"));
 		Assert.Empty(Servidor.Estado["partidosencurso"]);
@@ -166,7 +173,7 @@ public class LigasTests : PruebaJuego
 	}
 
 	// Fin de temporada como campeón (último partido recuperado): premios de la liga, el tuit se rechaza, recoger da el premio
-	// y asciende de división; con las ofertas pendientes, volver a ligas lleva a la escena Oferta
+	// y asciende de división; con las ofertas pendientes, volver a ligas lleva a la escena Oferta, que las enseña
 	[Fact]
 	public void FinDeTemporadaRecogerAscenderYOfertas()
 	{
@@ -205,9 +212,15 @@ public class LigasTests : PruebaJuego
 		Orden("pulsar OnCerrar pnPremios");
 		Esperar(() => Example.Consola.Buscar("pnPremios") == null);
 
-		// Compartir en Twitter: el sustituto rechaza el inicio de sesión
+		// Compartir en Twitter y en Facebook: los sustitutos rechazan el inicio de sesión
 		Orden("pulsar OnTwitter");
 		Esperar(() => Visible("MensajeBasico"));
+		Assert.Equal("TWITTER", TextoEn("MensajeBasico/pMain", "lbTitulo"));
+		Orden("pulsar OnAceptar MensajeBasico");
+		Esperar(() => !Visible("MensajeBasico"));
+		Orden("pulsar OnFacebook");
+		Esperar(() => Visible("MensajeBasico"));
+		Assert.Equal("FACEBOOK", TextoEn("MensajeBasico/pMain", "lbTitulo"));
 		Orden("pulsar OnAceptar MensajeBasico");
 		Esperar(() => !Visible("MensajeBasico"));
 
@@ -238,6 +251,7 @@ public class LigasTests : PruebaJuego
 		Esperar(() => Estado == "GUIRetos");
 		Orden("pulsar GoLigas");
 		Esperar(() => Escena == "Oferta", 30f);
+		Esperar(() => Estado == "GUIEquipoInicial" && Texto("LabelEquipoDivision").EndsWith("Primera División"));
 		Assert.Equal(2, LigaServidor["ofertaspendientes"].Count());
 	}
 

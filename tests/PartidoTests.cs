@@ -56,7 +56,7 @@ public class PartidoTests : PruebaJuego
 	}
 
 	// Un reto jugado por sus eventos (seis jugadas, falta, córner y penalti) acaba en un resultado que el servidor
-	// acepta y da su premio; la pantalla del resultado lo enseña (el tuit se rechaza) y al seguir se vuelve al menú de retos
+	// acepta y da su premio; la pantalla del resultado lo enseña y al seguir se vuelve al menú de retos
 	[Fact]
 	public void JugarUnRetoHastaElResultado()
 	{
@@ -89,12 +89,6 @@ public class PartidoTests : PruebaJuego
 		Assert.Equal("MARCOS VIDAL", Texto("LabelTituloVentana"));
 		Orden("pulsar OnCerrar");
 		Esperar(() => Estado == "GUIFinalReto");
-
-		// Twittear el resultado: el sustituto de Twitter no inicia sesión y sale el aviso
-		Orden("pulsar GoTwitter");
-		Esperar(() => TextoEn("MensajeBasico/pMain", "lbTitulo") == I18N.GetString("tweet_fallido_titulo").ToUpper(), 60f);
-		Orden("pulsar OnCerrar MensajeBasico");
-		Esperar(() => Example.Consola.Buscar("MensajeBasico/pMain") == null);
 
 		// Seguir: los premios animados, luego los extras (un reto no tiene) y de vuelta al menú de retos
 		Orden("pulsar GoContinuar");

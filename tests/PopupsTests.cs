@@ -7,6 +7,14 @@ using Xunit;
 
 public class PopupsTests : PruebaJuego
 {
+	public PopupsTests()
+	{
+		// Una prueba anterior puede acabar con la confirmación de "escudos insuficientes" sin contestar: ColaMensajes
+		// la cuenta en un estático (cantMensCompraEscudos) que no vuelve a 0 y no dejaría salir otra
+		typeof(ColaMensajes).GetField("cantMensCompraEscudos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+			.SetValue(null, 0);
+	}
+
 	/// <summary>Arranca hasta la home (sin bonus diario pendiente) y deja que se asiente.</summary>
 	void EnHome()
 	{
@@ -245,6 +253,7 @@ public class PopupsTests : PruebaJuego
 		Arrancar();
 		Assert.Equal("FatalError", Escena);
 		Assert.Equal("SERVER UNDER MAINTENANCE. PLEASE TRY AGAIN LATER", TextoError);
+		Assert.Equal("mantenimiento", Buscar<UIFatalError>().spImagen.mainTexture.name);
 		Assert.Equal("RETRY", Texto("lbReintentar"));
 
 		Servidor.OpenForzado = 1;
@@ -258,5 +267,14 @@ public class PopupsTests : PruebaJuego
 		EngineHost.Run(0.2f);
 		Assert.Contains("ANOTHER DEVICE", TextoError);
 		Assert.False(PlayerPrefs.HasKey("BeALegend.StatusCode"));
+	}
+
+	// Sin conexión con el master server: FatalError con el aviso de conexión perdida
+	[Fact]
+	public void ErrorFatalSinConexion()
+	{
+		Assert.True(Example.Arranque.Iniciar("http://127.0.0.1:1/master"));
+		Assert.Equal("FatalError", Escena);
+		Assert.StartsWith("SERVER CONNECTION LOST", TextoError);
 	}
 }

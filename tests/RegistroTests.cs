@@ -1,6 +1,5 @@
-// Pruebas del registro: un dispositivo nuevo crea su jugador (Login -> CreadorPersonaje -> Home), la entrada con cuenta PRINOTRA.
-using System.IO;
-using System.Linq;
+// Pruebas del registro: un dispositivo nuevo crea su jugador (Login -> CreadorPersonaje -> Home), la entrada con cuenta
+// PRINOTRA y con Facebook, enlazar la cuenta PRINOTRA, los datos del jugador y la oferta de un equipo (escena Oferta).
 using UnityEngine;
 using Xunit;
 
@@ -184,16 +183,15 @@ public class RegistroTests : PruebaJuego
 	[Fact]
 	public void AceptarLaOfertaDeLaLigaCambiaDeEquipoYLoPresenta()
 	{
-		Arrancar();
-		PedirLiga();
+		// La liga ya empezada en el servidor, con la oferta de un equipo pendiente
+		Servidor.Procesar(new System.Collections.Generic.Dictionary<string, string> { { "seccion", "ligas" }, { "task", "getLiga" } });
 		var oferta = (Newtonsoft.Json.Linq.JObject)Servidor.Estado["ofertasiniciales"][2].DeepClone();
 		Servidor.Estado["liga"]["ofertaspendientes"] = new Newtonsoft.Json.Linq.JArray(oferta);
+		Arrancar();
 		int creditos = (int)Servidor.Estado["recursos"]["creditos"];
-		// Lo que hace GUILigas al entrar (GetDatosLiga; con ofertas pendientes, CambiarAOfertas): su estado aún no está
-		// montado en la escena Retos, así que se pide la liga con la misma llamada y se carga "Oferta" como él
-		PedirLiga();
-		Assert.Single(DatosJugador.Jugador.liga.ofertaspendientes);
-		StateManager.Instance.LoadLevel("Oferta");
+		Orden("pulsar OnClick btnRetos");
+		Esperar(() => Escena == "Retos" && Estado == "GUIRetos");
+		Orden("pulsar GoLigas");
 		Esperar(() => Escena == "Oferta" && Estado == "GUIEquipoInicial" && Texto("LabelNombre") != "");
 		Assert.Equal("Millbrook Rovers", Texto("LabelNombre"));
 		Assert.Equal("+600", Texto("LabelDinero"));
@@ -204,13 +202,5 @@ public class RegistroTests : PruebaJuego
 		Assert.Equal(44, (int)Servidor.Estado["cuenta"]["equipoactual"]["idequipo"]);
 		Assert.Equal(creditos + 600, (int)Servidor.Estado["recursos"]["creditos"]);
 		Assert.Null(Servidor.Estado["liga"]["ofertaspendientes"]);
-	}
-
-	/// <summary>La liga del jugador pedida con la llamada de GUILigas (UtilidadesRedLigas.GetLiga), guardada donde él la guarda.</summary>
-	void PedirLiga()
-	{
-		bool recibida = false;
-		StateManager.Instance.StartCoroutine(UtilidadesRedLigas.GetLiga((error, liga) => { DatosJugador.Jugador.liga = liga; recibida = true; }));
-		Esperar(() => recibida);
 	}
 }

@@ -9,6 +9,14 @@ using Xunit;
 
 public class TiendaTests : PruebaJuego
 {
+	public TiendaTests()
+	{
+		// Una prueba anterior puede acabar con la confirmación de "escudos insuficientes" sin contestar: ColaMensajes
+		// la cuenta en un estático (cantMensCompraEscudos) que no vuelve a 0 y no dejaría salir otra
+		typeof(ColaMensajes).GetField("cantMensCompraEscudos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+			.SetValue(null, 0);
+	}
+
 	JObject Datos { get { return Servidor.Estado; } }
 
 	int Escudos { get { lock (Servidor.Cerrojo) return (int)Datos["recursos"]["escudos"]; } }
@@ -109,8 +117,8 @@ public class TiendaTests : PruebaJuego
 
 	// ------------------------------------------------------------------ packs
 
-	// Tienda de packs: la lista viene del servidor; comprar (confirmando) cobra los escudos, da los objetos puestos
-	// y el pack sale de la lista con el efecto de pack obtenido
+	// Tienda de packs: la lista viene del servidor; tocar un pack lo prueba; comprarlo (confirmando) cobra los escudos,
+	// da los objetos puestos y el pack sale de la lista con el efecto de pack obtenido
 	[Fact]
 	public void PacksStoreCompraUnPackConEscudos()
 	{
@@ -119,6 +127,9 @@ public class TiendaTests : PruebaJuego
 		Assert.Equal("PACK DELANTERO", Texto("NameLabel"));
 		Assert.Equal("15", Texto("CostLabel"));
 
+		// Tocar el pack lo prueba en el jugador (el spinner sale mientras cargan sus texturas)
+		Pulsar("OnClick", "Pack_001");
+		Esperar(() => !Activo("CharacterSpinner") && Activo("CharacterContainer"));
 		Pulsar("OnBuyButtonClicked", "Pack_001");
 		Responder(true);
 		Esperar(() => Escudos == 10 && Filas("PackItemGrid").Count == 0);

@@ -92,15 +92,31 @@ namespace Servidor
             return Reglas.Lista(c, "trabajosasignados");
         }
 
-        /// <summary>El trabajo pedido (indice) si es el primero sin terminar.</summary>
+        /// <summary>El trabajo pedido (indice) si es el primero sin terminar. Los empezados antes que él y que el cliente
+        /// dio por acabados sin puntuar (una tirada sin premio) se cierran sin recompensa.</summary>
         static JObject TrabajoPedido(Peticion p, JObject c)
         {
             JArray a = Asignados(c);
             int indice = p.Entero("indice", -1);
+            CerrarEmpezados(a, indice);
             int actual = a.OfType<JObject>().ToList().FindIndex(t => (bool?)t["terminado"] != true);
             if (indice < 0 || indice != actual)
                 throw new ErrorJuego(1, "Ese trabajo no es el que toca");
             return (JObject)a[indice];
+        }
+
+        /// <summary>Cierra sin recompensa los trabajos ya empezados (no descansos) antes del índice hasta.</summary>
+        static void CerrarEmpezados(JArray a, int hasta)
+        {
+            for (int i = 0; i < Math.Min(hasta, a.Count); i++)
+            {
+                JObject t = (JObject)a[i];
+                if ((bool?)t["terminado"] != true && t["iniciado"] != null && (string)t["tipo"] != "descanso")
+                {
+                    t["terminado"] = true;
+                    t["recompensa"] = new JObject { ["creditos"] = 0, ["fama"] = 0, ["phabilidad"] = 0, ["tickets"] = 0, ["energia"] = 0, ["items"] = new JArray() };
+                }
+            }
         }
 
         static JObject ConfigExtra(JObject info)
@@ -294,6 +310,7 @@ namespace Servidor
         {
             JObject c = Datos(p);
             JArray a = Asignados(c);
+            CerrarEmpezados(a, a.Count);
             if ((bool?)c["jornadaresuelta"] == true || a.Count == 0 || a.OfType<JObject>().Any(t => (bool?)t["terminado"] != true))
                 throw new ErrorJuego(1, "Aún quedan trabajos por hacer");
             int nivelAntes = (int)Reglas.Recursos(p.Estado, p.Ahora)["nivel"];

@@ -115,6 +115,7 @@ namespace Servidor
                 rondas.Add(new JArray(Cruce(cuatro[0], cuatro[3]), Cruce(cuatro[1], cuatro[2])));
             copa["rondas"] = rondas;
             copa["rondaactual"] = 0;
+            PresimularRonda(l, 0);
         }
 
         static JObject Cruce(int id1, int id2)
@@ -177,6 +178,15 @@ namespace Servidor
                 g1++; // en copa no hay empate
             c["r1"] = g1;
             c["r2"] = g2;
+        }
+
+        /// <summary>Los cruces de copa sin el jugador de esa ronda ya tienen resultado (el cliente los juega en pantalla).</summary>
+        static void PresimularRonda(JObject l, int ronda)
+        {
+            JArray rondas = Reglas.Lista(Copa(l), "rondas");
+            if (ronda < rondas.Count)
+                foreach (JObject c in ((JArray)rondas[ronda]).OfType<JObject>().Where(c => !Mio(l, c)))
+                    Simular(l, c, ronda, true);
         }
 
         static int Ganador(JObject c)
@@ -406,6 +416,7 @@ namespace Servidor
             if (pasan.Count >= 2)
                 Reglas.Lista(copa, "rondas").Add(new JArray(Enumerable.Range(0, pasan.Count / 2).Select(i => Cruce(pasan[2 * i], pasan[2 * i + 1]))));
             copa["rondaactual"] = ronda + 1;
+            PresimularRonda(l, ronda + 1);
             l["tocacopa"] = false;
         }
 

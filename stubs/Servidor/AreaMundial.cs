@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the World Cup (WorldCup/*: UtilidadesRedWC) and its chat
 // (UtilidadesRedChat). National teams play a round robin, one round every mundial.matchduration
-// seconds from the season start; the player joins a team and, during its match, plays actions
+// seconds from the season start (its last mundial.descanso seconds the match is over: results and rewards); the
+// player joins a team (without one the World Cup is Disabled for him) and, during its match, plays actions
 // (signed like a match, see WorldCup.CalcularFirmaCifrada) that add points to his side; the other
 // points come from each team's "fuerza". Goals = points / 10. Rewards: per match, per round and per season.
 using System;
@@ -13,7 +14,7 @@ namespace Servidor
     public static class AreaMundial
     {
         // WorldCup.StatusType
-        const int EsperandoPartido = 1, EnJuego = 2, EsperandoTemporada = 5;
+        const int Desactivado = 0, EsperandoPartido = 1, EnJuego = 2, EsperandoRonda = 4, EsperandoTemporada = 5;
 
         public static void Registrar(ServidorJuego s)
         {
@@ -57,6 +58,32 @@ namespace Servidor
         static long Duracion(JObject m)
         {
             return Math.Max(1, (long?)m["matchduration"] ?? 600);
+        }
+
+        /// <summary>Segundos del final de cada ronda en que el partido ya ha acabado (resultado y premios).</summary>
+        static long Descanso(JObject m)
+        {
+            return Math.Max(0, Math.Min(Duracion(m) - 1, (long?)m["descanso"] ?? Duracion(m) / 6));
+        }
+
+        static long Juego(JObject m)
+        {
+            return Duracion(m) - Descanso(m);
+        }
+
+        /// <summary>Rondas ya jugadas: las anteriores a la actual, y la actual si ya está en su descanso.</summary>
+        static int RondasAcabadas(Peticion p, JObject m)
+        {
+            int r = RondaActual(p, m);
+            if (r > Rondas(m))
+                return Rondas(m);
+            return r - 1 + (EnDescanso(p, m) ? 1 : 0);
+        }
+
+        static bool EnDescanso(Peticion p, JObject m)
+        {
+            int r = RondaActual(p, m);
+            return r <= Rondas(m) && p.Ahora >= FinRonda(m, r) - Descanso(m);
         }
 
         static List<int> Ids(JObject m)
@@ -109,20 +136,20 @@ namespace Servidor
         static int Puntos(Peticion p, JObject m, int ronda, int idteam)
         {
             JObject e = Reglas.Lista(m, "equipos").OfType<JObject>().FirstOrDefault(x => (int)x["idteam"] == idteam);
-            long jugado = Math.Max(0, Math.Min(Duracion(m), p.Ahora - FinRonda(m, ronda - 1)));
-            int base_ = (int)(((int?)e?["fuerza"] ?? 1) * jugado * 30 / Duracion(m));
+            long jugado = Math.Max(0, Math.Min(Juego(m), p.Ahora - FinRonda(m, ronda - 1)));
+            int base_ = (int)(((int?)e?["fuerza"] ?? 1) * jugado * 30 / Juego(m));
             return base_ + ((int?)m["puntos"]?[ronda.ToString()]?[idteam.ToString()] ?? 0);
         }
 
         static JObject MatchInfo(Peticion p, JObject m, int ronda, int[] c)
         {
             int p1 = Puntos(p, m, ronda, c[0]), p2 = Puntos(p, m, ronda, c[1]);
-            bool acabado = ronda < RondaActual(p, m);
+            bool acabado = ronda <= RondasAcabadas(p, m);
             return new JObject
             {
                 ["idteam1"] = c[0], ["idteam2"] = c[1], ["points1"] = p1, ["points2"] = p2, ["goals1"] = p1 / 10, ["goals2"] = p2 / 10,
-                ["status"] = acabado ? EsperandoPartido : EnJuego,
-                ["timeleft"] = acabado ? 0 : FinRonda(m, ronda) - p.Ahora
+                ["status"] = acabado ? EsperandoRonda : EnJuego,
+                ["timeleft"] = acabado ? 0 : FinRonda(m, ronda) - Descanso(m) - p.Ahora
             };
         }
 
@@ -136,13 +163,19 @@ namespace Servidor
         {
             if (RondaActual(p, m) > Rondas(m))
                 return EsperandoTemporada;
-            return ((int?)m["teamid"] ?? 0) != 0 && CruceMio(m, RondaActual(p, m)) != null ? EnJuego : EsperandoPartido;
+            if (((int?)m["teamid"] ?? 0) == 0)
+                return Desactivado;
+            if (CruceMio(m, RondaActual(p, m)) == null)
+                return EsperandoPartido;
+            return EnDescanso(p, m) ? EsperandoRonda : EnJuego;
         }
 
         static long TiempoRestante(Peticion p, JObject m)
         {
             int r = RondaActual(p, m);
-            return r > Rondas(m) ? FinRonda(m, Rondas(m) + 1) - p.Ahora : FinRonda(m, r) - p.Ahora;
+            if (r > Rondas(m))
+                return FinRonda(m, Rondas(m) + 1) - p.Ahora;
+            return EnDescanso(p, m) ? FinRonda(m, r) - p.Ahora : FinRonda(m, r) - Descanso(m) - p.Ahora;
         }
         #endregion
 
@@ -171,8 +204,20 @@ namespace Servidor
             };
         }
 
-        /// <summary>TeamRanking[]: liga de los equipos con los partidos acabados (3 puntos ganar, 1 empatar).</summary>
+        /// <summary>TeamRanking[]: liga de los equipos con los partidos acabados (3 puntos ganar, 1 empatar); lastposition es
+        /// el puesto antes de la última ronda acabada (0 si no hay ninguna).</summary>
         static JArray Clasificacion(Peticion p, JObject m)
+        {
+            int acabadas = RondasAcabadas(p, m);
+            JArray tabla = Clasificacion(p, m, acabadas);
+            Dictionary<int, int> antes = acabadas < 1 ? null
+                : Clasificacion(p, m, acabadas - 1).OfType<JObject>().ToDictionary(x => (int)x["idteam"], x => (int)x["position"]);
+            foreach (JObject e in tabla.OfType<JObject>())
+                e["lastposition"] = antes == null ? 0 : antes[(int)e["idteam"]];
+            return tabla;
+        }
+
+        static JArray Clasificacion(Peticion p, JObject m, int rondas)
         {
             Dictionary<int, JObject> t = new Dictionary<int, JObject>();
             bool gratis = ((int?)m["teamid"] ?? 0) == 0;
@@ -183,7 +228,7 @@ namespace Servidor
                     ["points"] = 0, ["lastposition"] = 0, ["position"] = 0, ["pj"] = 0, ["pg"] = 0, ["pe"] = 0, ["pp"] = 0,
                     ["changecost"] = gratis ? 0 : (int?)m["changecost"] ?? 0, ["datosbaseequipo"] = e["datosbaseequipo"]?.DeepClone()
                 };
-            for (int r = 1; r < RondaActual(p, m); r++)
+            for (int r = 1; r <= rondas; r++)
                 foreach (int[] c in Cruces(m, r))
                 {
                     int g1 = Puntos(p, m, r, c[0]) / 10, g2 = Puntos(p, m, r, c[1]) / 10;
@@ -192,8 +237,30 @@ namespace Servidor
                 }
             List<JObject> orden = t.Values.OrderByDescending(x => (int)x["points"]).ThenBy(x => (int)x["idteam"]).ToList();
             for (int i = 0; i < orden.Count; i++)
-                orden[i]["position"] = orden[i]["lastposition"] = i + 1;
+                orden[i]["position"] = i + 1;
             return new JArray(orden);
+        }
+
+        /// <summary>Selección revelación: la que más puestos ha subido en la última ronda acabada (0 si ninguna ha subido).</summary>
+        static int Revelacion(JArray tabla)
+        {
+            JObject mejor = tabla.OfType<JObject>().Where(x => (int)x["lastposition"] > 0 && (int)x["lastposition"] > (int)x["position"])
+                .OrderByDescending(x => (int)x["lastposition"] - (int)x["position"]).ThenBy(x => (int)x["position"]).FirstOrDefault();
+            return mejor == null ? 0 : (int)mejor["idteam"];
+        }
+
+        /// <summary>Balón de oro (GoldenBallPlayer): el jugador, si ha sumado puntos en las jugadas de esta temporada.</summary>
+        static JObject BalonDeOro(Peticion p, JObject m)
+        {
+            int temporada = (int?)m["seasonid"] ?? 1;
+            int puntos = (m["puntosjugador"] as JObject)?.Properties().Where(x => int.Parse(x.Name) / 10000 == temporada).Sum(x => (int)x.Value) ?? 0;
+            if (puntos <= 0 || ((int?)m["teamid"] ?? 0) == 0)
+                return null;
+            return new JObject
+            {
+                ["name"] = p.Estado["cuenta"]?["nombreusuario"], ["iduser"] = Reglas.IdUsuario(p.Estado).ToString(),
+                ["idteam"] = m["teamid"], ["points"] = puntos, ["physical"] = p.Estado["fisico"]?.DeepClone()
+            };
         }
 
         static void Anotar(JObject e, int favor, int contra)
@@ -209,6 +276,7 @@ namespace Servidor
         {
             JObject m = Datos(p);
             int ronda = RondaActual(p, m);
+            JArray tabla = Clasificacion(p, m);
             JArray rondas = new JArray();
             for (int r = 1; r <= Math.Min(ronda, Rondas(m)); r++)
                 rondas.Add(new JObject { ["idround"] = r, ["matches"] = new JArray(Cruces(m, r).Select(c => MatchInfo(p, m, r, c))) });
@@ -222,14 +290,14 @@ namespace Servidor
                 ["starttimestamp"] = (long)m["inicio"],
                 ["teamid"] = (int?)m["teamid"] ?? 0,
                 ["match"] = Match(p, m),
-                ["ranking"] = Clasificacion(p, m),
+                ["ranking"] = tabla,
                 ["rewards"] = m["premiostemporada"]?.DeepClone() ?? new JArray(),
                 ["yourseasonreward"] = Pendiente(p, m, "temporada"),
                 ["yourmatchreward"] = Pendiente(p, m, "partido"),
                 ["yourroundreward"] = Pendiente(p, m, "ronda"),
                 ["changefree"] = ((int?)m["teamid"] ?? 0) == 0,
-                ["revelationteam"] = 0,
-                ["goldenball"] = null,
+                ["revelationteam"] = Revelacion(tabla),
+                ["goldenball"] = BalonDeOro(p, m),
                 ["currentround"] = Math.Min(ronda, Rondas(m)),
                 ["totalrounds"] = Rondas(m),
                 ["rounds"] = rondas
@@ -244,7 +312,7 @@ namespace Servidor
         static JObject Pendiente(Peticion p, JObject m, string clase)
         {
             int mio = (int?)m["teamid"] ?? 0;
-            int ronda = RondaActual(p, m) - 1;
+            int ronda = RondasAcabadas(p, m);
             if (mio == 0 || ronda < 1)
                 return null;
             string clave = clase + ":" + (int?)m["seasonid"] + ":" + (clase == "temporada" ? 0 : ronda);
@@ -327,12 +395,14 @@ namespace Servidor
                 {
                     ["minuto"] = 45,
                     ["zona"] = 2,
+                    ["textofijo"] = "¡Ocasión para tu selección!",
+                    ["rival"] = rival["nombre"],
                     ["acciones"] = new JObject
                     {
                         ["jugador11"] = (float?)hab["ataque"] ?? 10f, ["jugador12"] = (float?)hab["tecnica"] ?? 10f,
                         ["jugador21"] = (float?)rival["habilidades"]?["defensa"] ?? 10f, ["jugador22"] = (float?)rival["habilidades"]?["velocidad"] ?? 10f,
-                        ["idjugada1"] = new JObject { ["idjugada"] = jugadas.Count > 0 ? jugadas[0]["idjugada"] : 1 },
-                        ["idjugada2"] = new JObject { ["idjugada"] = jugadas.Count > 1 ? jugadas[1]["idjugada"] : 2 }
+                        ["idjugada1"] = new JObject { ["idjugada"] = jugadas.Count > 0 ? jugadas[0]["idjugada"] : 1, ["nombre"] = jugadas.Count > 0 ? jugadas[0]["escena"] : null },
+                        ["idjugada2"] = new JObject { ["idjugada"] = jugadas.Count > 1 ? jugadas[1]["idjugada"] : 2, ["nombre"] = jugadas.Count > 1 ? jugadas[1]["escena"] : null }
                     }
                 }
             };
@@ -409,6 +479,8 @@ namespace Servidor
                 throw new ErrorJuego(1, "No tienes selección");
             JObject cuenta = Reglas.Objeto(p.Estado, "cuenta");
             List<JObject> miembros = Reglas.Lista(equipo, "miembrosvisibles").OfType<JObject>().Select(x => (JObject)x.DeepClone()).ToList();
+            foreach (JObject x in miembros)
+                x["datosbaseequipo"] = x["datosbaseequipo"] ?? equipo["datosbaseequipo"]?.DeepClone();
             int ronda = Math.Min(RondaActual(p, m), Rondas(m));
             int[] c = CruceMio(m, ronda);
             int mios = c == null ? 0 : (int?)m["puntosjugador"]?[IdPartido(m, ronda, c[0]).ToString()] ?? 0;

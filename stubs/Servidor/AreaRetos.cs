@@ -57,7 +57,9 @@ namespace Servidor
         static JObject RivalPedido(Peticion p)
         {
             int id = p.Entero("idrival", -1);
-            JObject r = Reglas.Lista(p.Estado, "rivales").OfType<JObject>().FirstOrDefault(x => (int?)x["idusuario"] == id);
+            JObject r = Reglas.Lista(p.Estado, "rivales").OfType<JObject>().FirstOrDefault(x => (int?)x["idusuario"] == id)
+                // Un fan del jugador también se puede retar (desde la pantalla de fans)
+                ?? Reglas.Lista(Reglas.Objeto(p.Estado, "fans"), "fans").OfType<JObject>().FirstOrDefault(x => (int?)x["idusuario"] == id);
             if (r == null)
                 throw new ErrorJuego(1, "Rival desconocido");
             return r;

@@ -144,9 +144,19 @@ namespace Servidor
             }
             JObject fan = (JObject)conocido["fan"].DeepClone();
             fans.Add(fan);
+            // Premio por número de fans: el no entregado que pide justo los fans que ahora tiene; su objeto pasa al jugador
+            JObject premio = Reglas.Lista(Reglas.Objeto(p.Estado, "fans"), "premios").OfType<JObject>()
+                .FirstOrDefault(x => ((int?)x["entregado"] ?? 0) == 0 && (int?)x["sociosnecesarios"] == fans.Count);
+            JObject objeto = null;
+            if (premio != null)
+            {
+                premio["entregado"] = 1;
+                if (premio["objeto"] is JObject plantilla)
+                    objeto = AreaEquipacion.AnadirObjeto(p, plantilla);
+            }
             Reglas.AvanzarMisiones(p.Estado, "agregarfan");
             p.Aviso("fan_agregado");
-            return new JObject { ["nuevofan"] = fan.DeepClone(), ["objeto"] = null, ["misionesactualizadas"] = new JArray() };
+            return new JObject { ["nuevofan"] = fan.DeepClone(), ["objeto"] = objeto?.DeepClone(), ["misionesactualizadas"] = new JArray() };
         }
 
         static JToken Invitar(Peticion p)

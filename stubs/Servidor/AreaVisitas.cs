@@ -72,16 +72,21 @@ namespace Servidor
             if (RegaloDeHoy(p, (int)f["idusuario"]) != null)
                 throw new ErrorJuego(Reglas.YaPoseido, "Ya le has dejado un regalo hoy");
             int idinv = p.Entero("idinventario", -1);
-            JObject m = Reglas.Lista(Reglas.Objeto(p.Estado, "inventario"), "items").OfType<JObject>().FirstOrDefault(x => (int?)x["id"] == idinv);
-            if (m == null || ((int?)m["cantidad"] ?? 0) <= 0)
-                throw new ErrorJuego(1, "No tienes ese material");
-            m["cantidad"] = (int)m["cantidad"] - 1;
-            if ((int)m["cantidad"] <= 0)
-                m.Remove();
+            JObject material = null;
+            if (idinv > 0)
+            {
+                JObject m = Reglas.Lista(Reglas.Objeto(p.Estado, "inventario"), "items").OfType<JObject>().FirstOrDefault(x => (int?)x["id"] == idinv);
+                if (m == null || ((int?)m["cantidad"] ?? 0) <= 0)
+                    throw new ErrorJuego(1, "No tienes ese material");
+                m["cantidad"] = (int)m["cantidad"] - 1;
+                if ((int)m["cantidad"] <= 0)
+                    m.Remove();
+                material = (JObject)m.DeepClone();
+                material["cantidad"] = 1;
+            }
+            // idinventario 0: regalo sorpresa (créditos que pone el juego; no sale nada del inventario)
             float x;
             float.TryParse(p.Texto("x", "0"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x);
-            JObject material = (JObject)m.DeepClone();
-            material["cantidad"] = 1;
             Enviados(p).Add(new JObject { ["id"] = Reglas.NuevoId(p.Estado), ["idusuario"] = f["idusuario"], ["x"] = x, ["dia"] = Dia(p), ["material"] = material });
             Reglas.AvanzarMisiones(p.Estado, "regalofan");
             return AreaEquipacion.Inventario(p);

@@ -25,6 +25,18 @@ public abstract class PruebaJuego : IDisposable
 		ComunRed.BaseURL = null;
 		ComunRed.ServerStatusCallback = null;
 		ColaMensajes.Vaciar();
+		// El juego cuenta los avisos de compra de escudos abiertos en un estático privado: una prueba que acaba con
+		// uno sin contestar no debe dejarlo contado para la siguiente (en el juego, el proceso empieza de nuevo)
+		typeof(ColaMensajes).GetField("cantMensCompraEscudos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
+
+		// Los eventos estáticos de los SDK sustitutos seguirían llamando a los gestores de la prueba anterior
+		foreach (System.Type t in new[] { typeof(FacebookManager), typeof(TwitterManager), typeof(IronSourceEvents) })
+		{
+			foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+			{
+				if (typeof(System.Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
+			}
+		}
 
 		Servidor = new ServidorJuego();
 		Servidor.Iniciar(0);

@@ -135,8 +135,7 @@ public class StateManager : MonoBehaviour
         }
         else if (_paneles != null && !_paneles.IsMostrandoMensaje() && ColaMensajes.TieneMensajesPendientesMisiones())
         {
-            MensajeGUI mm = ColaMensajes.GetSiguienteErrorMisiones(); System.IO.File.AppendAllText("/tmp/home_dbg.txt", loadedLevelName + " " + currentState + " " + mm.GetType().Name + " " + mm.titulo + "\n"); // DEPURAR
-            _paneles.MostrarMensaje(mm);
+            _paneles.MostrarMensaje(ColaMensajes.GetSiguienteErrorMisiones());
         }
     }
 

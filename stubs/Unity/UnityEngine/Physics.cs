@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (Unity engine): plain, enough for the game's code to run. Rays and physics queries
-// (there is no physics world: a ray never hits anything), colliders that keep their state.
+// (no physics world: a ray hits only the active box colliders, as boxes aligned with the axes), colliders that keep their state.
 using System;
 
 namespace UnityEngine
@@ -52,8 +52,41 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = -5;
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            // The nearest active box collider the ray goes into (its box scaled and moved as its object, not rotated)
+            hitInfo = new RaycastHit();
+            bool tocado = false;
+            foreach (BoxCollider c in Object.FindObjectsOfType<BoxCollider>())
+            {
+                if (!c.enabled || !c.gameObject.activeInHierarchy) continue;
+                Vector3 escala = c.transform.lossyScale;
+                Vector3 centro = c.transform.position + Vector3.Scale(c.center, escala);
+                Vector3 mitad = Vector3.Scale(c.size, escala) * 0.5f;
+                float entrada = 0f, salida = maxDistance;
+                bool cruza = true;
+                for (int i = 0; i < 3 && cruza; i++)
+                {
+                    float o = ray.origin[i], d = ray.direction[i], min = centro[i] - Math.Abs(mitad[i]), max = centro[i] + Math.Abs(mitad[i]);
+                    if (Math.Abs(d) < 1e-6f)
+                    {
+                        cruza = o >= min && o <= max;
+                        continue;
+                    }
+                    float t1 = (min - o) / d, t2 = (max - o) / d;
+                    entrada = Math.Max(entrada, Math.Min(t1, t2));
+                    salida = Math.Min(salida, Math.Max(t1, t2));
+                    cruza = entrada <= salida;
+                }
+                if (cruza && (!tocado || entrada < hitInfo.distance))
+                {
+                    tocado = true;
+                    hitInfo = new RaycastHit { distance = entrada, point = ray.GetPoint(entrada), collider = c };
+                }
+            }
+            return tocado;
+        }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
         public static bool Raycast(Ray ray) { return false; }
         public static bool Raycast(Ray ray, float maxDistance) { return false; }

@@ -103,7 +103,7 @@ namespace UnityEngine
         // Images are not decoded: a blank texture.
         public Texture2D texture { get { return new Texture2D(1, 1); } }
         public Texture2D textureNonReadable { get { return texture; } }
-        public void LoadImageIntoTexture(Texture2D tex) { }
+        public void LoadImageIntoTexture(Texture2D tex) { if (tex != null && bytes != null) tex.LoadImage(bytes); }
         public AssetBundle assetBundle { get { return m_AssetBundle ?? (m_AssetBundle = new AssetBundle()); } }
 
         public void Dispose()

@@ -426,6 +426,10 @@ public class GUICiudad : GUIEstadoBase
 					case Carrera.TiposTrabajo.entrenar:
 						StartCoroutine(IrAMinijuego(typeof(GUIMinijuegoEntrenamiento).Name));
 						break;
+
+					case Carrera.TiposTrabajo.descanso:
+						StartCoroutine(IrAMinijuego(typeof(GUIMinijuegoDescanso).Name));
+						break;
 				}
 			    return;
 			}
