@@ -20,6 +20,15 @@ namespace Example
             gf.MisFans.Controlador = gf;
             gf.MasFans.Controlador = gf;
             gf.Premios.Controlador = gf;
+            // Lo de cada pestaña cuelga de su panel (se ve solo con su pestaña)
+            foreach (Component panel in new Component[] { gf.MisFans, gf.MasFans, gf.Premios })
+            {
+                Transform pn = panel.transform.Find("pnPanel");
+                foreach (Transform hijo in panel.transform)
+                {
+                    if (hijo != pn) hijo.parent = pn;
+                }
+            }
 
             // Mis fans: páginas de cuatro filas; cada fila (FanController) pinta su WidgetFan completo o vacío (invitación)
             MultiPageController mp = Paginas(gf.MisFans.pnPanel.gameObject, "Paginas", typeof(FanController), 4);
@@ -68,7 +77,9 @@ namespace Example
             Reemplazar(zona.GetComponent<ScrollCasa>(), "Controlador", visita);
 
             // Selector de regalos: una fila por material del inventario
-            Prefab(regalar, "PrefabItems", typeof(WidgetItemRegalable));
+            Campos(regalar.GetComponent<GUIRegalar>(), "spRegaloSeleccionado");
+            GameObject fila = Prefab(regalar, "PrefabItems", typeof(WidgetItemRegalable));
+            Campos(fila.GetComponent<WidgetItemRegalable>(), "spImagen");
 
             PanelesFullscreen();
         }

@@ -136,6 +136,7 @@ public class FansTests : PruebaJuego
 		Buscar<UIInput>("tbAgregable").text = "BALF-3XPL";
 		Orden("pulsar OnAgregar MasFans");
 		Esperar(() => Visible("MensajeObtencion"));
+		Assert.Equal("PREMIO POR FANS: BALÓN DORADO", TextoEn("MensajeObtencion", "lbTitulo").ToUpper());
 		Assert.Equal(3, FansServidor.Count);
 		Assert.Equal(1, (int)Servidor.Estado["fans"]["premios"][0]["entregado"]);
 		Assert.Contains(Servidor.Estado["objetos"], o => (string)o["nombre"] == "Balón dorado");
@@ -193,6 +194,21 @@ public class FansTests : PruebaJuego
 
 		Orden("pulsar OnCerrar");
 		Esperar(() => Escena == "Home" && Estado == "GUIFans");
+	}
+
+	// Visitar a quien ya no es fan (borrado en el servidor): su error y de vuelta a los fans de Opciones, que cierran a Opciones
+	[Fact]
+	public void VisitarAQuienYaNoEsFanVuelveAOpciones()
+	{
+		EnFans();
+		FansServidor.First(f => (int)f["idusuario"] == 2001).Remove();
+		PulsarEnFila("LUCÍA ROMERO", "OnVisitar");
+		Esperar(() => Escena == "Opciones" && Estado == "GUIFans" && Visible("MensajeBasico"), 30f);
+		Assert.Equal("Ese jugador no es fan tuyo", TextoEn("MensajeBasico", "lbMensaje"));
+		Orden("pulsar OnAceptar MensajeBasico");
+		Esperar(() => Nombres().Count == 1);
+		Orden("pulsar OnCerrar");
+		Assert.Equal("GUIOpciones", Estado);
 	}
 
 	// Límite diario (config.regalosdiariosfans = 1): dejado un regalo hoy, en casa de otro fan Regalar solo avisa

@@ -26,6 +26,7 @@ public class ImagenesTests : PruebaJuego
 	public override void Dispose()
 	{
 		base.Dispose();
+		ImageManager.ClearGameObject(); // el que el reinicio vuelve a crear apunta a este disco, que se borra
 		BALF_Settings.Instance.NetEnviron = "release";
 		EngineHost.DataPath = null;
 		try { Directory.Delete(_datos, true); } catch (IOException) { }

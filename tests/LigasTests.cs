@@ -90,7 +90,7 @@ public class LigasTests : PruebaJuego
 
 	// La pantalla de ligas: temporada y puesto, la jornada con sus partidos sin jugar; al comenzar la jornada se juegan en
 	// pantalla los demás partidos (con el resultado que ya trae el servidor) y la clasificación se recalcula; jugar lleva al
-	// rival de la jornada y de ahí al partido (ligas/getPartido, un ticket)
+	// rival de la jornada y de ahí a la escena del partido, que lo descarga (ligas/getPartido, un ticket)
 	[Fact]
 	public void JornadaDeLigaHastaElPartido()
 	{
@@ -126,6 +126,7 @@ public class LigasTests : PruebaJuego
 			Assert.Equal(r2 > r1 ? 3 : r1 == r2 ? 1 : 0, liga.divisionActual.equipos.Single(e => e.id == (int)c["id2"]).p);
 		}
 		Assert.Equal(liga.divisionActual.equipos.IndexOf(liga.GetMio()) + 1, liga.GetMio().posicion);
+		Assert.Equal(liga.GetMio().posicion.ToString(), Texto("lbPosicion"));
 
 		Orden("pulsar OnJugar");
 		Esperar(() => Estado == "GUISeleccionarRival" && Retos.DetallesRival != null);
@@ -133,7 +134,7 @@ public class LigasTests : PruebaJuego
 		Assert.Equal(liga.GetRivalActual().datosbaseequipo.nombreequipo, Retos.RivalSeleccionado.datosbaseequipo.nombreequipo);
 
 		Orden("pulsar GoPlayChallenge");
-		Esperar(() => Escena == "JugarReto" && Estado == "JugarReto", 30f);
+		Esperar(() => Escena == "JugarReto" && Retos.PartidoJugado != null, 30f);
 		Assert.Equal("liga", (string)Servidor.Estado["partidosencurso"].Single()["tipo"]);
 		Assert.Equal(tickets - 1, (int)Recursos["ticketsactual"]);
 	}
@@ -147,7 +148,7 @@ public class LigasTests : PruebaJuego
 		EntrarEnLigas();
 		JugarJornadaHastaElRival();
 		Orden("pulsar GoPlayChallenge");
-		Esperar(() => Escena == "JugarReto" && Estado == "JugarReto", 30f);
+		Esperar(() => Escena == "JugarReto" && Retos.PartidoJugado != null, 30f);
 		int creditos = (int)Recursos["creditos"];
 
 		// El partido acaba 2-1 pero el envío no llega: se vuelve a Retos en la pantalla de ligas

@@ -117,6 +117,7 @@ public class MinijuegosTests : PruebaJuego
 		Esperar(() => Activo("GUIMinijuegoTragaperras/Resultados"));
 		Assert.Equal("20", TextoEn("Resultados/EstadisticasTotales/lbValor"));
 		Assert.Equal("1", TextoEn("Resultados/Estadisticas[0]/lbCantidad"));
+		Assert.Equal("COMBINACIONES", TextoEn("Resultados/Estadisticas[0]/lbTitulo"));
 		Orden("pulsar OnVolver Resultados");
 		Esperar(() => Estado == "GUICiudad");
 		Assert.Null(Buscar<ControlMinijuegoTragaperras>());
@@ -229,6 +230,7 @@ public class MinijuegosTests : PruebaJuego
 	{
 		EnMinijuego("equipo", "GUIMinijuegoEquipo");
 		Esperar(() => Activo("GUIMinijuegoEquipo/PanelTutorial"), 30f);
+		Assert.Equal("Penaltis", TextoEn("PanelTutorial/lbTitulo"));
 		Orden("pulsar OnEmpezar PanelTutorial");
 		ControlMinijuegoEquipo control = Buscar<ControlMinijuegoEquipo>();
 		Esperar(() => control.Status == ControlMinijuegoEquipo.StatusJuego.IN_GAME);
@@ -248,6 +250,9 @@ public class MinijuegosTests : PruebaJuego
 		Esperar(() => (bool)TrabajoServidor["terminado"]);
 		Assert.Equal(20 + puntos, (int)TrabajoServidor["recompensa"]["creditos"]);
 		Assert.Equal(puntos.ToString(), TextoEn("PanelPost/EstadisticasTotales/lbValor"));
+		// El resumen pone el coste de energía del trabajo y el título del tutorial
+		Assert.Equal("2", TextoEn("PanelPost/lbCosteEnergia"));
+		Assert.Equal("Penaltis", TextoEn("PanelPost/lbTitulo"));
 		Orden("pulsar OnVolver PanelPost");
 		Esperar(() => Estado == "GUICiudad", 30f);
 	}

@@ -66,9 +66,33 @@ public class MundialTests : PruebaJuego
 		Assert.Contains("BRASIL", equipos);
 		Assert.True(Partido.btnContinue.activeSelf);
 		// Los jugadores del campo se mueven hacia el objetivo común (andan o corren)
+		Esperar(() => Partido.RandomPlayersRoot.Locals.Concat(Partido.RandomPlayersRoot.Visitors).Any(j =>
+			j.GetComponent<Animation>().IsPlaying("ultralow_walk_loop") || j.GetComponent<Animation>().IsPlaying("ultralow_run_loop")), 5f);
+	}
+
+	[Theory]
+	[InlineData(25, true)]
+	[InlineData(2, false)]
+	public void CambiarDeSeleccionCuestaEscudosYSinEllosLlevaALaTienda(int escudos, bool cambia)
+	{
+		Servidor.Estado["recursos"]["escudos"] = escudos;
+		EntrarEnPartido(seleccion: 1);
+		Pulsar("OnJoinButtonPressed", "WorldCup_TeamRanking_002");
+		Pulsar("OnJoinButtonPressed", "WorldCup_TeamRanking_002");
+		Esperar(() => Example.Consola.Buscar("MensajeBasico/pMain") != null);
+		Pulsar("OnAceptar", "MensajeBasico");
 		EngineHost.Run(2f);
-		Assert.Contains(Partido.RandomPlayersRoot.Locals.Concat(Partido.RandomPlayersRoot.Visitors), j =>
-			j.GetComponent<Animation>().IsPlaying("ultralow_walk_loop") || j.GetComponent<Animation>().IsPlaying("ultralow_run_loop"));
+
+		Assert.Equal(cambia ? 3 : 1, (int)MundialServidor["teamid"]);
+		Assert.Equal(cambia ? escudos - 5 : escudos, (int)Servidor.Estado["recursos"]["escudos"]);
+		if (!cambia)
+		{
+			// Antes de la tienda de escudos, el aviso de que faltan
+			Esperar(() => Example.Consola.Buscar("MensajeBasico/pMain") != null);
+			Assert.Equal(I18N.GetString("mensaje_escudos_insuf_titulo").ToUpper(), Example.Consola.Buscar("MensajeBasico/pMain/widgetsMensajes/lbTitulo").GetComponent<UILabel>().text);
+			Pulsar("OnAceptar", "MensajeBasico");
+			Esperar(() => Example.Consola.Buscar("CompraEscudos/pMain") != null);
+		}
 	}
 
 	[Fact]
@@ -131,7 +155,7 @@ public class MundialTests : PruebaJuego
 	}
 
 	[Fact]
-	public void ElPartidoAcabadoDaSuPremioUnaVez()
+	public void ElPartidoAcabadoDaSuPremio()
 	{
 		// En el descanso de la primera ronda: el partido ha acabado
 		EntrarEnPartido(seleccion: 1, transcurrido: 3600 - 300);
@@ -184,6 +208,26 @@ public class MundialTests : PruebaJuego
 		Assert.Equal(((string)Servidor.Estado["cuenta"]["nombreusuario"]).ToUpper(), ranking.GoldenBall.Name.text);
 		Assert.Equal("20", ranking.GoldenBall.Quantity.text);
 		Assert.Equal("ESPAÑA", ranking.FirstTeam.Name.text);
+	}
+
+	[Fact]
+	public void AlAcabarElTiempoDelPartidoSeVeSuResultado()
+	{
+		// Rondas de 60 s con 10 de descanso: quedan 3 s de partido
+		MundialServidor["matchduration"] = 60;
+		MundialServidor["descanso"] = 10;
+		EntrarEnPartido(seleccion: 1, transcurrido: 47);
+		Assert.Equal(WorldCup.StatusType.InGame, WorldCup.Instance.CurrentStatus.status);
+		Assert.False(Partido.FinishedMatchView.Container.activeSelf);
+
+		// En el servidor el partido ya ha acabado: al acabar su reloj la pantalla pide el estado y enseña el resultado
+		MundialServidor["inicio"] = Ahora - 55;
+		Esperar(() => Partido.FinishedMatchView.Container.activeSelf, 10f);
+		Assert.Equal(WorldCup.StatusType.WaitingNextRound, WorldCup.Instance.CurrentStatus.status);
+		// España (fuerza 6) contra Japón (fuerza 4): 180 y 120 puntos, 18 a 12
+		Assert.Equal("18-12", Partido.MatchTimeView.lblResult.text);
+		Assert.True(Partido.btnGetRewards.activeSelf);
+		Assert.False(Partido.btnContinue.activeSelf);
 	}
 
 	[Theory]

@@ -187,7 +187,7 @@ public class GUIMinijuegoEquipo : GUIEstadoBase
 
         PanelTutorial.lbTutorial.text = i18n.GetString("carrera_tutorial_" + tipo);
         PanelTutorial.lbTitulo.text = i18n.GetString("carrera_tutorial_titulo_" + tipo);
-        PanelPost.lbTitulo.text = PanelTutorial.lbTitulo.text;
+        PanelPost.lbCosteEnergia.text = PanelTutorial.lbTitulo.text;
         
         PanelTutorial.txTutorial.mainTexture = Resources.Load("Texturas/tuto_"+tipo) as Texture2D;
 

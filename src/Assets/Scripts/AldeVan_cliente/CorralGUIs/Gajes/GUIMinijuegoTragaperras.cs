@@ -120,9 +120,9 @@ public class GUIMinijuegoTragaperras : GUIEstadoBase
 
 		Resultados.Clear(false);
 		Resultados.SetCabeceraActual();
-		Resultados.UpdateMarcador(0, I18N.GetString("minijuego_vida_numero_combos").ToUpper());
-		Resultados.UpdateMarcador(1, I18N.GetString("minijuego_vida_combosestrella").ToUpper());
-		Resultados.UpdateMarcador(2, I18N.GetString("minijuego_vida_comboscopa").ToUpper());
+		Resultados.UpdateMarcador(0, I18N.GetString("minijuego_vida_numero_combos").ToUpper(), string.Empty, string.Empty);
+		Resultados.UpdateMarcador(1, I18N.GetString("minijuego_vida_combosestrella").ToUpper(), string.Empty, string.Empty);
+		Resultados.UpdateMarcador(2, I18N.GetString("minijuego_vida_comboscopa").ToUpper(), string.Empty, string.Empty);
 		Resultados.lbCosteEnergia.text = infoTrabajo.energia.ToString();
 
 		Tutorial.SetCabeceraActual();
