@@ -184,7 +184,8 @@ public class StateManager : MonoBehaviour
     /// </summary>
     public new T GetComponentInChildren<T>()
     {
-        return base.GetComponentInChildren<T>(true);
+        // Sólo los estados se buscan también inactivos; cualquier otro componente, como siempre (sólo activos)
+        return base.GetComponentInChildren<T>(typeof(GameState).IsAssignableFrom(typeof(T)));
     }
 
     /// <summary>

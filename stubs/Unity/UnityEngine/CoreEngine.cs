@@ -675,8 +675,10 @@ namespace UnityEngine
 
         internal static void ResetAll()
         {
-            foreach (GameObject go in s_Objects.ToArray())
-                if (!go.m_Destroyed && ReferenceEquals(go.transform.m_Parent, null)) DestroyNow(go);
+            // OnDestroy of one object may create another (a lazy singleton): destroy until nothing is left alive
+            for (int vuelta = 0; vuelta < 5 && s_Objects.Exists(go => !go.m_Destroyed); vuelta++)
+                foreach (GameObject go in s_Objects.ToArray())
+                    if (!go.m_Destroyed && ReferenceEquals(go.transform.m_Parent, null)) DestroyNow(go);
             s_Objects.Clear();
             s_Behaviours.Clear();
             s_Coroutines.Clear();
