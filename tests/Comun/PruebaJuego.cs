@@ -25,6 +25,7 @@ public abstract class PruebaJuego : IDisposable
 		ComunRed.BaseURL = null;
 		ComunRed.ServerStatusCallback = null;
 		ColaMensajes.Vaciar();
+		StorePacksViewController.packComprado = false;
 		// El juego cuenta los avisos de compra de escudos abiertos en un estático privado: una prueba que acaba con
 		// uno sin contestar no debe dejarlo contado para la siguiente (en el juego, el proceso empieza de nuevo)
 		typeof(ColaMensajes).GetField("cantMensCompraEscudos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
