@@ -25,15 +25,21 @@ public abstract class PruebaJuego : IDisposable
 		ComunRed.BaseURL = null;
 		ComunRed.ServerStatusCallback = null;
 		ColaMensajes.Vaciar();
+		// Cada prueba empieza como un proceso nuevo: los estáticos del juego que sólo se ponen al arrancar el proceso
+		const System.Reflection.BindingFlags Estatico = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static;
 		StorePacksViewController.packComprado = false;
-		// El juego cuenta los avisos de compra de escudos abiertos en un estático privado: una prueba que acaba con
-		// uno sin contestar no debe dejarlo contado para la siguiente (en el juego, el proceso empieza de nuevo)
-		typeof(ColaMensajes).GetField("cantMensCompraEscudos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
-
-		// Los eventos estáticos de los SDK sustitutos seguirían llamando a los gestores de la prueba anterior
+		typeof(PRINOTRATwitterManager).GetField("_isInitialized", Estatico).SetValue(null, false);
+		typeof(ColaMensajes).GetField("cantMensCompraEscudos", Estatico).SetValue(null, 0);
+		// los MonoSingleton se vuelven a crear (uno creado al desmontar la prueba anterior seguiría vivo)
+		foreach (System.Type t in typeof(MonoSingleton<>).Assembly.GetTypes())
+		{
+			if (t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(MonoSingleton<>))
+				t.BaseType.GetField("m_Instance", Estatico).SetValue(null, null);
+		}
+		// y los eventos estáticos de los SDK sustitutos no llaman a los gestores de la prueba anterior
 		foreach (System.Type t in new[] { typeof(FacebookManager), typeof(TwitterManager), typeof(IronSourceEvents) })
 		{
-			foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+			foreach (System.Reflection.FieldInfo f in t.GetFields(Estatico))
 			{
 				if (typeof(System.Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
 			}
@@ -59,7 +65,11 @@ public abstract class PruebaJuego : IDisposable
 	/// <summary>Deja pasar fotogramas hasta que se cumpla la condición (o falla la prueba).</summary>
 	protected void Esperar(Func<bool> condicion, float maxSegundos = 20f)
 	{
-		Assert.True(EngineHost.RunUntil(condicion, maxSegundos), "no se cumplió la condición esperada");
+		if (!EngineHost.RunUntil(condicion, maxSegundos))
+		{
+			// La pantalla tal como quedó, para ver por qué no se cumplió
+			Assert.Fail("no se cumplió la condición esperada; pantalla:\n" + Orden("ver"));
+		}
 	}
 
 	/// <summary>El componente T activo en la escena cuyo objeto se llama así (o el primero, sin nombre).</summary>
