@@ -54,11 +54,6 @@ public class CarreraTests : PruebaJuego
 		return Example.Consola.Buscar(panel + "/pMain") != null;
 	}
 
-	static string TextoEn(string ruta)
-	{
-		GameObject go = Example.Consola.Buscar(ruta);
-		return go != null ? go.GetComponent<UILabel>().text : "";
-	}
 
 	static string Sprite(string ruta)
 	{

@@ -49,11 +49,6 @@ public class LigasTests : PruebaJuego
 			: (string)LigaServidor["equipos"].First(e => (int?)e["id"] == id)["datosbaseequipo"]["nombreequipo"];
 	}
 
-	static string TextoEn(string ruta, string label)
-	{
-		GameObject go = Example.Consola.Buscar(ruta);
-		return go == null ? "" : go.GetComponentsInChildren<UILabel>().Where(l => l.gameObject.name == label).Select(l => l.text).FirstOrDefault() ?? "";
-	}
 
 	static bool Visible(string panel)
 	{

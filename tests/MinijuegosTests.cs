@@ -31,11 +31,6 @@ public class MinijuegosTests : PruebaJuego
 		Esperar(() => Estado == estado);
 	}
 
-	static string TextoEn(string ruta)
-	{
-		GameObject go = Example.Consola.Buscar(ruta);
-		return go != null ? go.GetComponent<UILabel>().text : "";
-	}
 
 	static bool Activo(string ruta)
 	{

@@ -44,16 +44,6 @@ public class PartidoTests : PruebaJuego
 		EngineHost.Run(0.5f);
 	}
 
-	static string TextoEn(string ruta, string label)
-	{
-		GameObject go = Example.Consola.Buscar(ruta);
-		if (go == null) return "";
-		foreach (UILabel l in go.GetComponentsInChildren<UILabel>())
-		{
-			if (l.gameObject.name == label) return l.text;
-		}
-		return "";
-	}
 
 	// Un reto jugado por sus eventos (seis jugadas, falta, córner y penalti) acaba en un resultado que el servidor
 	// acepta y da su premio; la pantalla del resultado lo enseña y al seguir se vuelve al menú de retos

@@ -35,16 +35,6 @@ public class RetosTests : PruebaJuego
 		return Example.Consola.Buscar(panel + "/pMain") != null;
 	}
 
-	static string TextoEn(string ruta, string label)
-	{
-		GameObject go = Example.Consola.Buscar(ruta);
-		if (go == null) return "";
-		foreach (UILabel l in go.GetComponentsInChildren<UILabel>())
-		{
-			if (l.gameObject.name == label) return l.text;
-		}
-		return "";
-	}
 
 	JToken Recursos { get { return Servidor.Estado["recursos"]; } }
 

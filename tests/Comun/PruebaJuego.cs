@@ -85,6 +85,21 @@ public abstract class PruebaJuego : IDisposable
 		return l != null ? l.text : "";
 	}
 
+	/// <summary>El texto del UILabel que es el objeto de esa ruta (nombre o a/b/c; "" si no está activo).</summary>
+	protected static string TextoEn(string ruta)
+	{
+		GameObject go = Consola.Buscar(ruta);
+		return go != null ? go.GetComponent<UILabel>().text : "";
+	}
+
+	/// <summary>El texto del primer UILabel llamado label bajo el objeto de esa ruta ("" si no está).</summary>
+	protected static string TextoEn(string ruta, string label)
+	{
+		GameObject go = Consola.Buscar(ruta);
+		UILabel l = go == null ? null : go.GetComponentsInChildren<UILabel>().FirstOrDefault(u => u.gameObject.name == label);
+		return l != null ? l.text : "";
+	}
+
 	public virtual void Dispose()
 	{
 		Servidor.Detener();

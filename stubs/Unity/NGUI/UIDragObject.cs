@@ -2,7 +2,7 @@
 using UnityEngine;
 
 /// <summary>Drags the target object while the mouse/touch is pressed on this object.</summary>
-public class UIDragObject : MonoBehaviour
+public class UIDragObject : IgnoreTimeScale
 {
 	Transform mTarget;
 
@@ -14,10 +14,6 @@ public class UIDragObject : MonoBehaviour
 
 	protected bool mPressed = false;
 
-	bool mTimeStarted = false;
-	float mTimeStart = 0f;
-	float mTimeDelta = 0f;
-	float mActual = 0f;
 
 	void OnPress(bool pressed)
 	{
@@ -33,25 +29,4 @@ public class UIDragObject : MonoBehaviour
 		}
 	}
 
-	/// <summary>Real time that passed since the last call (not affected by Time.timeScale).</summary>
-	protected float UpdateRealTimeDelta()
-	{
-		float rt = Time.realtimeSinceStartup;
-		if (mTimeStarted)
-		{
-			float delta = rt - mTimeStart;
-			mActual += Mathf.Max(0f, delta);
-			mTimeDelta = 0.001f * Mathf.Round(mActual * 1000f);
-			mActual -= mTimeDelta;
-			if (mTimeDelta > 1f) mTimeDelta = 1f;
-			mTimeStart = rt;
-		}
-		else
-		{
-			mTimeStarted = true;
-			mTimeStart = rt;
-			mTimeDelta = 0f;
-		}
-		return mTimeDelta;
-	}
 }

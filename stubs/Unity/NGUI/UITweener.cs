@@ -5,7 +5,7 @@ using UnityEngine;
 /// Base class for all tweens: moves a factor from 0 to 1 (or back) over 'duration' seconds after 'delay',
 /// as frames pass, and calls onFinished / eventReceiver.callWhenFinished when a one-shot tween ends.
 /// </summary>
-public abstract class UITweener : MonoBehaviour
+public abstract class UITweener : IgnoreTimeScale
 {
 	public enum Method
 	{
@@ -49,11 +49,6 @@ public abstract class UITweener : MonoBehaviour
 	float mAmountPerDelta = 1000f;
 	float mFactor = 0f;
 
-	// Real time bookkeeping (IgnoreTimeScale in NGUI 2.x).
-	bool mTimeStarted = false;
-	float mTimeStart = 0f;
-	float mTimeDelta = 0f;
-	float mActual = 0f;
 
 	float amountPerDelta
 	{
@@ -77,26 +72,6 @@ public abstract class UITweener : MonoBehaviour
 		get { return mAmountPerDelta < 0f ? AnimationOrTween.Direction.Reverse : AnimationOrTween.Direction.Forward; }
 	}
 
-	float UpdateRealTimeDelta()
-	{
-		float rt = Time.realtimeSinceStartup;
-		if (mTimeStarted)
-		{
-			float delta = rt - mTimeStart;
-			mActual += Mathf.Max(0f, delta);
-			mTimeDelta = 0.001f * Mathf.Round(mActual * 1000f);
-			mActual -= mTimeDelta;
-			if (mTimeDelta > 1f) mTimeDelta = 1f;
-			mTimeStart = rt;
-		}
-		else
-		{
-			mTimeStarted = true;
-			mTimeStart = rt;
-			mTimeDelta = 0f;
-		}
-		return mTimeDelta;
-	}
 
 	void Start() { Update(); }
 
