@@ -57,6 +57,12 @@ namespace Example
             Objeto("Preloader", null, typeof(Preloader));
             // AppsFlyer's starter (DontDestroyOnLoad): the shop's purchases report to AppsflyerStart.instance
             Objeto("AppsflyerStart", null, Tipo("AppsflyerStart"));
+            // Los que viven toda la partida (DontDestroyOnLoad): pausa e inactividad, enlaces abiertos desde fuera,
+            // excepciones de Android y el arranque de Crashlytics
+            Objeto("MobileEventManager", null, Tipo("MobileEventManager"));
+            Objeto("URLManager", null, Tipo("URLManager"));
+            Objeto("AndroidExceptionHandler", null, Tipo("AndroidExceptionHandler"));
+            Objeto("CrashlyticsInit", null, Tipo("CrashlyticsInit"));
         }
 
         static void CargaEscena()
