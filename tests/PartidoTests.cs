@@ -73,6 +73,13 @@ public class PartidoTests : PruebaJuego
 		Assert.Equal(h.golesfavor + h.golescontra, Retos.HistorialGolesActual.goles.Count);
 		Assert.NotEqual("", Texto("LabelActuacion"));
 
+		// Tuitear el resultado: el sustituto de Twitter rechaza el inicio de sesión y el juego lo avisa
+		Orden("pulsar GoTwitter");
+		Esperar(() => Example.Consola.Buscar("MensajeBasico/pMain") != null);
+		Assert.NotEqual("", TextoEn("MensajeBasico/pMain", "lbMensaje"));
+		Orden("pulsar OnAceptar MensajeBasico");
+		Esperar(() => Example.Consola.Buscar("MensajeBasico/pMain") == null);
+
 		// La ficha del rival y vuelta
 		Buscar<GUIFinalReto>().CloseAndGotoState("GUIDetallesJugador");
 		Esperar(() => Estado == "GUIDetallesJugador");
