@@ -5,7 +5,7 @@ using UnityEngine;
 /// Ajustes del juego (franquicia, entorno de red, versión, URL del master server...).
 /// Un único asset en Resources ("BALF_Settings"); si no existe se crea con los valores por defecto.
 /// La URL del master server sale de un ajuste: la variable de entorno BALF_MASTER_URL o lo que asigne
-/// quien arranca el juego (MasterURL); vacía = la que trae ComunRed.
+/// quien arranca el juego (MasterURL); sin ninguno, la de esta máquina (MasterURLLocal), nunca la de la red local del código.
 /// </summary>
 public class BALF_Settings : ScriptableObject
 {
@@ -24,7 +24,7 @@ public class BALF_Settings : ScriptableObject
                 }
                 if (string.IsNullOrEmpty(_instance.MasterURL))
                 {
-                    _instance.MasterURL = Environment.GetEnvironmentVariable("BALF_MASTER_URL") ?? string.Empty;
+                    _instance.MasterURL = Environment.GetEnvironmentVariable("BALF_MASTER_URL") ?? MasterURLLocal;
                 }
             }
             return _instance;
@@ -42,6 +42,9 @@ public class BALF_Settings : ScriptableObject
 
     /// <summary>URL del master server (sin "/index.php").</summary>
     public string MasterURL = string.Empty;
+
+    /// <summary>Sin ajuste, el master server de esta máquina (el sustituto del servidor en su puerto por defecto).</summary>
+    public const string MasterURLLocal = "http://127.0.0.1:5000/master";
 
     public int VersionMajor = 1;
     public int VersionMinor = 21;
