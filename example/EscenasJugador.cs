@@ -44,12 +44,7 @@ namespace Example
             GameObject panel = Objeto("PanelGUI", estado);
             Reponer(gj, "PanelGUI", panel);
 
-            Component hab = Objeto("PanelHabilidades", panel, Tipo("PanelHabilidadesController")).GetComponent(Tipo("PanelHabilidadesController"));
-            PiezaJugador(hab, "resumenHabilidades");
-
-            Component mejoras = Objeto("PanelMejorasEquipo", panel, Tipo("PanelMejorasEquipoController")).GetComponent(Tipo("PanelMejorasEquipoController"));
-            Campos(PiezaJugador(mejoras, "escEquipo"), "spIcono");
-            PiezaJugador(mejoras, "resumenHabilidades");
+            PanelesHabilidadesYBonus(panel);
 
             // Personalise: the three pages start hidden (the panel shows its main page on enable)
             GameObject pers = Objeto("PanelPersonalizar", panel, Tipo("PanelPersonalizarController"));
@@ -223,6 +218,16 @@ namespace Example
         static void IconosJugador(Component c, string campo, int n)
         {
             Poner(c, campo, TexturasJugador(campo, n));
+        }
+
+        /// <summary>Under a player sheet's PanelGUI: the skills summary panel and the team bonus panel.</summary>
+        static void PanelesHabilidadesYBonus(GameObject panel)
+        {
+            Component hab = Objeto("PanelHabilidades", panel, Tipo("PanelHabilidadesController")).GetComponent(Tipo("PanelHabilidadesController"));
+            PiezaJugador(hab, "resumenHabilidades");
+            Component mejoras = Objeto("PanelMejorasEquipo", panel, Tipo("PanelMejorasEquipoController")).GetComponent(Tipo("PanelMejorasEquipoController"));
+            Campos(PiezaJugador(mejoras, "escEquipo"), "spIcono");
+            PiezaJugador(mejoras, "resumenHabilidades");
         }
     }
 }

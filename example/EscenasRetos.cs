@@ -292,11 +292,7 @@ namespace Example
                 // Bajo su PanelGUI: las habilidades y el bonus de equipo del rival, y el giro del jugador
                 GameObject panel = Objeto("PanelGUI", detalles);
                 Reponer(gd, "PanelGUI", panel);
-                Component hab = Objeto("PanelHabilidades", panel, Tipo("PanelHabilidadesController")).GetComponent(Tipo("PanelHabilidadesController"));
-                PiezaJugador(hab, "resumenHabilidades");
-                Component mejoras = Objeto("PanelMejorasEquipo", panel, Tipo("PanelMejorasEquipoController")).GetComponent(Tipo("PanelMejorasEquipoController"));
-                Campos(PiezaJugador(mejoras, "escEquipo"), "spIcono");
-                PiezaJugador(mejoras, "resumenHabilidades");
+                PanelesHabilidadesYBonus(panel);
                 Objeto("Rotacion", panel, Tipo("RotacionPersonaje"));
             }
 
