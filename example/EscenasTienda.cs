@@ -26,11 +26,7 @@ namespace Example
             {
                 // El controlador de la lista de packs: otra parte del mismo estado
                 Component gps = Componente(packs, "GUIPacksStore");
-                Campos(gps, "ViewController");
-                Component vc = (Component)Campo(gps, "ViewController");
-                Serializados(vc, vc.gameObject, 0);
-                Poner(vc, "Controller", gps);
-                Reponer(vc, "Player", jugador);
+                Component vc = ControladorDeVista(gps, jugador);
                 GameObject pack = Prefab(vc.gameObject, "PackItemPrefab", Tipo("StorePackView"));
                 Lista(pack.GetComponent(Tipo("StorePackView")), "RemoteTextures", 4);
                 Poner(pack.GetComponent(Tipo("StorePackView")), "DragPanelContents", pack.AddComponent<UIDragPanelContents>());
@@ -63,11 +59,7 @@ namespace Example
             {
                 // Vista del vestuario: páginas infinitas de celdas LockerItem (6 por página)
                 Component gl = Componente(locker, "GUILocker");
-                Campos(gl, "ViewController");
-                Component vc = (Component)Campo(gl, "ViewController");
-                Serializados(vc, vc.gameObject, 0);
-                Poner(vc, "Controller", gl);
-                Reponer(vc, "Player", jugador);
+                Component vc = ControladorDeVista(gl, jugador);
                 Lista(vc, "NewCheckboxSprites", 5);
                 Campos(vc, "PageController");
                 Component pc = (Component)Campo(vc, "PageController");
@@ -206,6 +198,18 @@ namespace Example
                 anclas.Add(ancla);
             }
             return jugador;
+        }
+
+        /// <summary>The view controller of a shop state (its ViewController field, filled as the scene holds it),
+        /// pointing back at the state and at the wearable player.</summary>
+        static Component ControladorDeVista(Component estado, GameObject jugador)
+        {
+            Campos(estado, "ViewController");
+            Component vc = (Component)Campo(estado, "ViewController");
+            Serializados(vc, vc.gameObject, 0);
+            Poner(vc, "Controller", estado);
+            Reponer(vc, "Player", jugador);
+            return vc;
         }
 
         static Component Componente(GameObject go, string clase)
