@@ -213,6 +213,23 @@ public class TiendaTests : PruebaJuego
 		Assert.True((bool)Objeto(102)["equipado"]);
 	}
 
+	// Tienda de objetos: cada pestaña pide su categoría; las medias y los balones se listan y el balón se compra y se pone
+	[Fact]
+	public void TiendaObjetosPestanasMediasYBalones()
+	{
+		EntrarEnTienda("OnItems", "GUITiendaObjetos");
+		Pulsar("OnMedias");
+		Esperar(() => Filas("ListadoItems").SequenceEqual(new[] { "301" }));
+		Assert.Equal("MEDIAS RIBERA", Texto("lbNombreObjetoActual"));
+		Pulsar("OnBalones");
+		Esperar(() => Filas("ListadoItems").SequenceEqual(new[] { "501" }));
+		Assert.Equal("BALÓN DE ENTRENAMIENTO", TextoEn("501", "lbNombre"));
+		Pulsar("OnComprar", "501");
+		Responder(true);
+		Esperar(() => Objeto(501) != null);
+		Assert.True((bool)Objeto(501)["equipado"]);
+	}
+
 	// Vestuario (OnObjetos): lo que tiene y lo de la tienda por pestañas; probar un balón no lo compra; comprar la
 	// camiseta de escudos la cobra y la pone; al salir se ofrece comprar lo probado (compra en bloque)
 	[Fact]
@@ -273,6 +290,19 @@ public class TiendaTests : PruebaJuego
 		Esperar(() => Escudos == 19);
 		Assert.Equal(3, (int)Objeto(101)["incremento"]["defensa"]);
 		Esperar(() => Activo("MensajeObtencionEspecial/pMain"));
+	}
+
+	// Mejora de las medias puestas (sin mover el deslizador): se ven las medias y se elige el atributo que subir
+	[Fact]
+	public void MejoraDeLasMedias()
+	{
+		EntrarEnTienda("OnMejorarObjetos", "GUIMejoraObjetos");
+		Pulsar("MejorarItemsMedias");
+		Assert.Equal("MEDIAS RIBERA", Texto("lbNombreObjetoActual"));
+		Pulsar("OnAgregarIncremento1");
+		Pulsar("OnClick", "cbDefensa");
+		Pulsar("OnAceptarAtributo");
+		Assert.Equal("icono-habilidad-defensa", Buscar<GUIMejoraObjetos>().wSlider1.spSldIncremento.spriteName);
 	}
 
 	// Escudos con dinero real: la plataforma de pagos no cobra, así que se cancela la transacción, se avisa del error

@@ -191,6 +191,8 @@ namespace Servidor
             JArray mejoras;
             try { mejoras = JArray.Parse(p.Texto("mejoras", "[]")); }
             catch (Exception) { throw new ErrorJuego(1, "Mejoras mal formadas"); }
+            if (!mejoras.OfType<JObject>().Any())
+                throw new ErrorJuego(1, "Nada que mejorar");
             JObject inc = Reglas.Objeto(o, "incremento");
             double costeBase = Reglas.Config(p.Estado, "costebasemejoraobjetos");
             int paso = Math.Max(1, Reglas.Config(p.Estado, "incrementocostemejoraobjeto"));

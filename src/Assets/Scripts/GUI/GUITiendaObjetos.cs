@@ -210,6 +210,12 @@ public class GUITiendaObjetos: GUIEstadoBase {
 	
 	public void MostrarItemsTienda()
 	{
+		// Catálogo de la categoría aún no pedido: se pide y se muestra al llegar
+		if (DatosJugador.GetStoreCatalogForCategory(filtroActual) == null)
+		{
+			DatosJugador.ActualizarDatosTiendaObjetos(filtroActual, 0, (ok) => { if (ok) MostrarItemsTienda(); });
+			return;
+		}
 		StopCoroutine("RutinaProbarItem");
 		NGUITools.SetActive(SpinnerEquipando, false);
 		NGUITools.SetActive(TexturaJugador, true);
