@@ -352,6 +352,25 @@ public class JugadorTests : PruebaJuego
 		}
 	}
 
+	// Una receta sin comprar sale con su precio en escudos; comprarla (confirmando) la cobra y ya se puede fabricar
+	[Fact]
+	public void ComprarRecetaYFabricarla()
+	{
+		EntrarEnCrafting();
+		Assert.Equal("5", TextoEn("Receta_2", "lbCoste"));
+		Assert.False(Visible("Receta_2/btnFabricar"));
+		Pulsar("OnComprar", "Receta_2");
+		Assert.Equal("¿Quieres comprar Botas de cuero?", TextoMensaje);
+		Pulsar("OnAceptar", "MensajeBasico");
+		Esperar(() => Visible("Receta_2/btnFabricar") && !Visible("Receta_2/btnComprar"));
+		Assert.Equal(20, Servidor_("recursos", "escudos"));
+
+		Pulsar("OnFabricar", "Receta_2");
+		Pulsar("OnAceptar", "MensajeBasico");
+		Esperar(() => Visible("Receta_2/btnAcelerar"));
+		lock (Servidor.Cerrojo) Assert.NotNull(Datos["crafting"]["recetas"][1]["finfabricacion"]);
+	}
+
 	// Sin escudos para acabar ya, se ofrece comprarlos y no se toca la fabricación
 	[Fact]
 	public void AcelerarSinEscudosOfreceComprarlos()

@@ -52,6 +52,10 @@ public class IndiceCrafting {
 public class RecetaObjeto {
 	public int idReceta;
 
+	public bool comprada; //false si aún hay que comprarla (por costereceta escudos) para fabricar
+
+	public int costereceta;
+
 	public int idResultado;
 
 	public string nombreResultado;

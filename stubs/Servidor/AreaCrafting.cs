@@ -64,17 +64,19 @@ namespace Servidor
             return Math.Max(1, (int)Math.Ceiling(falta / 60.0) * ((int?)r["costeacelerar"] ?? 1));
         }
 
-        /// <summary>IndiceCrafting {recetasObjetos} del tipo pedido (1 objetos, 2 materiales) ya compradas, con lo que tiene el jugador.</summary>
+        /// <summary>IndiceCrafting {recetasObjetos} del tipo pedido (1 objetos, 2 materiales), compradas o no (con su precio), con lo que tiene el jugador.</summary>
         public static JObject Indice(Peticion p)
         {
             int tipo = p.Entero("tipo", 1);
             JArray lista = new JArray();
-            foreach (JObject r in Reglas.Lista(Datos(p), "recetas").OfType<JObject>().Where(x => ((int?)x["tipo"] ?? 1) == tipo && (bool?)x["comprada"] != false))
+            foreach (JObject r in Reglas.Lista(Datos(p), "recetas").OfType<JObject>().Where(x => ((int?)x["tipo"] ?? 1) == tipo))
             {
                 long fin = (long?)r["finfabricacion"] ?? 0;
                 lista.Add(new JObject
                 {
                     ["idReceta"] = r["idReceta"],
+                    ["comprada"] = (bool?)r["comprada"] != false,
+                    ["costereceta"] = (int?)r["costereceta"] ?? 0,
                     ["idResultado"] = r["objeto"]?["idobjeto"],
                     ["nombreResultado"] = r["objeto"]?["nombre"],
                     ["imagen"] = r["objeto"]?["imagen"]?.DeepClone(),
@@ -101,6 +103,8 @@ namespace Servidor
         static JToken Fabricar(Peticion p, bool comprar)
         {
             JObject r = RecetaPedida(p);
+            if ((bool?)r["comprada"] == false)
+                throw new ErrorJuego(1, "Receta no comprada");
             if (r["finfabricacion"] != null)
                 throw new ErrorJuego(1, "Ya se está fabricando");
             bool faltan = Reglas.Lista(r, "componentes").OfType<JObject>().Any(m => Disponibles(p, (int)m["iditem"]) < ((int?)m["cantidad"] ?? 0));

@@ -4,8 +4,9 @@ using UnityEngine;
 
 /// <summary>
 /// Pantalla de fabricación (escena "Crafting", a la que van el inventario y la barra de menú): las recetas de objetos
-/// del jugador con los materiales que tiene de cada una. Desde cada receta se fabrica (con los materiales y créditos,
-/// o comprando con escudos los materiales que faltan), se acaba ya la fabricación con escudos o se recoge lo fabricado.
+/// con los materiales que tiene de cada una. Desde cada receta se compra (si aún no es del jugador), se fabrica (con los
+/// materiales y créditos, o comprando con escudos los materiales que faltan), se acaba ya la fabricación con escudos o
+/// se recoge lo fabricado.
 /// </summary>
 public class GUICrafting : GUIEstadoBase {
     public UITable grListaRecetas;
@@ -121,6 +122,31 @@ public class GUICrafting : GUIEstadoBase {
             DatosJugador.RecogerObjetoFabricado(ref receta);
             cargaProcesandose = true;
         }
+    }
+
+    /// <summary>
+    /// Comprar una receta aún no comprada por sus escudos (sin escudos: a la tienda de escudos); comprada, se puede fabricar.
+    /// </summary>
+    public void ComprarReceta(RecetaObjeto receta) {
+        if (DatosJugador.Jugador.recursos.escudos < receta.costereceta) {
+            ColaMensajes.EncolarMensajeCompraEscudos();
+            return;
+        }
+        ErrorRedBase mensaje = Config.Localizacion.GetMensaje("tienda_confirmacioncompra");
+        mensaje.titulo = string.Format(mensaje.titulo ?? string.Empty, receta.nombreResultado);
+        mensaje.mensaje = string.Format(mensaje.mensaje ?? string.Empty, receta.nombreResultado);
+        ColaMensajes.EncolarMensajeBasicoServerConfirmacion(mensaje, (acept) => {
+            if (acept) {
+                StartCoroutine(UtilidadesRedCrafting.ComprarReceta(receta.idReceta, (error, respuesta) => {
+                    if (!error.isOK) {
+                        ColaMensajes.EncolarMensajeBasicoServer(error);
+                        return;
+                    }
+                    DatosJugador.ActualizarRecetas();
+                    cargaProcesandose = true;
+                }));
+            }
+        });
     }
 
     public void OnIrAInventario() {

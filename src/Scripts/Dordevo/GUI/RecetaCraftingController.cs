@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Una receta de la lista de fabricación: el objeto que sale, los materiales (disponibles/necesarios), lo que cuesta
-/// y, si se está fabricando, lo que le falta. Sus botones pasan la receta a la pantalla (GUICrafting).
+/// (o, sin comprar, su precio en escudos) y, si se está fabricando, lo que le falta. Sus botones pasan la receta a la
+/// pantalla (GUICrafting).
 /// </summary>
 public class RecetaCraftingController : MonoBehaviour {
     public UILabel lbNombre;
@@ -15,6 +16,7 @@ public class RecetaCraftingController : MonoBehaviour {
     public GameObject btnFabricar;
     public GameObject btnAcelerar;
     public GameObject btnRecoger;
+    public GameObject btnComprar;
     public GUICrafting Controlador;
 
     private RecetaObjeto recetaActual;
@@ -35,7 +37,7 @@ public class RecetaCraftingController : MonoBehaviour {
         }
         lbMateriales.text = materiales.ToString();
 
-        lbCoste.text = receta.MaterialesSuficientes()
+        lbCoste.text = !receta.comprada ? receta.costereceta.ToString() : receta.MaterialesSuficientes()
             ? receta.costefabricacion.ToString()
             : receta.costefabricacion + " + " + receta.EscudosNecesariosParaComprarSegunDisponibles();
         ActualizarTiempo();
@@ -52,7 +54,8 @@ public class RecetaCraftingController : MonoBehaviour {
         bool fabricando = recetaActual.tiempofabricacion != null && recetaActual.finalfabricacion != null;
         bool terminada = fabricando && recetaActual.finalfabricacion <= DateTime.Now;
 
-        NGUITools.SetActive(btnFabricar, !fabricando);
+        NGUITools.SetActive(btnFabricar, !fabricando && recetaActual.comprada);
+        NGUITools.SetActive(btnComprar, !recetaActual.comprada);
         NGUITools.SetActive(btnAcelerar, fabricando && !terminada);
         NGUITools.SetActive(btnRecoger, terminada);
         NGUITools.SetActive(lbTiempo.gameObject, fabricando);
@@ -72,5 +75,9 @@ public class RecetaCraftingController : MonoBehaviour {
 
     public void OnRecoger() {
         Controlador.Recoger(recetaActual);
+    }
+
+    public void OnComprar() {
+        Controlador.ComprarReceta(recetaActual);
     }
 }
