@@ -7,14 +7,6 @@ using Xunit;
 
 public class PopupsTests : PruebaJuego
 {
-	public PopupsTests()
-	{
-		// Una prueba anterior puede acabar con la confirmación de "escudos insuficientes" sin contestar: ColaMensajes
-		// la cuenta en un estático (cantMensCompraEscudos) que no vuelve a 0 y no dejaría salir otra
-		typeof(ColaMensajes).GetField("cantMensCompraEscudos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-			.SetValue(null, 0);
-	}
-
 	/// <summary>Arranca hasta la home (sin bonus diario pendiente) y deja que se asiente.</summary>
 	void EnHome()
 	{

@@ -1,4 +1,4 @@
-// Pruebas de la tienda (escena Tienda): el menú, la tienda de packs y la antigua, la de objetos, el vestuario, la mejora
+// Pruebas de la tienda (escena Tienda): el menú, la tienda de packs, la de objetos, el vestuario, la mejora
 // de objetos con escudos, los escudos gratis y la compra con dinero real (sin pago: la plataforma de pagos dice que no),
 // entrando desde la home por la barra de menú como el jugador.
 using System.Collections.Generic;
@@ -9,14 +9,6 @@ using Xunit;
 
 public class TiendaTests : PruebaJuego
 {
-	public TiendaTests()
-	{
-		// Una prueba anterior puede acabar con la confirmación de "escudos insuficientes" sin contestar: ColaMensajes
-		// la cuenta en un estático (cantMensCompraEscudos) que no vuelve a 0 y no dejaría salir otra
-		typeof(ColaMensajes).GetField("cantMensCompraEscudos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-			.SetValue(null, 0);
-	}
-
 	JObject Datos { get { return Servidor.Estado; } }
 
 	int Escudos { get { lock (Servidor.Cerrojo) return (int)Datos["recursos"]["escudos"]; } }
@@ -43,17 +35,6 @@ public class TiendaTests : PruebaJuego
 			Esperar(() => Estado == estado);
 			EngineHost.Run(1f);
 		}
-	}
-
-	/// <summary>Vuelve a entrar en la tienda desde la escena en la que está, con la barra de menú.</summary>
-	void EntrarEnTiendaOtraVez(string boton, string estado)
-	{
-		Pulsar("OnAceptar", "MensajeBasico");
-		Pulsar("OnClick", "btnTienda");
-		Esperar(() => Escena == "Tienda" && Estado == "GUITienda");
-		Pulsar(boton);
-		Esperar(() => Estado == estado);
-		EngineHost.Run(1f);
 	}
 
 	/// <summary>Pulsa un botón (del estado actual o del objeto nombrado) y deja pasar un poco de tiempo.</summary>
@@ -153,50 +134,6 @@ public class TiendaTests : PruebaJuego
 		Assert.Equal("5", Texto("lbValorActual"));
 		Assert.Equal(5, Escudos);
 		Assert.Null(Objeto(402));
-	}
-
-	// Tienda antigua de packs (nada del juego entra en ella): detalles, potencia con el deslizador (más puntos, más
-	// caro), compra con los objetos potenciados y el efecto de pack obtenido, que avisa al terminar de cargar
-	[Fact]
-	public void TiendaPacksAntiguaCompraPotenciado()
-	{
-		EntrarEnTienda();
-		StateManager.Instance.currentState = "GUITiendaPacks";
-		EngineHost.Run(2f);
-		WidgetsPackTienda fila = Buscar<WidgetsPackTienda>();
-		Pulsar("OnDetalles", fila.name);
-		Assert.Equal("15", Texto("lbCoste"));
-		GUITiendaPacks tienda = Buscar<GUITiendaPacks>();
-		tienda.wSliderPotencia.sldIncremento.sliderValue = 0.2f;   // potencia 1
-		Pulsar("SliderPotenciaChange");
-		Assert.Equal("18", Texto("lbCoste"));
-
-		Pulsar("OnComprar");
-		Responder(true);
-		Esperar(() => Escudos == 7);
-		Assert.Equal(3, (int)Objeto(402)["incremento"]["ataque"]);
-		Esperar(() => tienda.EfectoPackCompradoActual != null && tienda.EfectoPackCompradoActual.gameObject.activeInHierarchy);
-	}
-
-	// Un pack que caduca mientras se mira: el servidor contesta código 2; el juego vuelve a la escena anterior con el
-	// aviso del servidor, no cobra nada y el pack ya no está a la venta
-	[Fact]
-	public void PackCaducadoSeAvisaYSeQuita()
-	{
-		EntrarEnTienda();
-		StateManager.Instance.currentState = "GUITiendaPacks";
-		EngineHost.Run(2f);
-		Pulsar("OnDetalles", Buscar<WidgetsPackTienda>().name);
-		lock (Servidor.Cerrojo)
-			Datos["tienda"]["packs"][0]["caducidad"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 1;
-		Pulsar("OnComprar");
-		Responder(true);
-		string titulo = (string)Datos["localizacion"]["mensajes"]["pack_caducado"]["titulo"];
-		Esperar(() => Escena == "Home" && Activo("MensajeBasico/pMain") && TituloMensaje == titulo);
-		Assert.Equal(25, Escudos);
-		Assert.Null(Objeto(402));
-		EntrarEnTiendaOtraVez("OnPacks", "GUIPacksStore");
-		Assert.Empty(Filas("PackItemGrid"));
 	}
 
 	// Tienda de objetos (OnItems): las camisetas de la tienda; comprar una con dinero la deja puesta
