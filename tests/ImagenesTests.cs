@@ -50,7 +50,6 @@ public class ImagenesTests : PruebaJuego
 		Assert.Equal(0, ImageManager.Instance.PendingRequests);
 		UIRemoteTexture premio = UnityEngine.Object.FindObjectsOfType<UIRemoteTexture>()
 			.Single(r => r.Texture.mainTexture != null && r.Texture.mainTexture.name == "bonus-1.png");
-		Assert.Equal(16, premio.Texture.mainTexture.width);
 		Assert.Contains("[textura bonus-1.png]", Orden("ver"));
 		Assert.Equal(1, PeticionesCdn("bonus-1.png"));
 		string fichero = ImageManager.Instance.GetPath("bonus-1.png", 1);

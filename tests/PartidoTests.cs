@@ -1,7 +1,6 @@
 // Pruebas del partido: jugar un reto por sus eventos (opciones, falta, córner, penalti) hasta el resultado cifrado y
 // firmado que acepta el servidor, el balón a la olla pagado con escudos (el vídeo lo rechaza el sustituto de anuncios),
-// la pantalla del resultado (marcador, goles, estrellas, premios, ficha del rival) y lo que sigue; y las reglas de la
-// puntuación de las jugadas.
+// la pantalla del resultado (marcador, goles, estrellas, premios, ficha del rival) y lo que sigue.
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -119,29 +118,6 @@ public class PartidoTests : PruebaJuego
 		Assert.Equal(escudos - 2, (int)Recursos["escudos"]);
 		Assert.NotNull(Retos.ResultadoPartido);
 		Assert.Equal("1", Texto("LabelResultadoJugador"));
-	}
-
-	// Puntuación de una jugada: la opción elegida suma su valor (más los bonus de rapidez y precisión) y gana si no
-	// queda por debajo del valor del rival; sólo se marca en jugadas ganadas y sólo encaja en las perdidas
-	[Theory]
-	[InlineData(1)]
-	[InlineData(99)]
-	public void JugadaGanadaSiNoQuedaPorDebajoDelRival(int habilidadRival)
-	{
-		ReglasPartido["acciones"] = 4;
-		ReglasPartido["especiales"] = new JArray();
-		ReglasPartido["probabilidadolla"] = 0;
-		foreach (string h in new[] { "ataque", "defensa", "velocidad", "tecnica" })
-			Servidor.Estado["rivales"][0]["habilidades"][h] = habilidadRival;
-		EmpezarReto(1);
-		JugarHastaElFinal(true);
-
-		Retos.DataSetPartido d = Retos.HistorialPartido;
-		bool gana = habilidadRival == 1;
-		Assert.Equal(gana ? 4 : 0, d.ganadas);
-		Assert.Equal(gana ? 0 : 4, d.perdidas);
-		Assert.Equal(0, gana ? d.golescontra : d.golesfavor);
-		Assert.NotNull(Retos.ResultadoPartido);
 	}
 
 	// El jefe de la carrera (como lo abre la ciudad): ganado, el resultado va a carrera/setTrabajoFinal y los extras

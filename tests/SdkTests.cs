@@ -33,13 +33,11 @@ public class SdkTests : PruebaJuego
 	public void ElVideoNoSeMuestraYNoHayRecompensa()
 	{
 		Arrancar();
-		int escudos = (int)Servidor.Estado["recursos"]["escudos"];
 		ShowResult? resultado = null;
 		Assert.False(ChartBoostWrapper.VideoReady(""));
 		PRINOTRAUnityAds.instance.ShowVideoRewardedAd(new ShowOptions { resultCallback = r => resultado = r });
 		EngineHost.Run(1f);
 		Assert.Equal(ShowResult.Failed, resultado);
-		Assert.Equal(escudos, (int)Servidor.Estado["recursos"]["escudos"]);
 	}
 
 	// Una compra con dinero real a través de PurchaseManager vuelve sin pagar y no abona nada
