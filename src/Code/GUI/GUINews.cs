@@ -9,7 +9,6 @@ using UnityEngine;
 /// </summary>
 public class GUINews : GUIEstadoBase
 {
-    public UITweener AnimacionVentana;
     public UITable tbNoticias;
     public GameObject PrefabNoticia;
     public GameObject PrefabBanner;

@@ -146,7 +146,6 @@ public class GUIPropiedades : GUIEstadoBase, IScrollCasa
 
     public void OnCasas() { CambiarTipo(ETiposPropiedad.casa); }
     public void OnJardines() { CambiarTipo(ETiposPropiedad.jardin); }
-    public void OnPatios() { CambiarTipo(ETiposPropiedad.patio); }
     public void OnVehiculos() { CambiarTipo(ETiposPropiedad.vehiculo); }
 
     private void CambiarTipo(ETiposPropiedad tipo)
