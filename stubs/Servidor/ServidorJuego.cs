@@ -293,58 +293,11 @@ namespace Servidor
                     Estado["cdn"] = cdn = new JObject();
                 cdn[rutaImagen] = (int)(cdn[rutaImagen] ?? 0) + 1;
             }
-            return PngEnBlanco(16, 16);
+            return PngEnBlanco;
         }
 
-        /// <summary>PNG RGBA de ancho x alto en blanco opaco (más de 8x8: el cliente toma las de 8x8 o menos por el icono por defecto).</summary>
-        public static byte[] PngEnBlanco(int ancho, int alto)
-        {
-            byte[] filas = new byte[alto * (1 + ancho * 4)];
-            for (int y = 0; y < alto; y++)
-                for (int i = 1; i <= ancho * 4; i++)
-                    filas[y * (1 + ancho * 4) + i] = 255; // byte 0 de cada fila: filtro 0
-            MemoryStream datos = new MemoryStream();
-            using (System.IO.Compression.ZLibStream z = new System.IO.Compression.ZLibStream(datos, System.IO.Compression.CompressionLevel.Optimal, true))
-                z.Write(filas, 0, filas.Length);
-            byte[] ihdr = new byte[13];
-            EscribirBE(ihdr, 0, (uint)ancho);
-            EscribirBE(ihdr, 4, (uint)alto);
-            ihdr[8] = 8;  // bits por canal
-            ihdr[9] = 6;  // RGBA
-            MemoryStream png = new MemoryStream();
-            png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, 0, 8);
-            Trozo(png, "IHDR", ihdr);
-            Trozo(png, "IDAT", datos.ToArray());
-            Trozo(png, "IEND", new byte[0]);
-            return png.ToArray();
-        }
-
-        static void Trozo(Stream s, string tipo, byte[] datos)
-        {
-            byte[] cabecera = new byte[8];
-            EscribirBE(cabecera, 0, (uint)datos.Length);
-            Encoding.ASCII.GetBytes(tipo, 0, 4, cabecera, 4);
-            s.Write(cabecera, 0, 8);
-            s.Write(datos, 0, datos.Length);
-            uint crc = 0xFFFFFFFF;
-            for (int i = 4; i < 8 + datos.Length; i++)
-            {
-                crc ^= i < 8 ? cabecera[i] : datos[i - 8];
-                for (int k = 0; k < 8; k++)
-                    crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-            }
-            byte[] fin = new byte[4];
-            EscribirBE(fin, 0, crc ^ 0xFFFFFFFF);
-            s.Write(fin, 0, 4);
-        }
-
-        static void EscribirBE(byte[] b, int i, uint v)
-        {
-            b[i] = (byte)(v >> 24);
-            b[i + 1] = (byte)(v >> 16);
-            b[i + 2] = (byte)(v >> 8);
-            b[i + 3] = (byte)v;
-        }
+        /// <summary>PNG RGBA de 16x16 en blanco opaco (más de 8x8: el cliente toma las de 8x8 o menos por el icono por defecto).</summary>
+        static readonly byte[] PngEnBlanco = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAABAAAAAQCAYAAAAf8/9hAAAAFklEQVR42mP4TyFgGDVg1IBRA4aLAQBdePwurSGpXgAAAABJRU5ErkJggg==");
 
         /// <summary>Servidor de juego: ejecuta el manejador de seccion/task y envuelve la respuesta en el sobre (RespuestaBase).</summary>
         public string Procesar(Dictionary<string, string> campos, Dictionary<string, byte[]> ficheros = null)
