@@ -68,7 +68,7 @@ namespace JsonFx.Json
             return JsonConvert.DeserializeObject(value, type, AjustesJsonFx.Lectura);
         }
 
-        private static JToken Leer(string value)
+        internal static JToken Leer(string value)
         {
             using (var lector = new JsonTextReader(new System.IO.StringReader(value)))
             {
@@ -183,28 +183,31 @@ namespace JsonFx.Json
             throw new NotSupportedException();
         }
 
-        internal static object AValorPlano(JToken token)
+        /// <summary>The JSON value as plain objects; as MiniJSON (Prime31) gives them: Hashtable, ArrayList, numbers as double.</summary>
+        internal static object AValorPlano(JToken token, bool comoMiniJson = false)
         {
             if (token == null)
                 return null;
             switch (token.Type)
             {
                 case JTokenType.Object:
-                    var dic = new Dictionary<string, object>();
+                    IDictionary dic = comoMiniJson ? new Hashtable() : new Dictionary<string, object>();
                     foreach (JProperty p in ((JObject)token).Properties())
-                        dic[p.Name] = AValorPlano(p.Value);
+                        dic[p.Name] = AValorPlano(p.Value, comoMiniJson);
                     return dic;
                 case JTokenType.Array:
                     var arr = (JArray)token;
                     var lista = new object[arr.Count];
                     for (int i = 0; i < arr.Count; i++)
-                        lista[i] = AValorPlano(arr[i]);
-                    return lista;
+                        lista[i] = AValorPlano(arr[i], comoMiniJson);
+                    return comoMiniJson ? new ArrayList(lista) : lista;
                 case JTokenType.Integer:
                     object v = ((JValue)token).Value;
                     if (v is System.Numerics.BigInteger)
                         return (double)(System.Numerics.BigInteger)v;
                     long l = Convert.ToInt64(v);
+                    if (comoMiniJson)
+                        return (double)l;
                     if (l >= int.MinValue && l <= int.MaxValue)
                         return (int)l;
                     return l;
