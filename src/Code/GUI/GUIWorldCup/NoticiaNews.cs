@@ -6,13 +6,13 @@ using System.Collections.Generic;
 /// </summary>
 public class NoticiaNews
 {
-    public string titulo;
-    public string texto;
-    public ImagenCacheable imagen;
-    public string seccion;
-    public string subseccion;
-    public string subseccionextra;
-    public string enlace;
+	public string titulo;
+	public string texto;
+	public ImagenCacheable imagen;
+	public string seccion;
+	public string subseccion;
+	public string subseccionextra;
+	public string enlace;
 }
 
 /// <summary>
@@ -20,8 +20,8 @@ public class NoticiaNews
 /// </summary>
 public class BannerPublicidadNoticias
 {
-    public ImagenCacheable imagen;
-    public string enlace;
+	public ImagenCacheable imagen;
+	public string enlace;
 }
 
 /// <summary>
@@ -29,6 +29,6 @@ public class BannerPublicidadNoticias
 /// </summary>
 public class ListaNoticias
 {
-    public List<NoticiaNews> noticias = new List<NoticiaNews>();
-    public List<BannerPublicidadNoticias> banners = new List<BannerPublicidadNoticias>();
+	public List<NoticiaNews> noticias = new List<NoticiaNews>();
+	public List<BannerPublicidadNoticias> banners = new List<BannerPublicidadNoticias>();
 }

@@ -6,31 +6,31 @@ using System.Collections.Generic;
 /// </summary>
 public class InfoFans
 {
-    public List<Fan> fans = new List<Fan>();
-    public List<PremioFans> premios = new List<PremioFans>();
-    public string codigofan;
-    public string asuntomail;
-    public string cuerpomail;
+	public List<Fan> fans = new List<Fan>();
+	public List<PremioFans> premios = new List<PremioFans>();
+	public string codigofan;
+	public string asuntomail;
+	public string cuerpomail;
 
-    /// <summary>
-    /// Siguiente premio por conseguir: el no entregado que pide menos socios. Null si no queda ninguno.
-    /// </summary>
-    public PremioFans GetProximoPremio()
-    {
-        PremioFans proximo = null;
-        if (premios == null)
-        {
-            return null;
-        }
-        foreach (PremioFans premio in premios)
-        {
-            if (premio.entregado == 0 && (proximo == null || premio.sociosnecesarios < proximo.sociosnecesarios))
-            {
-                proximo = premio;
-            }
-        }
-        return proximo;
-    }
+	/// <summary>
+	/// Siguiente premio por conseguir: el no entregado que pide menos socios. Null si no queda ninguno.
+	/// </summary>
+	public PremioFans GetProximoPremio()
+	{
+		PremioFans proximo = null;
+		if (premios == null)
+		{
+			return null;
+		}
+		foreach (PremioFans premio in premios)
+		{
+			if (premio.entregado == 0 && (proximo == null || premio.sociosnecesarios < proximo.sociosnecesarios))
+			{
+				proximo = premio;
+			}
+		}
+		return proximo;
+	}
 }
 
 /// <summary>
@@ -38,12 +38,12 @@ public class InfoFans
 /// </summary>
 public class PremioFans
 {
-    public int sociosnecesarios;
-    public string descripcion;
-    public ImagenCacheable imagen;
+	public int sociosnecesarios;
+	public string descripcion;
+	public ImagenCacheable imagen;
 
-    /// <summary>Mayor que 0 si ya se ha entregado.</summary>
-    public int entregado;
+	/// <summary>Mayor que 0 si ya se ha entregado.</summary>
+	public int entregado;
 }
 
 /// <summary>
@@ -52,7 +52,7 @@ public class PremioFans
 /// </summary>
 public class ResultadoAgregarFan
 {
-    public Fan nuevofan;
-    public Item objeto;
-    public List<Mision> misionesactualizadas;
+	public Fan nuevofan;
+	public Item objeto;
+	public List<Mision> misionesactualizadas;
 }

@@ -3,7 +3,7 @@
 /// </summary>
 public enum TabsFans
 {
-    MisFans,
-    ConseguirMas,
-    Premios
+	MisFans,
+	ConseguirMas,
+	Premios
 }

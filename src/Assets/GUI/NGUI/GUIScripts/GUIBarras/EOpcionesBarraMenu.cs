@@ -3,12 +3,12 @@
 /// </summary>
 public enum EOpcionesBarraMenu
 {
-    Home,
-    Retos,
-    Carrera,
-    Propiedades,
-    Crafting,
-    Tienda,
-    Opciones,
-    WorldCup
+	Home,
+	Retos,
+	Carrera,
+	Propiedades,
+	Crafting,
+	Tienda,
+	Opciones,
+	WorldCup
 }

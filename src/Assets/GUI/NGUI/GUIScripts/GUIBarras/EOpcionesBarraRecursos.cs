@@ -3,10 +3,10 @@
 /// </summary>
 public enum EOpcionesBarraRecursos
 {
-    Dinero,
-    Escudos,
-    Energia,
-    Tickets,
-    AbrirHabilidades,
-    AbrirSubidaNvl
+	Dinero,
+	Escudos,
+	Energia,
+	Tickets,
+	AbrirHabilidades,
+	AbrirSubidaNvl
 }

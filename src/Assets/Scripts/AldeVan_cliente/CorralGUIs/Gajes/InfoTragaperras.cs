@@ -5,13 +5,13 @@ using System.Collections.Generic;
 /// </summary>
 public enum FigurasTragaperras
 {
-    none,
-    copa,
-    estrella,
-    lingote,
-    matlegendario,
-    matunico,
-    matespecial
+	none,
+	copa,
+	estrella,
+	lingote,
+	matlegendario,
+	matunico,
+	matespecial
 }
 
 /// <summary>
@@ -20,66 +20,66 @@ public enum FigurasTragaperras
 /// </summary>
 public class CombinacionTragaperras
 {
-    public FigurasTragaperras[] figuras = new FigurasTragaperras[0];
-    public int puntos;
-    public bool tiradaGratis;
+	public FigurasTragaperras[] figuras = new FigurasTragaperras[0];
+	public int puntos;
+	public bool tiradaGratis;
 
-    /// <summary>
-    /// True si las figuras sacadas encajan con esta combinación, posición a posición.
-    /// </summary>
-    public bool Coincide(FigurasTragaperras[] sacadas)
-    {
-        if (figuras == null || sacadas == null || figuras.Length == 0 || figuras.Length != sacadas.Length)
-        {
-            return false;
-        }
-        for (int i = 0; i < figuras.Length; i++)
-        {
-            if (figuras[i] != FigurasTragaperras.none && figuras[i] != sacadas[i])
-            {
-                return false;
-            }
-        }
-        return true;
-    }
+	/// <summary>
+	/// True si las figuras sacadas encajan con esta combinación, posición a posición.
+	/// </summary>
+	public bool Coincide(FigurasTragaperras[] sacadas)
+	{
+		if (figuras == null || sacadas == null || figuras.Length == 0 || figuras.Length != sacadas.Length)
+		{
+			return false;
+		}
+		for (int i = 0; i < figuras.Length; i++)
+		{
+			if (figuras[i] != FigurasTragaperras.none && figuras[i] != sacadas[i])
+			{
+				return false;
+			}
+		}
+		return true;
+	}
 
-    /// <summary>Combinación especial de copas: todas las figuras son copas.</summary>
-    public bool IsEspecialCopas()
-    {
-        return IsEspecialCopas(figuras);
-    }
+	/// <summary>Combinación especial de copas: todas las figuras son copas.</summary>
+	public bool IsEspecialCopas()
+	{
+		return IsEspecialCopas(figuras);
+	}
 
-    /// <summary>Combinación especial de estrellas: todas las figuras son estrellas.</summary>
-    public bool IsEspecialEstrellas()
-    {
-        return IsEspecialEstrellas(figuras);
-    }
+	/// <summary>Combinación especial de estrellas: todas las figuras son estrellas.</summary>
+	public bool IsEspecialEstrellas()
+	{
+		return IsEspecialEstrellas(figuras);
+	}
 
-    public static bool IsEspecialCopas(FigurasTragaperras[] figs)
-    {
-        return TodasIguales(figs, FigurasTragaperras.copa);
-    }
+	public static bool IsEspecialCopas(FigurasTragaperras[] figs)
+	{
+		return TodasIguales(figs, FigurasTragaperras.copa);
+	}
 
-    public static bool IsEspecialEstrellas(FigurasTragaperras[] figs)
-    {
-        return TodasIguales(figs, FigurasTragaperras.estrella);
-    }
+	public static bool IsEspecialEstrellas(FigurasTragaperras[] figs)
+	{
+		return TodasIguales(figs, FigurasTragaperras.estrella);
+	}
 
-    static bool TodasIguales(FigurasTragaperras[] figs, FigurasTragaperras figura)
-    {
-        if (figs == null || figs.Length == 0)
-        {
-            return false;
-        }
-        foreach (FigurasTragaperras f in figs)
-        {
-            if (f != figura)
-            {
-                return false;
-            }
-        }
-        return true;
-    }
+	static bool TodasIguales(FigurasTragaperras[] figs, FigurasTragaperras figura)
+	{
+		if (figs == null || figs.Length == 0)
+		{
+			return false;
+		}
+		foreach (FigurasTragaperras f in figs)
+		{
+			if (f != figura)
+			{
+				return false;
+			}
+		}
+		return true;
+	}
 }
 
 /// <summary>
@@ -87,18 +87,18 @@ public class CombinacionTragaperras
 /// </summary>
 public class InfoTragaperras
 {
-    public List<CombinacionTragaperras> listacombinaciones = new List<CombinacionTragaperras>();
-    public int maxTiradasGratis;
+	public List<CombinacionTragaperras> listacombinaciones = new List<CombinacionTragaperras>();
+	public int maxTiradasGratis;
 
-    /// <summary>
-    /// Primera combinación de la lista que encaja con las figuras sacadas, o null si no hay premio.
-    /// </summary>
-    public CombinacionTragaperras IsPremio(FigurasTragaperras[] figuras)
-    {
-        if (listacombinaciones == null)
-        {
-            return null;
-        }
-        return listacombinaciones.Find(comb => comb.Coincide(figuras));
-    }
+	/// <summary>
+	/// Primera combinación de la lista que encaja con las figuras sacadas, o null si no hay premio.
+	/// </summary>
+	public CombinacionTragaperras IsPremio(FigurasTragaperras[] figuras)
+	{
+		if (listacombinaciones == null)
+		{
+			return null;
+		}
+		return listacombinaciones.Find(comb => comb.Coincide(figuras));
+	}
 }

@@ -7,61 +7,61 @@ using UnityEngine;
 /// </summary>
 public class GUIPresentacionEquipo : GUIEstadoBase
 {
-    public UILabel lbNombreJugador;
-    public UILabel lbNombreEquipo;
-    public UILabel lbDivision;
+	public UILabel lbNombreJugador;
+	public UILabel lbNombreEquipo;
+	public UILabel lbDivision;
 
-    /// <summary>Tweens de entrada de los carteles de la presentación.</summary>
-    public GameObject goCarteles;
+	/// <summary>Tweens de entrada de los carteles de la presentación.</summary>
+	public GameObject goCarteles;
 
-    string _nombreJugador;
-    string _nombreEquipo;
-    int _division;
+	string _nombreJugador;
+	string _nombreEquipo;
+	int _division;
 
-    /// <summary>
-    /// Datos de la presentación: quién ficha, por qué equipo y en qué división.
-    /// </summary>
-    public void Setup(string nombreJugador, string nombreEquipo, int division)
-    {
-        _nombreJugador = nombreJugador;
-        _nombreEquipo = nombreEquipo;
-        _division = division;
-        PonerTextos();
-    }
+	/// <summary>
+	/// Datos de la presentación: quién ficha, por qué equipo y en qué división.
+	/// </summary>
+	public void Setup(string nombreJugador, string nombreEquipo, int division)
+	{
+		_nombreJugador = nombreJugador;
+		_nombreEquipo = nombreEquipo;
+		_division = division;
+		PonerTextos();
+	}
 
-    public override void BeginState()
-    {
-        base.BeginState();
-        PonerTextos();
-        if (goCarteles != null)
-        {
-            UtilidadesNGUI.PlayAllTweens(goCarteles, true, true);
-        }
-    }
+	public override void BeginState()
+	{
+		base.BeginState();
+		PonerTextos();
+		if (goCarteles != null)
+		{
+			UtilidadesNGUI.PlayAllTweens(goCarteles, true, true);
+		}
+	}
 
-    void PonerTextos()
-    {
-        if (lbNombreJugador != null)
-        {
-            lbNombreJugador.text = (_nombreJugador ?? string.Empty).ToUpper();
-        }
-        if (lbNombreEquipo != null)
-        {
-            lbNombreEquipo.text = (_nombreEquipo ?? string.Empty).ToUpper();
-        }
-        if (lbDivision != null)
-        {
-            lbDivision.text = string.Format(I18N.GetString("oferta_formato_division"), _division).ToUpper();
-        }
-    }
+	void PonerTextos()
+	{
+		if (lbNombreJugador != null)
+		{
+			lbNombreJugador.text = (_nombreJugador ?? string.Empty).ToUpper();
+		}
+		if (lbNombreEquipo != null)
+		{
+			lbNombreEquipo.text = (_nombreEquipo ?? string.Empty).ToUpper();
+		}
+		if (lbDivision != null)
+		{
+			lbDivision.text = string.Format(I18N.GetString("oferta_formato_division"), _division).ToUpper();
+		}
+	}
 
-    public void OnContinuar()
-    {
-        StateManager.Instance.LoadLevel("Retos");
-    }
+	public void OnContinuar()
+	{
+		StateManager.Instance.LoadLevel("Retos");
+	}
 
-    public override void OnEscape()
-    {
-        OnContinuar();
-    }
+	public override void OnEscape()
+	{
+		OnContinuar();
+	}
 }
