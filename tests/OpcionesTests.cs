@@ -1,7 +1,10 @@
 // Pruebas de la escena Opciones: menú de opciones (enlaces, intersticial), mi cuenta (ajustes, idioma, cuentas, cerrar
 // sesión), soporte, códigos promocionales y "acerca de", entrando por el botón Opciones de la barra de menú.
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -115,6 +118,32 @@ public class OpcionesTests : PruebaJuego
 		Assert.Equal("PROMO CODES", TituloDe("GUICodigosPromocionales"));
 		Assert.Equal("My account", TituloDe("GUIMiCuenta"));
 	}
+
+	// Cada clave que src/ y la tabla de escenas leen como texto (I18N, UII18N, GetMensaje) tiene texto en español y, tras
+	// cambiar de idioma, en inglés
+	[Fact]
+	public void CadaTextoQueLeeElJuegoEstaEnEspanolYEnIngles()
+	{
+		Regex llamada = new Regex(@"(?<!PlayerPrefs\.)\b(GetString|GetStringCap|ExisteCadena|GetMensaje|Titulo)\s*\((?<a>(?:[^()]|(?<o>\()|(?<-o>\)))*)\)");
+		Regex literal = new Regex(@"(?<!\+\s*)""([A-Za-z0-9_ ]+)""(?!\s*\+)");
+		string raiz = Path.GetDirectoryName(Carpeta());
+		var claves = Directory.GetFiles(raiz + "/src", "*.cs", SearchOption.AllDirectories).Concat(Directory.GetFiles(raiz + "/example", "Escenas*.cs"))
+			.SelectMany(f => llamada.Matches(File.ReadAllText(f)))
+			.SelectMany(m => literal.Matches(m.Groups["a"].Value).Select(l => (mensaje: m.Groups[1].Value == "GetMensaje", clave: l.Groups[1].Value)))
+			.Distinct().ToList();
+		IEnumerable<string> SinTexto() => claves.Where(c => c.mensaje ? !Config.Localizacion.mensajes.ContainsKey(c.clave) : !I18N.ExisteCadena(c.clave)).Select(c => c.clave);
+
+		EntrarEnOpciones();
+		Pulsar("OnMiCuenta");
+		Assert.True(claves.Count > 250);
+		Assert.Empty(SinTexto());
+		Pulsar("OnAbrirSelectorIdiomas");
+		Pulsar("OnClick", "English");
+		Assert.Equal("en", Config.Localizacion.idioma);
+		Assert.Empty(SinTexto());
+	}
+
+	static string Carpeta([CallerFilePath] string fichero = "") { return Path.GetDirectoryName(fichero); }
 
 	/// <summary>El título (etiqueta con UII18N) del estado, esté activo o no.</summary>
 	static string TituloDe(string estado)

@@ -265,7 +265,7 @@ public class PopupsTests : PruebaJuego
 		DatosJugador.ActualizarRecursos();
 		Esperar(() => Escena == "FatalError");
 		EngineHost.Run(0.2f);
-		Assert.Contains("ANOTHER DEVICE", TextoError);
+		Assert.Contains("otro dispositivo", TextoError);
 		Assert.False(PlayerPrefs.HasKey("BeALegend.StatusCode"));
 	}
 
