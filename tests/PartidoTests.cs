@@ -45,6 +45,16 @@ public class PartidoTests : PruebaJuego
 	}
 
 
+	/// <summary>Un partido de cuatro jugadas sin especiales ni balón a la olla contra un rival de esa habilidad.</summary>
+	void PartidoDeCuatroJugadas(int habilidadRival)
+	{
+		ReglasPartido["acciones"] = 4;
+		ReglasPartido["especiales"] = new JArray();
+		ReglasPartido["probabilidadolla"] = 0;
+		foreach (string h in new[] { "ataque", "defensa", "velocidad", "tecnica" })
+			Servidor.Estado["rivales"][0]["habilidades"][h] = habilidadRival;
+	}
+
 	// Un reto jugado por sus eventos (seis jugadas, falta, córner y penalti) acaba en un resultado que el servidor
 	// acepta y da su premio; la pantalla del resultado lo enseña y al seguir se vuelve al menú de retos
 	[Fact]
@@ -128,11 +138,7 @@ public class PartidoTests : PruebaJuego
 	[InlineData(99)]
 	public void JugadaGanadaSiNoQuedaPorDebajoDelRival(int habilidadRival)
 	{
-		ReglasPartido["acciones"] = 4;
-		ReglasPartido["especiales"] = new JArray();
-		ReglasPartido["probabilidadolla"] = 0;
-		foreach (string h in new[] { "ataque", "defensa", "velocidad", "tecnica" })
-			Servidor.Estado["rivales"][0]["habilidades"][h] = habilidadRival;
+		PartidoDeCuatroJugadas(habilidadRival);
 		EmpezarReto(1);
 		JugarHastaElFinal(true);
 
@@ -142,6 +148,28 @@ public class PartidoTests : PruebaJuego
 		Assert.Equal(gana ? 0 : 4, d.perdidas);
 		Assert.Equal(0, gana ? d.golescontra : d.golesfavor);
 		Assert.NotNull(Retos.ResultadoPartido);
+	}
+
+	// Subida de nivel: la fama del reto ganado sube al nivel 3; el resultado lo celebra (nivel y escudos ganados) y, al
+	// seguir hasta el menú de retos, no vuelve a salir
+	[Fact]
+	public void RetoGanadoCelebraLaSubidaDeNivel()
+	{
+		Recursos["fama"] = 240;
+		PartidoDeCuatroJugadas(1);
+		EmpezarReto(1);
+		JugarHastaElFinal(true);
+		Esperar(() => TextoEn("MensajeSubidaNivel", "LabelNivel") == "NIVEL 3");
+		Assert.Equal("+5", TextoEn("MensajeSubidaNivel", "escudosText"));
+		Assert.Equal(30, (int)Recursos["escudos"]);
+
+		Orden("pulsar OnCerrar MensajeSubidaNivel");
+		Orden("pulsar GoContinuar");
+		Esperar(() => Example.Consola.Buscar("MensajeRecompensas/pMain/btnAceptar") != null);
+		Orden("pulsar OnAceptarRecompensa MensajeRecompensas");
+		Esperar(() => Escena == "Retos" && Estado == "GUIRetos", 30f);
+		EngineHost.Run(1f);
+		Assert.Null(Example.Consola.Buscar("MensajeSubidaNivel/pMain"));
 	}
 
 	// El jefe de la carrera (como lo abre la ciudad): ganado, el resultado va a carrera/setTrabajoFinal y los extras

@@ -52,6 +52,12 @@ public class GUIEstadoBase : GameState
     public override void EndState()
     {
         base.EndState();
+        // La subida de nivel que ha traído el servidor (se lee una sola vez) se celebra en la pantalla siguiente
+        Jugador_Recursos recursos = DatosJugador.Jugador.recursos;
+        if (recursos.LevelUpFlag)
+        {
+            ColaMensajes.EncolarMensajeSubidaNvl(recursos.coinsearned, recursos.newobjects);
+        }
     }
 
     public override void OnEscape()
