@@ -160,7 +160,7 @@ public class HomeTests : PruebaJuego
 	}
 
 	// Bonus diario: con el de hoy pendiente la home abre el calendario; el premio de hoy ya está dado en el servidor,
-	// "Recoger" lo destapa y el día queda sellado; cerrar vuelve a la home
+	// "Recoger" lo destapa y el día queda sellado; cerrar vuelve a la home, con el aviso del correo puesto
 	[Fact]
 	public void BonusDiarioDaElPremioDeHoy()
 	{
@@ -176,6 +176,7 @@ public class HomeTests : PruebaJuego
 		Pulsar("OnCerrar");
 		Assert.Equal("GUIPrincipal", Estado);
 		Assert.Equal((creditos + 100).ToString(), Texto("lbDinero"));
+		Assert.Equal("4", Texto("lbBurbuja"));
 	}
 
 	// Regalo en casa: cada regalo pendiente es un paquete con su HUD; tocarlo lo abre, el servidor lo da (créditos) y

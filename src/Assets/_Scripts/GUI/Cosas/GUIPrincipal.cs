@@ -75,6 +75,17 @@ public class GUIPrincipal : GUIEstadoBase
         }
     }
 
+    public override void EndState()
+    {
+        base.EndState();
+        // El efecto del buzón se corta al salir de la home (p. ej. al bonus diario): el aviso queda con la cuenta, sin animar
+        if (EfectosMail != null && _mensajesMostrados >= 0)
+        {
+            EfectosMail.PararParpadeo();
+            EfectosMail.AjustarSinAnimar(_mensajesMostrados);
+        }
+    }
+
     public override void Update()
     {
         base.Update();
