@@ -19,7 +19,8 @@ public class Jugador
 	public Equipamiento equipamiento;
 	public Inventario inventario;
 	public IndiceCrafting recetario;
-	public Tienda tienda;
+	/// <summary>Empieza vacía (sin packs) hasta que llegan los de la tienda; la oferta de la home la recorre al entrar.</summary>
+	public Tienda tienda = new Tienda { packs = new System.Collections.Generic.List<PackTienda>() };
 
 	public Carrera carrera;
 	public Liga liga;
