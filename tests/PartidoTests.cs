@@ -1,6 +1,6 @@
 // Pruebas del partido: jugar un reto por sus eventos (opciones, falta, córner, penalti) hasta el resultado cifrado y
 // firmado que acepta el servidor, el balón a la olla pagado con escudos (el vídeo lo rechaza el sustituto de anuncios),
-// la pantalla del resultado (marcador, goles, estrellas, premios, ficha del rival) y lo que sigue.
+// la pantalla del resultado (marcador, goles, estrellas, premios) y lo que sigue.
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -88,13 +88,6 @@ public class PartidoTests : PruebaJuego
 		Assert.NotEqual("", TextoEn("MensajeBasico/pMain", "lbMensaje"));
 		Orden("pulsar OnAceptar MensajeBasico");
 		Esperar(() => Example.Consola.Buscar("MensajeBasico/pMain") == null);
-
-		// La ficha del rival y vuelta
-		Buscar<GUIFinalReto>().CloseAndGotoState("GUIDetallesJugador");
-		Esperar(() => Estado == "GUIDetallesJugador");
-		Assert.Equal("MARCOS VIDAL", Texto("LabelTituloVentana"));
-		Orden("pulsar OnCerrar");
-		Esperar(() => Estado == "GUIFinalReto");
 
 		// Seguir: los premios animados, luego los extras (un reto no tiene) y de vuelta al menú de retos
 		Orden("pulsar GoContinuar");

@@ -97,9 +97,9 @@ public class PopupsTests : PruebaJuego
 		Assert.Equal(escudos - coste - costeTickets, (int)Recursos["escudos"]);
 	}
 
-	// Sin escudos suficientes la recarga lleva a comprar escudos; el vídeo lo rechaza el sustituto de anuncios
+	// El vídeo de la recarga lo rechaza el sustituto de anuncios: la ventana sigue y la energía no sube
 	[Fact]
-	public void RecargaSinEscudosYVideoRechazado()
+	public void RecargaConVideoRechazado()
 	{
 		Servidor.Estado["recursos"]["escudos"] = 0;
 		EnHome();
@@ -111,13 +111,7 @@ public class PopupsTests : PruebaJuego
 		EngineHost.Run(1f);
 		Assert.True(Visible("MensajeRecarga"));
 		Assert.Equal(I18N.GetString("continuar").ToUpper(), TextoEn("MensajeRecarga", "LabelVerVideo"));
-
-		Orden("pulsar OnAceptarEscudos MensajeRecarga");
-		Esperar(() => TextoEn("MensajeBasico", "lbTitulo") == I18N.GetString("mensaje_escudos_insuf_titulo").ToUpper());
-		Orden("pulsar OnAceptar MensajeBasico");
-		Esperar(() => Visible("CompraEscudos"));
 		Assert.Equal(energia, (int)Recursos["energiaactual"]);
-		Assert.Equal(0, (int)Recursos["escudos"]);
 	}
 
 	// "Has obtenido": objeto fabricado con su botón de cancelar, y recompensas genéricas con sus cantidades

@@ -34,21 +34,6 @@ public class GUIEstadoBase : GameState
         _pnFullScreen = StateManager.BuscarPanelesFullscreen();
     }
 
-    public override void Start()
-    {
-        base.Start();
-    }
-
-    public override void Update()
-    {
-        base.Update();
-    }
-
-    public override void BeginState()
-    {
-        base.BeginState();
-    }
-
     public override void EndState()
     {
         base.EndState();
@@ -58,11 +43,6 @@ public class GUIEstadoBase : GameState
         {
             ColaMensajes.EncolarMensajeSubidaNvl(recursos.coinsearned, recursos.newobjects);
         }
-    }
-
-    public override void OnEscape()
-    {
-        base.OnEscape();
     }
 
     /// <summary>

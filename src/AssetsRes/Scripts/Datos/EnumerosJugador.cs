@@ -6,12 +6,12 @@
 /// </summary>
 public enum EInventarioSlot
 {
-	Camiseta = 1,
-	Pantalon = 2,
-	Medias = 3,
-	Botas = 4,
-	Amuleto = 5,
-	Balon = 6
+    Camiseta = 1,
+    Pantalon = 2,
+    Medias = 3,
+    Botas = 4,
+    Amuleto = 5,
+    Balon = 6
 }
 
 /// <summary>
@@ -19,13 +19,13 @@ public enum EInventarioSlot
 /// </summary>
 public enum EPosicionesCamaraJugador
 {
-	General = 0,
-	Camiseta = 1,
-	Pantalon = 2,
-	Medias = 3,
-	Botas = 4,
-	Amuleto = 5,
-	Balon = 6
+    General = 0,
+    Camiseta = 1,
+    Pantalon = 2,
+    Medias = 3,
+    Botas = 4,
+    Amuleto = 5,
+    Balon = 6
 }
 
 /// <summary>
@@ -33,11 +33,11 @@ public enum EPosicionesCamaraJugador
 /// </summary>
 public enum EJugadorCaracteristicas
 {
-	Ataque,
-	Defensa,
-	Tecnica,
-	Velocidad,
-	Moral
+    Ataque,
+    Defensa,
+    Tecnica,
+    Velocidad,
+    Moral
 }
 
 /// <summary>
@@ -45,15 +45,15 @@ public enum EJugadorCaracteristicas
 /// </summary>
 public enum EJugadorPosiciones
 {
-	Portero = 1,
-	DefensaLateralDerecho = 2,
-	DefensaCentralDerecho = 3,
-	DefensaCentralIzquierdo = 4,
-	DefensaLateralIzquierdo = 5,
-	CentrocampistaMedioDerecho = 6,
-	CentrocampistaMedioDefensivo = 7,
-	CentrocampistaMedioCentro = 8,
-	CentrocampistaMedioIzquierdo = 9,
-	Delantero = 10,
-	SegundoDelantero = 11
+    Portero = 1,
+    DefensaLateralDerecho = 2,
+    DefensaCentralDerecho = 3,
+    DefensaCentralIzquierdo = 4,
+    DefensaLateralIzquierdo = 5,
+    CentrocampistaMedioDerecho = 6,
+    CentrocampistaMedioDefensivo = 7,
+    CentrocampistaMedioCentro = 8,
+    CentrocampistaMedioIzquierdo = 9,
+    Delantero = 10,
+    SegundoDelantero = 11
 }

@@ -7,39 +7,39 @@ using System.Collections.Generic;
 /// </summary>
 public class Incremento
 {
-	public int ataque;
-	public int defensa;
-	public int tecnica;
-	public int velocidad;
-	public int moral;
+    public int ataque;
+    public int defensa;
+    public int tecnica;
+    public int velocidad;
+    public int moral;
 
-	/// <summary>
-	/// Devuelve el incremento número <paramref name="indice"/> (desde 0) de entre los que no son cero,
-	/// en el orden ataque, defensa, técnica, velocidad, moral; o null si no hay tantos.
-	/// </summary>
-	public DatoIncremento GetIncremento(int indice)
-	{
-		List<DatoIncremento> lista = new List<DatoIncremento>();
-		Anyadir(lista, EJugadorCaracteristicas.Ataque, ataque);
-		Anyadir(lista, EJugadorCaracteristicas.Defensa, defensa);
-		Anyadir(lista, EJugadorCaracteristicas.Tecnica, tecnica);
-		Anyadir(lista, EJugadorCaracteristicas.Velocidad, velocidad);
-		Anyadir(lista, EJugadorCaracteristicas.Moral, moral);
+    /// <summary>
+    /// Devuelve el incremento número <paramref name="indice"/> (desde 0) de entre los que no son cero,
+    /// en el orden ataque, defensa, técnica, velocidad, moral; o null si no hay tantos.
+    /// </summary>
+    public DatoIncremento GetIncremento(int indice)
+    {
+        List<DatoIncremento> lista = new List<DatoIncremento>();
+        Anyadir(lista, EJugadorCaracteristicas.Ataque, ataque);
+        Anyadir(lista, EJugadorCaracteristicas.Defensa, defensa);
+        Anyadir(lista, EJugadorCaracteristicas.Tecnica, tecnica);
+        Anyadir(lista, EJugadorCaracteristicas.Velocidad, velocidad);
+        Anyadir(lista, EJugadorCaracteristicas.Moral, moral);
 
-		if (indice < 0 || indice >= lista.Count)
-		{
-			return null;
-		}
-		return lista[indice];
-	}
+        if (indice < 0 || indice >= lista.Count)
+        {
+            return null;
+        }
+        return lista[indice];
+    }
 
-	static void Anyadir(List<DatoIncremento> lista, EJugadorCaracteristicas atributo, int mejora)
-	{
-		if (mejora != 0)
-		{
-			lista.Add(new DatoIncremento { Atributo = atributo, Mejora = mejora });
-		}
-	}
+    static void Anyadir(List<DatoIncremento> lista, EJugadorCaracteristicas atributo, int mejora)
+    {
+        if (mejora != 0)
+        {
+            lista.Add(new DatoIncremento { Atributo = atributo, Mejora = mejora });
+        }
+    }
 }
 
 /// <summary>
@@ -47,6 +47,6 @@ public class Incremento
 /// </summary>
 public class DatoIncremento
 {
-	public EJugadorCaracteristicas Atributo;
-	public int Mejora;
+    public EJugadorCaracteristicas Atributo;
+    public int Mejora;
 }

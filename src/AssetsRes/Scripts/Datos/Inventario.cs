@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 public class Inventario
 {
-	public List<MaterialInventario> items = new List<MaterialInventario>();
+    public List<MaterialInventario> items = new List<MaterialInventario>();
 }
 
 /// <summary>
@@ -23,15 +23,15 @@ public class InventarioEnEspera : Inventario
 /// </summary>
 public class MaterialInventario
 {
-	/// <summary>Posición del material en el inventario.</summary>
-	public int id;
-	/// <summary>Identificador del tipo de material.</summary>
-	public int iditem;
-	public string nombre;
-	public ImagenCacheable imagen;
-	public int cantidad;
-	/// <summary>Unidades que tiene el jugador (en las recetas).</summary>
-	public int disponibles;
-	/// <summary>Valor del material (para calcular su coste en escudos).</summary>
-	public float vo;
+    /// <summary>Posición del material en el inventario.</summary>
+    public int id;
+    /// <summary>Identificador del tipo de material.</summary>
+    public int iditem;
+    public string nombre;
+    public ImagenCacheable imagen;
+    public int cantidad;
+    /// <summary>Unidades que tiene el jugador (en las recetas).</summary>
+    public int disponibles;
+    /// <summary>Valor del material (para calcular su coste en escudos).</summary>
+    public float vo;
 }

@@ -5,9 +5,9 @@
 /// </summary>
 public class Jugador_Fisico
 {
-	public int cabeza;
-	public int pelo;
-	public int piel;
-	public int colorpelo;
-	public int barba;
+    public int cabeza;
+    public int pelo;
+    public int piel;
+    public int colorpelo;
+    public int barba;
 }

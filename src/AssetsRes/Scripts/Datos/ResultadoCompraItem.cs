@@ -5,5 +5,5 @@
 /// </summary>
 public class ResultadoCompraItem
 {
-	public Item objeto;
+    public Item objeto;
 }

@@ -96,13 +96,6 @@ public class GUIPrincipal : GUIEstadoBase
             ActualizarTextos();
             ColocarRegalos();
         }
-
-        // Los mensajes de misiones, consejos y ofertas se muestran en la home cuando no hay otro mensaje
-        if (pnFullScreen != null && !pnFullScreen.IsMostrandoMensaje() && !ColaMensajes.TieneMensajesPendientes()
-            && ColaMensajes.TieneMensajesPendientesMisiones())
-        {
-            pnFullScreen.MostrarMensaje(ColaMensajes.GetSiguienteErrorMisiones());
-        }
     }
 
     void ActualizarTextos()
@@ -233,11 +226,6 @@ public class GUIPrincipal : GUIEstadoBase
     public void OnPhotos()
     {
         StateManager.Instance.currentState = "GUIPhotos";
-    }
-
-    public void OnDailyBonus()
-    {
-        StateManager.Instance.currentState = "GUIDailyBonus";
     }
 
     public void OnFans()
