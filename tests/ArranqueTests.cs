@@ -39,4 +39,15 @@ public class ArranqueTests : PruebaJuego
 		Esperar(() => Escena == "FatalError");
 		Assert.Equal(-8, PlayerPrefs.GetInt("BeALegend.StatusCode"));
 	}
+
+	// Un usuario bloqueado (el "status" de los datos del servidor) vuelve al Preloader, que con ese código lleva a FatalError
+	[Fact]
+	public void UnUsuarioBloqueadoVuelveAlPreloaderYAcabaEnFatalError()
+	{
+		Servidor.Estado["dailybonus"]["ultimo"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		Arrancar();
+		Servidor.Estado["status"] = (int)ComunRed.ServerStatusCode.USER_BLOCKED;
+		Orden("pulsar OnFans");
+		Esperar(() => Escena == "FatalError" && Texto("lbMensaje").StartsWith("SERVER CONNECTION LOST"));
+	}
 }

@@ -83,10 +83,10 @@ namespace Servidor
         /// <summary>Estado del jugador (y de la cuenta, la configuración y el catálogo). Bloquear con <see cref="Cerrojo"/> si se toca con el servidor en marcha.</summary>
         public JObject Estado { get; private set; }
         public object Cerrojo { get { return cerrojo; } }
-        /// <summary>ServerStatusCode a contestar en todos los sobres (0 normalmente).</summary>
-        public int StatusForzado { get; set; }
-        /// <summary>1 normalmente; 0 = servidor cerrado por mantenimiento.</summary>
-        public int OpenForzado { get; set; } = 1;
+        /// <summary>ServerStatusCode a contestar en todos los sobres (0 normalmente): "status" de los datos.</summary>
+        public int StatusForzado { get { return (int?)Estado["status"] ?? 0; } set { Estado["status"] = value; } }
+        /// <summary>1 normalmente; 0 = servidor cerrado por mantenimiento: "open" de los datos.</summary>
+        public int OpenForzado { get { return (int?)Estado["open"] ?? 1; } set { Estado["open"] = value; } }
         public int Puerto { get { return puerto; } }
         public string UrlBase { get { return "http://127.0.0.1:" + puerto + "/"; } }
         /// <summary>URL del master server (el cliente le añade "/index.php").</summary>
@@ -184,7 +184,6 @@ namespace Servidor
             escucha = null;
             if (h != null)
             {
-                try { h.Stop(); } catch (Exception) { }
                 h.Close();
             }
             if (hilo != null && hilo != Thread.CurrentThread)
