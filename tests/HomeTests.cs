@@ -91,7 +91,7 @@ public class HomeTests : PruebaJuego
 	}
 
 	// Recargas de amigos: la pestaña sale primero si hay; marcar una fila y "marcar todas", aceptar: la solicitud se
-	// atiende y la entrega suma su ticket; la lista queda vacía en el cliente y en el servidor
+	// atiende y la entrega suma su ticket, con el aviso del servidor; la lista queda vacía en el cliente y en el servidor
 	[Fact]
 	public void RecargasDeAmigosSeMarcanYSeAceptan()
 	{
@@ -106,6 +106,7 @@ public class HomeTests : PruebaJuego
 		Assert.True(Buscar<MensajeMailController>("r2").cbAceptarSolicitud.isChecked);
 
 		Pulsar("OnAceptarRecargas");
+		Assert.Equal("Recargas enviadas a tus amigos: 1. Recogidas de ellos: 1.", Buscar<GUIMensajeBasico>().widgetsMensajes.lbMensaje.text);
 		Assert.Empty((JArray)Datos["mensajesrecarga"]);
 		Assert.Equal(tickets + 1, (int)Datos["recursos"]["ticketsactual"]);
 		Assert.Empty(Filas("gListadoMails"));

@@ -140,7 +140,7 @@ public class OpcionesTests : PruebaJuego
 	}
 
 	// Enlazar cuentas: Facebook no inicia sesión (el sustituto lo rechaza) y sigue sin enlazar; un email mal escrito da
-	// el aviso del juego y uno bueno queda como credencial en la cuenta
+	// el aviso del juego y uno bueno queda como credencial en la cuenta, con el aviso del servidor
 	[Fact]
 	public void EnlazarCuentasFacebookRechazadoYEmail()
 	{
@@ -159,6 +159,7 @@ public class OpcionesTests : PruebaJuego
 		Orden("escribir tbEmailNuevo dani@example.com");
 		Pulsar("OnAgregarEmail");
 		Esperar(() => Config.Cuenta.GetCredencialData(Config.DatosCuenta.CredencialesConocidas.email) != null);
+		Assert.Equal("Tu email ya está enlazado a tu jugador.", Mensaje);
 		Assert.Contains(Estado_["cuenta"]["credenciales"], c => (string)c["plataforma"] == "email" && (string)c["id"] == "dani@example.com");
 	}
 

@@ -100,11 +100,13 @@ namespace Servidor
             HashSet<string> recogidas = Ids(p.Texto("recogidas"));
             JArray l = Reglas.Lista(p.Estado, "mensajesrecarga");
             Reglas.Recursos(p.Estado, p.Ahora);
+            int enviadas = 0, recogidasHechas = 0;
             foreach (JObject m in l.OfType<JObject>().ToList())
             {
                 string id = (string)m["id"];
                 if (recogidas.Contains(id))
                 {
+                    recogidasHechas++;
                     int tipo = (int?)m["tipo"] ?? 0;
                     if (tipo == 1)
                         Reglas.Sumar(p.Estado, "ticketsactual", 1);
@@ -114,9 +116,12 @@ namespace Servidor
                 }
                 else if (solicitudes.Contains(id))
                 {
+                    enviadas++;
                     m.Remove();
                 }
             }
+            p.Aviso("recargas_atendidas");
+            p.AvisoMensaje = string.Format(p.AvisoMensaje, enviadas, recogidasHechas);
             return null;
         }
 

@@ -208,6 +208,7 @@ namespace Servidor
             cred["id"] = id;
             cred["validado"] = true;
             cred["recompensapendiente"] = false;
+            p.Aviso("enlazar_" + plataforma);
             return cred.DeepClone();
         }
 
