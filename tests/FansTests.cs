@@ -143,6 +143,23 @@ public class FansTests : PruebaJuego
 		Assert.Equal(3, DatosJugador.Jugador.fans.fans.Count);
 	}
 
+	// Agregar un fan avanza la misión de conseguir fans: la lista de misiones de la home enseña su progreso nuevo
+	[Fact]
+	public void AgregarUnFanAvanzaSuMision()
+	{
+		((JArray)Servidor.Estado["misiones"]).Add(new JObject { ["id"] = 4, ["titulo"] = "Popular", ["texto"] = "Consigue 2 fans.", ["objetivo"] = "agregarfan", ["cantidad"] = 2, ["estado"] = "activa" });
+		EnFans();
+		Orden("pulsar OnCambiarMasFans");
+		Orden("escribir tbAgregable BALF-3XPL");
+		Orden("pulsar OnAgregar MasFans");
+		Esperar(() => Visible("MensajeObtencion"));
+		Orden("pulsar OnAceptar MensajeObtencion");
+		Orden("pulsar OnCerrar");
+		Orden("pulsar OnMisiones");
+		Esperar(() => Buscar<MisionListada>("4") != null);
+		Assert.Equal("Consigue 2 fans. (1/2)", Buscar<MisionListada>("4").widgets.lbTexto.text);
+	}
+
 	// Premios: una fila por premio con el progreso según los fans que se tienen (2 de 3, 2 de 10)
 	[Fact]
 	public void PremiosConSuProgreso()

@@ -122,13 +122,12 @@ namespace Servidor
                 }
             }
             r["finfabricacion"] = p.Ahora + SegundosFabricacion(p, r);
-            Reglas.AvanzarMisiones(p.Estado, "fabricarobjeto");
             return new JObject
             {
                 ["recetario"] = Indice(p),
                 ["inventario"] = AreaEquipacion.Inventario(p),
                 ["nocaben"] = 0,
-                ["misionesactualizadas"] = new JArray()
+                ["misionesactualizadas"] = Reglas.AvanzarMisiones(p.Estado, "fabricarobjeto")
             };
         }
 

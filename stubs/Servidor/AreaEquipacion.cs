@@ -113,7 +113,7 @@ namespace Servidor
             JObject o = ObjetoPedido(p);
             Reglas.Gastar(p, "creditos", CosteReparar(p, o), Reglas.SinDinero, "sin_dinero");
             o["duracionactual"] = o["duracionmaxima"];
-            return new JObject { ["misionesactualizadas"] = new JArray() };
+            return new JObject { ["misionesactualizadas"] = Reglas.AvanzarMisiones(p.Estado, "repararobjeto") };
         }
 
         static JToken SetRepararTodo(Peticion p)
@@ -122,7 +122,7 @@ namespace Servidor
             Reglas.Gastar(p, "creditos", coste, Reglas.SinDinero, "sin_dinero");
             foreach (JObject o in Objetos(p).OfType<JObject>())
                 o["duracionactual"] = o["duracionmaxima"];
-            return new JObject { ["misionesactualizadas"] = new JArray() };
+            return new JObject { ["misionesactualizadas"] = Reglas.AvanzarMisiones(p.Estado, "repararobjeto") };
         }
 
         #region Inventario

@@ -1,5 +1,6 @@
 // Stand-in for the game's server: missions (misionesgame/*): the calls of UtilidadesRedMisiones.
 // Each mission in the state has an objective ("objetivo", "cantidad") that the other areas advance.
+using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -13,16 +14,17 @@ namespace Servidor
             s.Registrar("misionesgame/getEstadoMision", EstadoMision);
         }
 
-        /// <summary>Mision como la lee el cliente (sin los campos del servidor).</summary>
-        static JObject ParaCliente(JObject m)
+        /// <summary>Mision como la lee el cliente (sin los campos del servidor); el texto de las de varias veces lleva el progreso.</summary>
+        public static JObject ParaCliente(JObject m)
         {
+            int cantidad = (int?)m["cantidad"] ?? 1;
             return new JObject
             {
                 ["id"] = m["id"],
                 ["nueva"] = m["nueva"] ?? false,
                 ["novolverhome"] = m["novolverhome"] ?? false,
                 ["titulo"] = m["titulo"],
-                ["texto"] = m["texto"],
+                ["texto"] = cantidad > 1 ? m["texto"] + " (" + Math.Min((int?)m["progreso"] ?? 0, cantidad) + "/" + cantidad + ")" : m["texto"],
                 ["recompensa"] = m["recompensa"]?.DeepClone(),
                 ["seccion"] = m["seccion"],
                 ["subseccion"] = m["subseccion"]

@@ -85,8 +85,9 @@ namespace Servidor
         {
             JObject r = RivalPedido(p);
             Reglas.Gastar(p, "ticketsactual", Reglas.Config(p.Estado, "costeticketsretos", 1), SinTickets, "sin_tickets");
-            Reglas.AvanzarMisiones(p.Estado, "jugarreto");
-            return NuevoPartido(p, "reto", r, null);
+            JObject partido = NuevoPartido(p, "reto", r, null);
+            partido["misionesactualizadas"] = Reglas.AvanzarMisiones(p.Estado, "jugarreto");
+            return partido;
         }
 
         /// <summary>Resuelve el reto: la recompensa sale del marcador firmado. Un reto ganado suma una victoria a los torneos abiertos.</summary>
@@ -273,15 +274,15 @@ namespace Servidor
             int creditos = (int)(((int?)rp["creditos" + caso] ?? 0) * factor) + r.GolesFavor * ((int?)rp["creditosgol"] ?? 0);
             int fama = (int)(((int?)rp["fama" + caso] ?? 0) * factor);
             Reglas.DarRecompensa(p, new JObject { ["creditos"] = creditos, ["fama"] = fama });
-            Reglas.AvanzarMisiones(p.Estado, "jugarpartido");
+            JArray misiones = Reglas.AvanzarMisiones(p.Estado, "jugarpartido");
             if (r.Gana)
-                Reglas.AvanzarMisiones(p.Estado, "ganarpartido");
+                misiones.Merge(Reglas.AvanzarMisiones(p.Estado, "ganarpartido"));
             return new JObject
             {
                 ["creditos"] = creditos,
                 ["fama"] = fama,
                 ["nivel"] = Reglas.Recursos(p.Estado, p.Ahora)["nivel"],
-                ["misionesactualizadas"] = new JArray(),
+                ["misionesactualizadas"] = misiones,
                 ["nuevashabilidades"] = null
             };
         }

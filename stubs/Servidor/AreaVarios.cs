@@ -154,9 +154,8 @@ namespace Servidor
                 if (premio["objeto"] is JObject plantilla)
                     objeto = AreaEquipacion.AnadirObjeto(p, plantilla);
             }
-            Reglas.AvanzarMisiones(p.Estado, "agregarfan");
             p.Aviso("fan_agregado");
-            return new JObject { ["nuevofan"] = fan.DeepClone(), ["objeto"] = objeto?.DeepClone(), ["misionesactualizadas"] = new JArray() };
+            return new JObject { ["nuevofan"] = fan.DeepClone(), ["objeto"] = objeto?.DeepClone(), ["misionesactualizadas"] = Reglas.AvanzarMisiones(p.Estado, "agregarfan") };
         }
 
         static JToken Invitar(Peticion p)

@@ -267,9 +267,11 @@ namespace Servidor
         #endregion
 
         #region Misiones
-        /// <summary>Avanza las misiones activas cuyo objetivo es el dado; las que llegan a su cantidad quedan acabadas.</summary>
-        public static void AvanzarMisiones(JObject estado, string objetivo, int cantidad = 1)
+        /// <summary>Avanza las misiones activas cuyo objetivo es el dado; las que llegan a su cantidad quedan acabadas.
+        /// Devuelve las que han avanzado como las lee el cliente (misionesactualizadas).</summary>
+        public static JArray AvanzarMisiones(JObject estado, string objetivo, int cantidad = 1)
         {
+            JArray avanzadas = new JArray();
             foreach (JObject m in Lista(estado, "misiones").OfType<JObject>())
             {
                 if ((string)m["objetivo"] != objetivo || (string)m["estado"] != "activa")
@@ -278,7 +280,9 @@ namespace Servidor
                 m["progreso"] = progreso;
                 if (progreso >= ((int?)m["cantidad"] ?? 1))
                     m["estado"] = "acabada";
+                avanzadas.Add(AreaMisiones.ParaCliente(m));
             }
+            return avanzadas;
         }
 
         public static bool HayMisionesAcabadas(JObject estado)
