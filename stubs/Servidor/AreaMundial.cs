@@ -377,7 +377,8 @@ namespace Servidor
             int[] c = CruceMio(m, ronda);
             int idmatch = IdPartido(m, ronda, c[0]);
             JObject hechas = Reglas.Objeto(m, "acciones");
-            if (((int?)hechas[idmatch.ToString()] ?? 0) >= ((int?)m["accionespartido"] ?? 5))
+            int hecha = (int?)hechas[idmatch.ToString()] ?? 0;
+            if (hecha >= ((int?)m["accionespartido"] ?? 5))
                 throw new ErrorJuego(2, "Ya has jugado todas tus jugadas de este partido");
             Reglas.Gastar(p, "ticketsactual", (int?)m["ticketsaccion"] ?? 0, AreaRetos.SinTickets, "sin_tickets");
             int idRival = c[0] == (int)m["teamid"] ? c[1] : c[0];
@@ -385,6 +386,11 @@ namespace Servidor
             JArray jugadas = p.Estado["config"]?["jugadas"] as JArray ?? new JArray();
             JObject hab = Reglas.Objeto(p.Estado, "habilidades");
             m["accionencurso"] = new JObject { ["idmatch"] = idmatch, ["idrival"] = idRival };
+            // El minuto es lo jugado de la ronda; la zona y las jugadas cambian con cada jugada; el texto, con el marcador
+            JObject info = MatchInfo(p, m, ronda, c);
+            int mios = (int)info[c[0] == (int)m["teamid"] ? "goals1" : "goals2"], suyos = (int)info["goals1"] + (int)info["goals2"] - mios;
+            JToken j1 = jugadas.Count > 0 ? jugadas[(2 * hecha) % jugadas.Count] : new JObject { ["idjugada"] = 1 };
+            JToken j2 = jugadas.Count > 0 ? jugadas[(2 * hecha + 1) % jugadas.Count] : new JObject { ["idjugada"] = 2 };
             return new JObject
             {
                 ["status"] = EnJuego,
@@ -393,16 +399,16 @@ namespace Servidor
                 ["rival"] = new JObject { ["name"] = rival["nombre"], ["iduser"] = rival["idusuario"], ["physical"] = rival["fisico"]?.DeepClone() },
                 ["actionmatch"] = new JObject
                 {
-                    ["minuto"] = 45,
-                    ["zona"] = 2,
-                    ["textofijo"] = "¡Ocasión para tu selección!",
+                    ["minuto"] = 1 + (int)(89 * (p.Ahora - FinRonda(m, ronda - 1)) / Juego(m)),
+                    ["zona"] = 1 + (idmatch + hecha) % 3,
+                    ["textofijo"] = mios > suyos ? "¡Tu selección gana: sentencia el partido!" : mios < suyos ? "¡Tu selección pierde: busca el gol!" : "¡Ocasión para tu selección!",
                     ["rival"] = rival["nombre"],
                     ["acciones"] = new JObject
                     {
                         ["jugador11"] = (float?)hab["ataque"] ?? 10f, ["jugador12"] = (float?)hab["tecnica"] ?? 10f,
                         ["jugador21"] = (float?)rival["habilidades"]?["defensa"] ?? 10f, ["jugador22"] = (float?)rival["habilidades"]?["velocidad"] ?? 10f,
-                        ["idjugada1"] = new JObject { ["idjugada"] = jugadas.Count > 0 ? jugadas[0]["idjugada"] : 1, ["nombre"] = jugadas.Count > 0 ? jugadas[0]["escena"] : null },
-                        ["idjugada2"] = new JObject { ["idjugada"] = jugadas.Count > 1 ? jugadas[1]["idjugada"] : 2, ["nombre"] = jugadas.Count > 1 ? jugadas[1]["escena"] : null }
+                        ["idjugada1"] = new JObject { ["idjugada"] = j1["idjugada"], ["nombre"] = j1["escena"] },
+                        ["idjugada2"] = new JObject { ["idjugada"] = j2["idjugada"], ["nombre"] = j2["escena"] }
                     }
                 }
             };

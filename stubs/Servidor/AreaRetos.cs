@@ -172,7 +172,10 @@ namespace Servidor
                 lineas.Add(new JObject { ["minuto"] = minuto, ["gol"] = true, ["afavor"] = "¡Gol de $1!", ["encontra"] = "¡Gol del rival!" });
             }
             // Jugadas especiales (LineaEspecial.tipo: 1 penalti, 2 falta, 3 córner): tiempos de las barras, precisión
-            // mínima de cada una y probabilidad de gol si se acierta
+            // mínima de cada una y probabilidad de gol si se acierta. Cuanto más supera el jugador al rival (su ataque a la
+            // defensa rival en la fuerza, su técnica a la velocidad rival en la puntería), más lentas las barras y menos pide
+            Func<string, string, float> ventaja = (mia, suya) => ((float?)habMias[mia] ?? 10f) - ((float?)habRival[suya] ?? 10f);
+            float fuerza = ventaja("ataque", "defensa"), punteria = ventaja("tecnica", "velocidad");
             JArray especiales = rp["especiales"] as JArray ?? new JArray(2, 3, 1);
             for (int i = 0; i < especiales.Count; i++)
             {
@@ -183,8 +186,8 @@ namespace Servidor
                     ["especial"] = new JObject
                     {
                         ["tipo"] = (int)especiales[i],
-                        ["tiempos"] = new JArray(1f, 1f),
-                        ["precisiones"] = new JArray(50f, 50f),
+                        ["tiempos"] = new JArray(Math.Clamp(1f + fuerza / 20f, 0.5f, 2f), Math.Clamp(1f + punteria / 20f, 0.5f, 2f)),
+                        ["precisiones"] = new JArray(Math.Clamp(50f - 2f * fuerza, 20f, 80f), Math.Clamp(50f - 2f * punteria, 20f, 80f)),
                         ["probabilidadgol"] = (float?)rp["probabilidadgolespecial"] ?? 60f
                     }
                 });
