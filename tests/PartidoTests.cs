@@ -145,7 +145,7 @@ public class PartidoTests : PruebaJuego
 	}
 
 	// El jefe de la carrera (como lo abre la ciudad): ganado, el resultado va a carrera/setTrabajoFinal y los extras
-	// enseñan la ciudad completada y luego la siguiente desbloqueada
+	// enseñan la ciudad completada y luego la siguiente desbloqueada; de vuelta al mapa, la jornada ya está jugada
 	[Fact]
 	public void JefeGanadoDesbloqueaLaCiudad()
 	{
@@ -188,5 +188,8 @@ public class PartidoTests : PruebaJuego
 		EngineHost.Run(0.5f);
 		Assert.NotEqual("Ribera", Texto("lbElementosDesbloqueado"));
 		Assert.Equal(2, DatosJugador.Jugador.carrera.idciudadactual);
+		Orden("pulsar OnContinuar");
+		Esperar(() => Escena == "Carrera" && Estado == "GUICarrera" && Texto("lbTituloRestante") != "");
+		Assert.Equal("JORNADA TERMINADA", Texto("lbTituloRestante"));
 	}
 }

@@ -347,7 +347,7 @@ namespace Servidor
             return AreaRetos.Detalle(jefe);
         }
 
-        /// <summary>El partido contra el jefe: solo el día de partido y una vez; cuesta carrera.costeenergiajefe de energía.</summary>
+        /// <summary>El partido contra el jefe: solo el día de partido y una vez (con él la jornada queda resuelta); cuesta carrera.costeenergiajefe de energía.</summary>
         static JToken GetTrabajoFinal(Peticion p)
         {
             JObject c = Datos(p);
@@ -356,6 +356,7 @@ namespace Servidor
                 throw new ErrorJuego(1, "Hoy no toca partido de carrera");
             Reglas.Gastar(p, "energiaactual", (int?)c["costeenergiajefe"] ?? 0, AreaRetos.SinEnergia, "sin_energia");
             c["diajefejugado"] = DiaTotal(c);
+            c["jornadaresuelta"] = true;
             return AreaRetos.NuevoPartido(p, "jefe", jefe, null);
         }
 
