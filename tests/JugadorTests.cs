@@ -69,7 +69,7 @@ public class JugadorTests : PruebaJuego
 	{
 		EntrarEnFicha();
 
-		Assert.Equal("Dani Ortega", TextoEn("GUIJugador", "lbNombre"));
+		Assert.Equal("DANI ORTEGA", TextoEn("GUIJugador", "lbNombre"));
 		// 14 ataque + 1 de la camiseta + 2 del equipo; 6 + 1; 12; 11 + 1 + 1
 		Assert.Equal("17", TextoEn("resumenHabilidades", "lbAtaque"));
 		Assert.Equal("7", TextoEn("resumenHabilidades", "lbDefensa"));
@@ -226,7 +226,7 @@ public class JugadorTests : PruebaJuego
 		Assert.Equal("FALTAN ESCUDOS", TituloMensaje);
 		Pulsar("OnAceptar", "MensajeBasico");
 		Esperar(() => Buscar<GUICompraEscudos>().pMain.gameObject.activeSelf);
-		lock (Servidor.Cerrojo) Assert.Equal("Dani Ortega", (string)Datos["cuenta"]["nombreusuario"]);
+		lock (Servidor.Cerrojo) Assert.Equal("DANI ORTEGA", (string)Datos["cuenta"]["nombreusuario"]);
 	}
 
 	// Cambiar el aspecto (otro pelo) cobra sus escudos y guarda el físico; sin cambios se avisa

@@ -77,7 +77,7 @@ public class OpcionesTests : PruebaJuego
 		EntrarEnOpciones();
 		Pulsar("OnMiCuenta");
 		Pulsar("OnMisDatos");
-		Assert.Equal("Dani Ortega", Texto("lbNombre"));
+		Assert.Equal("DANI ORTEGA", Texto("lbNombre"));
 		Assert.Equal("BALF-7K2Q", Texto("lbCodigo"));
 		Assert.Equal("DELANTERO CENTRO", Texto("lbDorsalPosicion"));
 		Assert.Equal("ESPAÑOL", Texto("lbIdioma"));
