@@ -85,8 +85,9 @@ namespace Servidor
         {
             JObject r = RivalPedido(p);
             Reglas.Gastar(p, "ticketsactual", Reglas.Config(p.Estado, "costeticketsretos", 1), SinTickets, "sin_tickets");
-            Reglas.AvanzarMisiones(p.Estado, "jugarreto");
-            return NuevoPartido(p, "reto", r, null);
+            JObject partido = NuevoPartido(p, "reto", r, null);
+            partido["misionesactualizadas"] = Reglas.AvanzarMisiones(p.Estado, "jugarreto");
+            return partido;
         }
 
         /// <summary>Resuelve el reto: la recompensa sale del marcador firmado. Un reto ganado suma una victoria a los torneos abiertos.</summary>
@@ -171,7 +172,10 @@ namespace Servidor
                 lineas.Add(new JObject { ["minuto"] = minuto, ["gol"] = true, ["afavor"] = "¡Gol de $1!", ["encontra"] = "¡Gol del rival!" });
             }
             // Jugadas especiales (LineaEspecial.tipo: 1 penalti, 2 falta, 3 córner): tiempos de las barras, precisión
-            // mínima de cada una y probabilidad de gol si se acierta
+            // mínima de cada una y probabilidad de gol si se acierta. Cuanto más supera el jugador al rival (su ataque a la
+            // defensa rival en la fuerza, su técnica a la velocidad rival en la puntería), más lentas las barras y menos pide
+            Func<string, string, float> ventaja = (mia, suya) => ((float?)habMias[mia] ?? 10f) - ((float?)habRival[suya] ?? 10f);
+            float fuerza = ventaja("ataque", "defensa"), punteria = ventaja("tecnica", "velocidad");
             JArray especiales = rp["especiales"] as JArray ?? new JArray(2, 3, 1);
             for (int i = 0; i < especiales.Count; i++)
             {
@@ -182,8 +186,8 @@ namespace Servidor
                     ["especial"] = new JObject
                     {
                         ["tipo"] = (int)especiales[i],
-                        ["tiempos"] = new JArray(1f, 1f),
-                        ["precisiones"] = new JArray(50f, 50f),
+                        ["tiempos"] = new JArray(Math.Clamp(1f + fuerza / 20f, 0.5f, 2f), Math.Clamp(1f + punteria / 20f, 0.5f, 2f)),
+                        ["precisiones"] = new JArray(Math.Clamp(50f - 2f * fuerza, 20f, 80f), Math.Clamp(50f - 2f * punteria, 20f, 80f)),
                         ["probabilidadgol"] = (float?)rp["probabilidadgolespecial"] ?? 60f
                     }
                 });
@@ -273,15 +277,15 @@ namespace Servidor
             int creditos = (int)(((int?)rp["creditos" + caso] ?? 0) * factor) + r.GolesFavor * ((int?)rp["creditosgol"] ?? 0);
             int fama = (int)(((int?)rp["fama" + caso] ?? 0) * factor);
             Reglas.DarRecompensa(p, new JObject { ["creditos"] = creditos, ["fama"] = fama });
-            Reglas.AvanzarMisiones(p.Estado, "jugarpartido");
+            JArray misiones = Reglas.AvanzarMisiones(p.Estado, "jugarpartido");
             if (r.Gana)
-                Reglas.AvanzarMisiones(p.Estado, "ganarpartido");
+                misiones.Merge(Reglas.AvanzarMisiones(p.Estado, "ganarpartido"));
             return new JObject
             {
                 ["creditos"] = creditos,
                 ["fama"] = fama,
                 ["nivel"] = Reglas.Recursos(p.Estado, p.Ahora)["nivel"],
-                ["misionesactualizadas"] = new JArray(),
+                ["misionesactualizadas"] = misiones,
                 ["nuevashabilidades"] = null
             };
         }
