@@ -48,6 +48,6 @@ public class ArranqueTests : PruebaJuego
 		Arrancar();
 		Servidor.Estado["status"] = (int)ComunRed.ServerStatusCode.USER_BLOCKED;
 		Orden("pulsar OnFans");
-		Esperar(() => Escena == "FatalError" && Texto("lbMensaje").StartsWith("SERVER CONNECTION LOST"));
+		Esperar(() => Escena == "FatalError" && Texto("lbMensaje").StartsWith("Se ha perdido la conexión"));
 	}
 }

@@ -37,6 +37,9 @@ namespace UnityEngine
             try
             {
                 req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+                // Here the game's servers are the stand-in on this machine: any other host (Facebook's graph...) fails
+                // as without a connection, and nothing leaves the machine.
+                if (!req.RequestUri.IsLoopback) throw new HttpRequestException("Cannot resolve destination host");
                 if (postData != null) req.Content = new ByteArrayContent(postData);
                 if (headers != null)
                     foreach (DictionaryEntry h in headers)
