@@ -196,6 +196,8 @@ namespace Example
             Poner(botones, "ReceptorEventos", go);
             Poner(botones, "MensajeBotonIzquierdo", "BotonIzquierdoPulsado");
             Poner(botones, "MensajeBotonDerecho", "BotonDerechoPulsado");
+            // Los dos botones radiales que se mantienen pulsados (OnPress) en el córner
+            Campos(botones, "BotonOpcion1", "BotonOpcion2");
             Component player = (Component)Campo(control, "RetosPlayer");
             Poner(player, "Jugador", jugador.transform);
             Poner(player, "Oponente", oponente.transform);

@@ -84,6 +84,13 @@ namespace Example
                     casilla.GetComponent<UICheckbox>().radioButtonRoot = selector.transform;
                     Poner(gmo, cb, casilla.GetComponent(Tipo("WidgetsCheckboxSelectorHabilidades")));
                 }
+                // Cada deslizador avisa al estado al moverlo (Slider1OnChange...)
+                for (int i = 1; i <= 3; i++)
+                {
+                    UISlider sld = (UISlider)Campo(Campo(gmo, "wSlider" + i), "sldIncremento");
+                    sld.eventReceiver = mejora;
+                    sld.functionName = "Slider" + i + "OnChange";
+                }
             }
 
             // Al destruirse la escena sin compra, pide un intersticial

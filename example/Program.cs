@@ -26,7 +26,7 @@ namespace Example
 
             Consola consola = new Consola();
             Console.WriteLine(consola.Ver());
-            Console.WriteLine("órdenes: ver | pulsar <Mensaje> [objeto] | escribir <objeto> <texto> | esperar <segundos> | salir");
+            Console.WriteLine("órdenes: ver | pulsar <Mensaje> [objeto [argumento]] | escribir <objeto> <texto> | tocar x,y[,dx,dy] [segundos] | deslizar <objeto> <valor> | esperar <segundos> | salir");
 
             string linea;
             while (!consola.Terminado && (linea = Console.ReadLine()) != null)

@@ -29,6 +29,17 @@ public class ArranqueTests : PruebaJuego
 		Esperar(() => Escena == "Home" && Estado == "GUIPrincipal");
 	}
 
+	// Con una versión más antigua que la mínima del master, el Preloader se queda con el aviso de la nueva versión: esa
+	// es la primera pantalla
+	[Fact]
+	public void VersionObsoletaSeQuedaConElAviso()
+	{
+		Servidor.Estado["master"]["versionminima"] = "9.0";
+		Arrancar();
+		Assert.Equal("Preloader", Escena);
+		Assert.Equal("NEW VERSION AVAILABLE", Texto("lbEstado"));
+	}
+
 	// Una versión obsoleta lleva al Preloader y una sesión cerrada a FatalError, como dice GUILogin.ServerStCallback
 	[Fact]
 	public void UnCodigoDeEstadoLlevaDondeDiceGUILogin()

@@ -89,21 +89,14 @@ public class CarreraTests : PruebaJuego
 
 		// Arrastrar el mapa lo desplaza
 		Vector3 antes = Example.Consola.Buscar("GUICarrera/MapaMundi").transform.localPosition;
-		Buscar<MapaScroll>().gameObject.SendMessage("OnDrag", new Vector2(-3000f, 0f));
-		EngineHost.Run(0.5f);
+		Assert.Equal("ok", Orden("pulsar OnDrag MapaScroll -3000,0"));
+		Orden("esperar 0.5");
 		Assert.NotEqual(antes.x, Example.Consola.Buscar("GUICarrera/MapaMundi").transform.localPosition.x);
 
 		// Pellizco: dos dedos que se acercan
-		EngineHost.SetTouches(Dedo(100f, 20f), Dedo(300f, -20f));
-		EngineHost.Step();
-		EngineHost.SetTouches();
+		Orden("tocar 100,200,20,0 300,200,-20,0 0.1");
 		Assert.Equal("", TextoEn("GUICarrera/Titulo"));
 		Assert.Null(Example.Consola.Buscar("RaizCiudades/ES_1/btnMinimizado"));
-	}
-
-	static Touch Dedo(float x, float dx)
-	{
-		return new Touch { position = new Vector2(x, 200f), deltaPosition = new Vector2(dx, 0f), deltaTime = 1f / 30f, phase = TouchPhase.Moved };
 	}
 
 	// Arrastrar tres fichas llena los huecos del día y enseña continuar; al mandar, el servidor guarda la asignación

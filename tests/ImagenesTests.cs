@@ -1,6 +1,6 @@
 // Pruebas de las piezas sueltas que ningún otro trabajo prueba: la caché de imágenes del CDN (ImageManager, en
 // memoria y en disco bajo Application.persistentDataPath) tal como la usa una pantalla con UIRemoteTexture, y el
-// arranque de desarrollo desde EnvSelector (el entorno elegido llega cifrado al master server).
+// arranque de desarrollo desde EnvSelector y DeveloperPanel (el entorno elegido llega cifrado al master server).
 using System;
 using System.IO;
 using System.Linq;
@@ -84,5 +84,24 @@ public class ImagenesTests : PruebaJuego
 		JObject master = (JObject)Servidor.Estado["peticion_master"];
 		Assert.Equal("qa", CryptoManager.Decrypt((string)master["entorno"], CryptoManager.GlobalKey));
 		Assert.Equal("android", CryptoManager.Decrypt((string)master["conector"], CryptoManager.GlobalKey));
+	}
+
+	// Arranque de desarrollo: DeveloperPanel (IMGUI) enseña la versión, el entorno y la URL del master, que se puede
+	// corregir; con DEV y JUGAR! el Preloader pide el master en ese entorno y llega a la home
+	[Fact]
+	public void DeveloperPanelArrancaConLaUrlEscrita()
+	{
+		Assert.True(Arranque.Iniciar("http://127.0.0.1:1/master", "DeveloperPanel"));
+		string panel = Orden("ver");
+		Assert.Contains("\"BALF " + BALF_Settings.Instance.GetVersionString(false) + "\"", panel);
+		Assert.Contains("\"Entorno :", panel);
+		Assert.Contains("[campo 6 \"http://127.0.0.1:1/master\"]", panel);
+		Orden("escribir 6 " + Servidor.UrlMaster);
+		Orden("pulsar DEV");
+		Assert.Contains("\"Entorno :DEV\"", Orden("ver"));
+		Orden("pulsar JUGAR!");
+		Esperar(Arranque.PrimeraPantalla, 60f);
+		Assert.Equal("Home", Escena);
+		Assert.Equal("dev", CryptoManager.Decrypt((string)Servidor.Estado["peticion_master"]["entorno"], CryptoManager.GlobalKey));
 	}
 }

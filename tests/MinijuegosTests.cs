@@ -37,15 +37,6 @@ public class MinijuegosTests : PruebaJuego
 		return Example.Consola.Buscar(ruta) != null;
 	}
 
-	/// <summary>Un dedo que toca la pantalla un fotograma y se levanta.</summary>
-	static void Tocar()
-	{
-		EngineHost.SetTouches(new Touch { position = new Vector2(200f, 200f), phase = TouchPhase.Began });
-		EngineHost.Step();
-		EngineHost.SetTouches();
-		EngineHost.Step();
-	}
-
 	// Entrenamiento: tocar la pantalla saca el balón y lo mantiene en el aire; al caer termina la ronda, la puntuación va
 	// cifrada al servidor, que da créditos y fama por punto; volver deja el trabajo hecho en la ciudad
 	[Fact]
@@ -64,8 +55,8 @@ public class MinijuegosTests : PruebaJuego
 		// Toques cada décima de segundo durante tres segundos, y el balón cae
 		for (int i = 0; i < 20; i++)
 		{
-			Tocar();
-			EngineHost.Run(0.1f);
+			Orden("tocar 200,200");
+			Orden("esperar 0.1");
 		}
 		Assert.True(control.TotalToques >= 2);
 		Esperar(() => Activo("GUIMinijuegoEntrenamiento/PanelPost"));
@@ -250,5 +241,29 @@ public class MinijuegosTests : PruebaJuego
 		Assert.Equal("Penaltis", TextoEn("PanelPost/lbTitulo"));
 		Orden("pulsar OnVolver PanelPost");
 		Esperar(() => Estado == "GUICiudad", 30f);
+	}
+
+	// Equipo (córner): la flecha se desvía sola hasta un lado; mantener pulsado un botón u otro (OnPress) la lleva de
+	// vuelta, y con ella cerca del centro al acabar el tiempo el córner es gol
+	[Fact]
+	public void EquipoCornerManteniendoPulsado()
+	{
+		JObject info = (JObject)CarreraServidor["infotrabajos"][3];
+		info["datosextra"] = ((string)info["datosextra"]).Replace("\"tipos_activos\": [1]", "\"tipos_activos\": [2]");
+		EnMinijuego("equipo", "GUIMinijuegoEquipo");
+		Esperar(() => Activo("GUIMinijuegoEquipo/PanelTutorial"), 30f);
+		Assert.Equal("Córners", TextoEn("PanelTutorial/lbTitulo"));
+		Orden("pulsar OnEmpezar PanelTutorial");
+		Random.seed = 7;
+		Esperar(() => Activo("FlechaIzquierda"), 30f);
+		for (int i = 0; i < 12; i++)
+		{
+			Orden("pulsar OnPress BotonOpcion" + (i % 2 + 1) + " true");
+			Orden("esperar 0.5");
+			Orden("pulsar OnPress BotonOpcion" + (i % 2 + 1) + " false");
+		}
+		Esperar(() => TextoEn("UIMinijuego/Puntos") == "12 puntos", 30f);
+		Assert.Equal("¡Gol de córner!", TextoEn("UIExito/LabelExito"));
+		Assert.Equal("marcador-verde", Example.Consola.Buscar("UIMinijuego/Marcadores[0]").GetComponent<UISprite>().spriteName);
 	}
 }

@@ -258,14 +258,13 @@ public class TiendaTests : PruebaJuego
 	public void MejoraDeObjetoConEscudos()
 	{
 		EntrarEnTienda("OnMejorarObjetos", "GUIMejoraObjetos");
-		GUIMejoraObjetos mejora = Buscar<GUIMejoraObjetos>();
 		Pulsar("MejorarItemsCamiseta");
 		Assert.Equal("CAMISETA RIBERA LOCAL", Texto("lbNombreObjetoActual"));
 		Pulsar("OnAgregarIncremento1");
 		Pulsar("OnClick", "cbDefensa");
 		Pulsar("OnAceptarAtributo");
-		mejora.wSlider1.sldIncremento.sliderValue = 0.3f;
-		Pulsar("Slider1OnChange");
+		Assert.Equal("ok", Orden("deslizar wSlider1 0.3"));
+		Assert.Equal("+3", TextoEn("wSlider1/lbSldValorIncremento"));
 		Assert.Equal("6", Texto("lbCoste"));
 
 		Pulsar("OnMejorar");

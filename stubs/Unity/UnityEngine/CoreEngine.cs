@@ -603,6 +603,7 @@ namespace UnityEngine
             RunInvokes();
             RunCoroutines(false);
             RunMessage("LateUpdate");
+            GUI.Pasada(() => RunMessage("OnGUI"));
             s_InEndOfFrame = true;
             try { RunCoroutines(true); }
             finally { s_InEndOfFrame = false; }

@@ -45,7 +45,7 @@ namespace UnityEngine
             finally { Engine.EndDefer(); }
         }
 
-        // One frame: pending Starts, Update, Invokes, coroutines, LateUpdate, WaitForEndOfFrame, Destroy, level loads.
+        // One frame: pending Starts, Update, Invokes, coroutines, LateUpdate, OnGUI, WaitForEndOfFrame, Destroy, level loads.
         public static void Step(float deltaTime = 1f / 30f)
         {
             WaitForRequests();
@@ -64,6 +64,13 @@ namespace UnityEngine
         {
             Input.s_Toques = touches ?? new Touch[0];
         }
+
+        /// <summary>IMGUI: what the last OnGUI pass drew ("label", [botón texto], [campo n "texto"]).</summary>
+        public static string[] ControlesGUI() { return GUI.s_Controles.ToArray(); }
+
+        /// <summary>IMGUI: in the next OnGUI pass the button with that text is clicked, or field n (as ControlesGUI numbers it) gets that text.</summary>
+        public static void PulsarGUI(string boton) { GUI.s_Boton = boton; }
+        public static void EscribirGUI(int campo, string texto) { GUI.s_Campo = campo; GUI.s_Texto = texto; }
 
         public static void Run(float seconds)
         {
@@ -90,6 +97,7 @@ namespace UnityEngine
             Resources.ClearCache();
             Time.Reset();
             Input.s_Toques = new Touch[0];
+            GUI.s_Controles.Clear();
             Application.s_LoadedLevelName = "";
             Application.s_LoadedLevel = -1;
             QuitRequested = false;

@@ -1,6 +1,9 @@
 // Stand-in for UnityEngine (Unity engine): plain, enough for the game's code to run. Immediate-mode GUI (OnGUI dev
-// panels): nothing is drawn and nothing is ever clicked; a button answers false, a text field gives its text back.
+// panels): nothing is drawn; each frame's OnGUI pass records its labels, buttons and text fields for the host
+// (EngineHost.ControlesGUI), and a button answers true, or a field gives a new text, only when the host clicks or
+// types into it for the next pass (EngineHost.PulsarGUI / EscribirGUI).
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -126,26 +129,52 @@ namespace UnityEngine
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static string tooltip { get; set; } = "";
 
-        public static void Label(Rect position, string text) { }
-        public static void Label(Rect position, string text, GUIStyle style) { }
-        public static void Label(Rect position, GUIContent content) { }
+        internal static readonly List<string> s_Controles = new List<string>();
+        internal static string s_Boton, s_Texto;
+        internal static int s_Campo = -1;
+        static int s_Campos;
+
+        // One OnGUI pass: what it draws replaces the last pass's; the host's click or typing lasts this pass only, and
+        // after it the pass runs again (Unity's repaint after an input event)
+        internal static void Pasada(Action onGUI)
+        {
+            bool evento = s_Boton != null || s_Campo >= 0;
+            s_Controles.Clear();
+            s_Campos = 0;
+            onGUI();
+            s_Boton = null;
+            s_Campo = -1;
+            if (evento) Pasada(onGUI);
+        }
+        internal static void Etiqueta(string text) { s_Controles.Add("\"" + text + "\""); }
+        internal static bool Boton(string text) { s_Controles.Add("[botón " + text + "]"); return text == s_Boton; }
+        internal static string Campo(string text)
+        {
+            if (s_Campos == s_Campo) { text = s_Texto; changed = true; }
+            s_Controles.Add("[campo " + s_Campos++ + " \"" + text + "\"]");
+            return text;
+        }
+
+        public static void Label(Rect position, string text) { Etiqueta(text); }
+        public static void Label(Rect position, string text, GUIStyle style) { Etiqueta(text); }
+        public static void Label(Rect position, GUIContent content) { Etiqueta(content.text); }
         public static void Label(Rect position, Texture image) { }
-        public static void Box(Rect position, string text) { }
-        public static void Box(Rect position, string text, GUIStyle style) { }
-        public static void Box(Rect position, GUIContent content) { }
+        public static void Box(Rect position, string text) { Etiqueta(text); }
+        public static void Box(Rect position, string text, GUIStyle style) { Etiqueta(text); }
+        public static void Box(Rect position, GUIContent content) { Etiqueta(content.text); }
         public static void DrawTexture(Rect position, Texture image) { }
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
-        public static bool Button(Rect position, string text) { return false; }
-        public static bool Button(Rect position, string text, GUIStyle style) { return false; }
-        public static bool Button(Rect position, GUIContent content) { return false; }
+        public static bool Button(Rect position, string text) { return Boton(text); }
+        public static bool Button(Rect position, string text, GUIStyle style) { return Boton(text); }
+        public static bool Button(Rect position, GUIContent content) { return Boton(content.text); }
         public static bool Button(Rect position, Texture image) { return false; }
         public static bool RepeatButton(Rect position, string text) { return false; }
         public static bool Toggle(Rect position, bool value, string text) { return value; }
-        public static string TextField(Rect position, string text) { return text; }
-        public static string TextField(Rect position, string text, int maxLength) { return text; }
-        public static string TextField(Rect position, string text, GUIStyle style) { return text; }
-        public static string TextArea(Rect position, string text) { return text; }
-        public static string PasswordField(Rect position, string password, char maskChar) { return password; }
+        public static string TextField(Rect position, string text) { return Campo(text); }
+        public static string TextField(Rect position, string text, int maxLength) { return Campo(text); }
+        public static string TextField(Rect position, string text, GUIStyle style) { return Campo(text); }
+        public static string TextArea(Rect position, string text) { return Campo(text); }
+        public static string PasswordField(Rect position, string password, char maskChar) { return Campo(password); }
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return value; }
         public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue) { return value; }
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
@@ -175,25 +204,25 @@ namespace UnityEngine
         public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption("ExpandWidth", expand ? 1f : 0f); }
         public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption("ExpandHeight", expand ? 1f : 0f); }
 
-        public static void Label(string text, params GUILayoutOption[] options) { }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static void Label(GUIContent content, params GUILayoutOption[] options) { }
+        public static void Label(string text, params GUILayoutOption[] options) { GUI.Etiqueta(text); }
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Etiqueta(text); }
+        public static void Label(GUIContent content, params GUILayoutOption[] options) { GUI.Etiqueta(content.text); }
         public static void Label(Texture image, params GUILayoutOption[] options) { }
-        public static void Box(string text, params GUILayoutOption[] options) { }
-        public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
-        public static bool Button(GUIContent content, params GUILayoutOption[] options) { return false; }
+        public static void Box(string text, params GUILayoutOption[] options) { GUI.Etiqueta(text); }
+        public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Etiqueta(text); }
+        public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Boton(text); }
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Boton(text); }
+        public static bool Button(GUIContent content, params GUILayoutOption[] options) { return GUI.Boton(content.text); }
         public static bool Button(Texture image, params GUILayoutOption[] options) { return false; }
         public static bool Button(Texture image, GUIStyle style, params GUILayoutOption[] options) { return false; }
         public static bool RepeatButton(string text, params GUILayoutOption[] options) { return false; }
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
-        public static string TextField(string text, params GUILayoutOption[] options) { return text; }
-        public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return text; }
-        public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return text; }
-        public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
-        public static string TextArea(string text, int maxLength, params GUILayoutOption[] options) { return text; }
-        public static string PasswordField(string password, char maskChar, params GUILayoutOption[] options) { return password; }
+        public static string TextField(string text, params GUILayoutOption[] options) { return GUI.Campo(text); }
+        public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return GUI.Campo(text); }
+        public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Campo(text); }
+        public static string TextArea(string text, params GUILayoutOption[] options) { return GUI.Campo(text); }
+        public static string TextArea(string text, int maxLength, params GUILayoutOption[] options) { return GUI.Campo(text); }
+        public static string PasswordField(string password, char maskChar, params GUILayoutOption[] options) { return GUI.Campo(password); }
         public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
         public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return selected; }
         public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) { return selected; }

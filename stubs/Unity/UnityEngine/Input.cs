@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine (Unity engine): plain, enough for the game's code to run. Input: there is no mouse,
 // keyboard or accelerometer here: every question is answered "no input", except the touches the host puts on the
-// screen (EngineHost.SetTouches), which, as on a phone, also stand for mouse button 0 (simulateMouseWithTouches).
+// screen (EngineHost.SetTouches), which, as on a phone, also stand for mouse button 0 (simulateMouseWithTouches):
+// down while a finger is on, pressed the frame one begins, released the frame one ends, at the first finger.
 using System;
 
 namespace UnityEngine
@@ -30,7 +31,7 @@ namespace UnityEngine
         public static bool anyKeyDown { get { return false; } }
         public static bool mousePresent { get { return false; } }
         public static bool touchSupported { get { return false; } }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static Vector3 mousePosition { get { return s_Toques.Length > 0 ? (Vector3)s_Toques[0].position : Vector3.zero; } }
         public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
         public static Vector3 acceleration { get { return Vector3.zero; } }
         public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Unknown; } }
@@ -43,9 +44,10 @@ namespace UnityEngine
             return s_Toques[index];
         }
 
-        public static bool GetMouseButton(int button) { return button == 0 && simulateMouseWithTouches && s_Toques.Length > 0; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
+        public static bool GetMouseButton(int button) { return Raton(button, t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled); }
+        public static bool GetMouseButtonDown(int button) { return Raton(button, t => t.phase == TouchPhase.Began); }
+        public static bool GetMouseButtonUp(int button) { return Raton(button, t => t.phase == TouchPhase.Ended); }
+        static bool Raton(int button, Predicate<Touch> fase) { return button == 0 && simulateMouseWithTouches && Array.Exists(s_Toques, fase); }
         public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKey(string name) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
