@@ -109,7 +109,7 @@ namespace Example
                         if (partes.Length < 2) return "uso: escribir <objeto> <texto>";
                         return Escribir(partes[1], partes.Length > 2 ? partes[2] : string.Empty);
                     case "tocar":
-                        if (partes.Length < 2) return "uso: tocar x,y[,dx,dy] [x,y[,dx,dy]...] [segundos]";
+                        if (partes.Length < 2 || !partes[1].Contains(',')) return "uso: tocar x,y[,dx,dy] [x,y[,dx,dy]...] [segundos]";
                         return Tocar(linea.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).ToArray());
                     case "deslizar":
                         if (partes.Length < 3) return "uso: deslizar <objeto> <valor de 0 a 1>";
