@@ -1,5 +1,5 @@
 // The scene table's league/cup screen (state GUILigas of the "Retos" scene): its league and cup page blocks (a page
-// controller over the season page and the matchday page), the match row prefab, the prize table and the collect panel.
+// controller over the season page and the matchday page, or the cup round page), the match row prefab, the prize table and the collect panel.
 using UnityEngine;
 
 namespace Example
@@ -15,8 +15,8 @@ namespace Example
             // [HideInInspector]: vacíos en la escena; el juego los busca (GameObject.Find, la órbita de camGeneral)
             gl.personalizacionCompeticiones.banderas = null;
             gl.personalizacionCompeticiones.orbCamara = null;
-            gl.panelesLiga = PaginasLiga(estado, gl.bloquePanelesLiga);
-            gl.panelesCopa = PaginasLiga(estado, gl.bloquePanelesCopa);
+            gl.panelesLiga = PaginasLiga(estado, gl.bloquePanelesLiga, "Pagina2Jornada", typeof(WidgetsLigaJornada));
+            gl.panelesCopa = PaginasLiga(estado, gl.bloquePanelesCopa, "Pagina2Copa", typeof(WidgetsLigaCopa));
 
             // Tabla de premios: una fila (WidetsPremioLiga) por rango de posiciones
             GameObject premios = Objeto("pnPremios", estado, typeof(GUIPremiosLiga));
@@ -28,8 +28,8 @@ namespace Example
         }
 
         /// <summary>The pages of a block: a UIPanelPageController (its page changes send OnCambiarPanel(page) to the state) over a
-        /// grid with page 0 the season (WidgetsLigaTemporada) and page 1 the matchday (WidgetsLigaJornada).</summary>
-        static PanelLiga[] PaginasLiga(GameObject estado, GameObject bloque)
+        /// grid with page 0 the season (WidgetsLigaTemporada) and page 1 the matchday (WidgetsLigaJornada) or the cup round (WidgetsLigaCopa).</summary>
+        static PanelLiga[] PaginasLiga(GameObject estado, GameObject bloque, string nombre, System.Type pagina)
         {
             UIPanelPageController pc = Objeto("Paginas", bloque, typeof(UIPanelPageController)).GetComponent<UIPanelPageController>();
             pc.InvokeTarget = estado;
@@ -40,9 +40,9 @@ namespace Example
             WidgetsLigaTemporada temporada = Objeto("Pagina1Temporada", grid, typeof(WidgetsLigaTemporada), typeof(UIPanelPageElement)).GetComponent<WidgetsLigaTemporada>();
             temporada.ultimoPartido = PartidoLiga(Objeto("ultimoPartido", temporada.gameObject, typeof(WidgetsPartidoLiga)));
 
-            WidgetsLigaJornada jornada = Objeto("Pagina2Jornada", grid, typeof(WidgetsLigaJornada), typeof(UIPanelPageElement)).GetComponent<WidgetsLigaJornada>();
-            PartidoLiga(Prefab(jornada.gameObject, "PrefabPartidoLiga", typeof(WidgetsPartidoLiga)));
-            return new PanelLiga[] { temporada, jornada };
+            GameObject partidos = Objeto(nombre, grid, pagina, typeof(UIPanelPageElement));
+            PartidoLiga(Prefab(partidos, "PrefabPartidoLiga", typeof(WidgetsPartidoLiga)));
+            return new PanelLiga[] { temporada, partidos.GetComponent<PanelLiga>() };
         }
 
         /// <summary>A match row: both teams' crests get their remote image.</summary>

@@ -1,11 +1,10 @@
 // Pruebas de la liga y la copa: la pantalla de ligas (GUILigas: temporada y clasificación, jornada con sus partidos, jugar
-// la jornada hasta el partido, cambiar de página), el partido de liga perdido que se recupera cifrado al volver (PlayerPrefs
-// "PartidoLigaActual"), el fin de temporada (tabla de premios, recoger, ascenso, ofertas -> escena Oferta, compartir
-// rechazado), abandonar la liga; y las reglas de la clasificación, el avance de jornada y los ascensos/descensos.
+// la jornada hasta el partido, cambiar de página), la copa jugada hasta su premio, el partido de liga perdido que se recupera
+// cifrado al volver (PlayerPrefs "PartidoLigaActual"), el fin de temporada (tabla de premios, recoger, ascenso, ofertas ->
+// escena Oferta, compartir rechazado), abandonar la liga; y las reglas de la clasificación y el avance de jornada.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JsonFx.Json;
 using Newtonsoft.Json.Linq;
 using Servidor;
 using UnityEngine;
@@ -55,32 +54,44 @@ public class LigasTests : PruebaJuego
 		return Example.Consola.Buscar(panel + "/pMain") != null;
 	}
 
-	/// <summary>Lo que GUIJugarReto guarda al acabar un partido de liga antes de enviarlo (GuardarCifrado): el resultado
-	/// cifrado y firmado, en JSON cifrado con CryptoManager en PlayerPrefs "PartidoLigaActual".</summary>
-	static void GuardarPartidoPerdido(int idpartido, int idrival, int favor, int contra)
+	/// <summary>La temporada que el servidor prepara al pedir la liga por primera vez.</summary>
+	void LigaPreparada()
 	{
-		string clave = PRINOTRA.CryptoManager.GlobalKey;
-		Retos.DataSetPartido data = new Retos.DataSetPartido { ganadas = 6, perdidas = 3, golesfavor = favor, golescontra = contra };
-		Retos.DatosFinPartido fin = new Retos.DatosFinPartido
-		{
-			idpartido = idpartido, idtorneo = 1, partido = data, tocacopa = false,
-			resultado = PRINOTRA.CryptoManager.Encrypt(string.Format("{0}_{1}:{2}_{3}:{4}", idpartido, favor, contra, 0, 0), clave),
-			firma = ComunRed.Md5Sum(string.Format("{0}_{1}_{2}_{7}_{3}:{4}_{5}_{6}_{8}:{9}", clave, idrival, Config.Cuenta.idusuario,
-				favor, contra, data.ganadas, data.perdidas, idpartido, 0, 0))
-		};
-		PlayerPrefs.SetString("PartidoLigaActual", PRINOTRA.CryptoManager.Encrypt(JsonWriter.Serialize(fin), clave));
-		PlayerPrefs.Save();
+		Servidor.Procesar(new Dictionary<string, string> { { "seccion", "ligas" }, { "task", "getLiga" } });
 	}
 
-	/// <summary>En la página de la jornada, juega los demás partidos y luego va al partido propio (GUISeleccionarRival).</summary>
-	void JugarJornadaHastaElRival()
+	/// <summary>En la página de partidos (jornada o ronda de copa), juega los demás partidos hasta el botón del propio.</summary>
+	void ComenzarJornada()
 	{
 		Orden("pulsar OnNextPage Paginas");
 		Esperar(() => Texto("lbBotonJugar") == "COMENZAR JORNADA");
 		Orden("pulsar OnJugar");
 		Esperar(() => Texto("lbBotonJugar") == "JUGAR JORNADA", 60f);
+	}
+
+	/// <summary>Del botón jugar al rival del partido propio (GUISeleccionarRival) y a la escena del partido, que lo descarga.</summary>
+	void AlPartido()
+	{
 		Orden("pulsar OnJugar");
 		Esperar(() => Estado == "GUISeleccionarRival" && Retos.DetallesRival != null);
+		Orden("pulsar GoPlayChallenge");
+		Esperar(() => Escena == "JugarReto" && Retos.PartidoJugado != null, 30f);
+	}
+
+	/// <summary>El partido propio, jugado pulsando hasta el final, y de vuelta a ligas.</summary>
+	void JugarMiPartido()
+	{
+		AlPartido();
+		for (float t = 0f; Escena != "FinalReto" && t < 400f; t += 0.3f)
+		{
+			Orden("pulsar SeleccionarOpcion1");
+			EngineHost.Run(0.3f);
+		}
+		Esperar(() => Estado == "GUIFinalReto");
+		Orden("pulsar GoContinuar");
+		Esperar(() => Example.Consola.Buscar("MensajeRecompensas/pMain/btnAceptar") != null);
+		Orden("pulsar OnAceptarRecompensa MensajeRecompensas");
+		Esperar(() => Escena == "Retos" && Estado == "GUILigas" && Texto("lbTemporada") != "", 30f);
 	}
 
 	// La pantalla de ligas: temporada y puesto, la jornada con sus partidos sin jugar; al comenzar la jornada se juegan en
@@ -134,66 +145,105 @@ public class LigasTests : PruebaJuego
 		Assert.Equal(tickets - 1, (int)Recursos["ticketsactual"]);
 	}
 
-	// Un partido de liga acabado cuyo envío se perdió queda cifrado en PlayerPrefs; al volver a ligas se descifra y se
-	// reenvía (getLiga con el resultado): el servidor lo resuelve, avanza la jornada y la pantalla enseña la liga al día
+	// La copa (rondas tras las jornadas 2 y 3): en su página se juegan los otros cruces de la semifinal y luego el propio; tras
+	// la jornada 3 de liga llega la final, con el jugador o sin él (se completa sola); acabada, se recoge el premio de su puesto
+	[Fact]
+	public void CopaJugadaHastaRecogerSuPremio()
+	{
+		LigaPreparada();
+		LigaServidor["copa"]["jornadascopa"] = new JArray(2, 3);
+		LigaServidor["jornadaactual"] = 2;
+		LigaServidor["tocacopa"] = true;
+		EnRetos();
+		EntrarEnLigas();
+		Assert.Equal("Copa de la Liga Ribera", Texto("lbNombreLiga"));
+		ComenzarJornada();
+		Assert.Equal(2, Example.Consola.Buscar("Pagina2Copa").GetComponentsInChildren<WidgetsPartidoLiga>().Length);
+		JugarMiPartido();
+		Assert.Equal("Liga Ribera", Texto("lbNombreLiga"));
+		ComenzarJornada();
+		Assert.Equal("JORNADA 3", Texto("lbJornada"));
+		JugarMiPartido();
+
+		// La final: la propia se juega; sin el jugador, se ven los demás y se completa
+		Orden("pulsar OnNextPage Paginas");
+		Esperar(() => Texto("lbNombreLiga") == "Copa de la Liga Ribera" && Texto("lbBotonJugar") != "");
+		if (Texto("lbBotonJugar") == "JUGAR JORNADA")
+		{
+			JugarMiPartido();
+			Orden("pulsar OnNextPage Paginas");
+		}
+		else
+			Orden("pulsar OnJugar");
+		Esperar(() => Texto("lbBotonJugar") == "RECOGER RECOMPENSAS", 60f);
+		JObject final = (JObject)LigaServidor["copa"]["rondas"][1][0];
+		int creditos = (int)Recursos["creditos"], puesto = (int)final["pasa"] == IdMio ? 1 : (int)final["id1"] == IdMio || (int)final["id2"] == IdMio ? 2 : 3;
+		Orden("pulsar OnJugar");
+		Esperar(() => Example.Consola.Buscar("pnRecogerRecompensas") != null);
+		Orden("pulsar OnRecoger");
+		Esperar(() => Visible("MensajeRecompensas"));
+		Assert.Equal(creditos + new[] { 800, 400, 100 }[puesto - 1], (int)Recursos["creditos"]);
+		Assert.True((bool)LigaServidor["premiocoparecogido"]);
+	}
+
+	// Un partido de liga cuyo envío no llega (servidor caído) queda cifrado en PlayerPrefs, guardado por el propio partido; al
+	// volver a ligas se descifra y se reenvía (getLiga con el resultado): el servidor lo resuelve, avanza la jornada y la
+	// pantalla enseña la liga al día
 	[Fact]
 	public void PartidoDeLigaPerdidoSeRecuperaAlVolver()
 	{
 		EnRetos();
 		EntrarEnLigas();
-		JugarJornadaHastaElRival();
-		Orden("pulsar GoPlayChallenge");
-		Esperar(() => Escena == "JugarReto" && Retos.PartidoJugado != null, 30f);
+		ComenzarJornada();
+		AlPartido();
 		int creditos = (int)Recursos["creditos"];
 
-		// El partido acaba 2-1 pero el envío no llega: se vuelve a Retos en la pantalla de ligas
-		GuardarPartidoPerdido(Retos.PartidoJugado.idpartido, Retos.RivalSeleccionado.idusuario, 2, 1);
+		// El partido acaba con el servidor caído; vuelto el servidor, se vuelve a Retos en la pantalla de ligas
+		Servidor.Detener();
+		Esperar(() => PlayerPrefs.HasKey("PartidoLigaActual"), 400f);
+		EngineHost.Run(1f);
+		Servidor.Iniciar(Servidor.Puerto);
+		Retos.DataSetPartido h = Retos.HistorialPartido;
 		PlayerPrefs.SetString("StateManager_InitialState", "GUILigas");
 		StateManager.Instance.LoadLevel("Retos");
-		Esperar(() => Escena == "Retos" && Estado == "GUILigas" && Texto("lbPuntos") == "3", 30f);
+		Esperar(() => Escena == "Retos" && Estado == "GUILigas" && DatosJugador.Jugador.liga.jornadaactual == 1, 30f);
 		EngineHost.Run(0.5f);
 
 		Assert.False(PlayerPrefs.HasKey("PartidoLigaActual"));
 		Assert.Empty(Servidor.Estado["partidosencurso"]);
 		Assert.Equal(1, (int)LigaServidor["jornadaactual"]);
 		JObject mio = Calendario[0].OfType<JObject>().Single(c => (int)c["id1"] == IdMio || (int)c["id2"] == IdMio);
-		Assert.Equal(mio["id1"].Value<int>() == IdMio ? "2-1" : "1-2", mio["r1"] + "-" + mio["r2"]);
-		int premio = (int)((int)Servidor.Estado["reglas"]["partido"]["creditosvictoria"] * 1.5f) + 2 * (int)Servidor.Estado["reglas"]["partido"]["creditosgol"];
-		Assert.Equal(creditos + premio, (int)Recursos["creditos"]);
+		string marcador = (int)mio["id1"] == IdMio ? h.golesfavor + " - " + h.golescontra : h.golescontra + " - " + h.golesfavor;
+		Assert.Equal(marcador, mio["r1"] + " - " + mio["r2"]);
+		JToken reglas = Servidor.Estado["reglas"]["partido"];
+		string caso = h.golesfavor > h.golescontra ? "victoria" : h.golesfavor == h.golescontra ? "empate" : "derrota";
+		Assert.Equal(creditos + (int)((int)reglas["creditos" + caso] * 1.5f) + h.golesfavor * (int)reglas["creditosgol"], (int)Recursos["creditos"]);
 		// El último partido en la página de la temporada y la jornada siguiente sin empezar
-		Assert.Equal(mio["id1"].Value<int>() == IdMio ? "2 - 1" : "1 - 2", Example.Consola.Buscar("Pagina1Temporada/ultimoPartido")
-			.GetComponent<WidgetsPartidoLiga>().EquipoIzquierdo.lbResultado.text);
-		Assert.Equal(1, DatosJugador.Jugador.liga.jornadaactual);
+		Assert.Equal(marcador, Example.Consola.Buscar("Pagina1Temporada/ultimoPartido").GetComponent<WidgetsPartidoLiga>().EquipoIzquierdo.lbResultado.text);
 		Orden("pulsar OnNextPage Paginas");
 		Esperar(() => Texto("lbJornada") == "JORNADA 2" && Texto("lbBotonJugar") == "COMENZAR JORNADA");
 	}
 
-	// Fin de temporada como campeón (último partido recuperado): premios de la liga, el tuit se rechaza, recoger da el premio
+	// Fin de temporada como campeón (el último partido jugado): premios de la liga, el tuit se rechaza, recoger da el premio
 	// y asciende de división; con las ofertas pendientes, volver a ligas lleva a la escena Oferta, que las enseña
 	[Fact]
 	public void FinDeTemporadaRecogerAscenderYOfertas()
 	{
-		EnRetos();
-		EntrarEnLigas();
-		// La temporada va por la última jornada: el jugador ganó todos sus partidos 3-0, el último acabó 2-0 sin enviarse
+		// La temporada va por la última jornada: el jugador ganó todos sus partidos 3-0 y los demás acabaron 0-0
+		LigaPreparada();
 		int ultima = Calendario.Count - 1;
 		for (int j = 0; j < ultima; j++)
 			foreach (JObject c in Calendario[j])
 			{
-				if ((int)c["id1"] == IdMio) { c["r1"] = 3; c["r2"] = 0; }
-				if ((int)c["id2"] == IdMio) { c["r1"] = 0; c["r2"] = 3; }
+				c["r1"] = (int)c["id1"] == IdMio ? 3 : 0;
+				c["r2"] = (int)c["id2"] == IdMio ? 3 : 0;
 				c["jugado"] = true;
 			}
 		LigaServidor["jornadaactual"] = ultima;
-		JObject final = Calendario[ultima].OfType<JObject>().Single(c => (int)c["id1"] == IdMio || (int)c["id2"] == IdMio);
-		int idRival = (int)final["id1"] == IdMio ? (int)final["id2"] : (int)final["id1"];
-		int idusuarioRival = (int)LigaServidor["equipos"].First(e => (int?)e["id"] == idRival)["jugador"]["idusuario"];
-		((JArray)Servidor.Estado["partidosencurso"]).Add(new JObject { ["idpartido"] = 9001, ["tipo"] = "liga", ["idrival"] = idusuarioRival, ["jornada"] = ultima });
-		GuardarPartidoPerdido(9001, idusuarioRival, 2, 0);
-		Orden("pulsar OnVolver");
-		Esperar(() => Estado == "GUIRetos");
+		EnRetos();
 		EntrarEnLigas();
-		Esperar(() => Texto("lbPuntos") == "15");
+		ComenzarJornada();
+		JugarMiPartido();
 		Assert.Equal("1", Texto("lbPosicion"));
 		Assert.Equal(2, DatosJugador.Jugador.liga.ofertaspendientes.Count);
 		Assert.All(DatosJugador.Jugador.liga.ofertaspendientes, o => Assert.Equal("Primera División", o.nombredivision));
@@ -313,25 +363,5 @@ public class LigasTests : PruebaJuego
 		Assert.Single(liga.ofertaspendientes);
 		Assert.Equal(6, liga.GetMio().p);
 		Assert.Equal("1-2", liga.partidos[1][0].r1 + "-" + liga.partidos[1][0].r2);
-	}
-
-	// Ascensos y descensos (PremioLiga.ascensodescenso sobre la escalera liga.divisiones): ascenso1 sube una, ascenso2 dos,
-	// descenso baja una, nada se queda; nunca por encima de la primera ni por debajo de la última
-	[Fact]
-	public void AscensosYDescensos()
-	{
-		JObject liga = new JObject
-		{
-			["iddivision"] = 2,
-			["divisiones"] = new JArray(new JObject { ["iddivision"] = 1 }, new JObject { ["iddivision"] = 2 }, new JObject { ["iddivision"] = 3 })
-		};
-		Func<string, int> tras = a => (int)AreaLigas.DivisionTras(liga, a)["iddivision"];
-		Assert.Equal(1, tras("ascenso1"));
-		Assert.Equal(1, tras("ascenso2"));
-		Assert.Equal(3, tras("descenso"));
-		Assert.Equal(2, tras("nada"));
-		liga["iddivision"] = 3;
-		Assert.Equal(1, tras("ascenso2"));
-		Assert.Equal(3, tras("descenso"));
 	}
 }

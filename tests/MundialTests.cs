@@ -1,6 +1,6 @@
 // Pruebas del World Cup: la entrada desde la barra de menú (GUIWorldCup), el partido de la selección con la clasificación
 // de países y el cambio de selección (GUIWorldCupMatch), la jugada firmada que suma puntos (GUIWorldCupPlayEvent), mi
-// selección por páginas (GUIMySelection), los premios del partido acabado, el chat; y las reglas: el nivel mínimo para
+// selección por páginas (GUIMySelection), los premios del partido acabado, el chat de cada selección; y las reglas: el nivel mínimo para
 // jugar y la ronda que se enseña según el estado del mundial.
 using System;
 using System.Linq;
@@ -179,8 +179,22 @@ public class MundialTests : PruebaJuego
 		Assert.Equal("ok", Orden("escribir inputMensaje ¡Vamos España!"));
 		Pulsar("OnEnviar", "Chat");
 		Esperar(() => chat.tablaMensajes.transform.childCount == 1);
-		Assert.Equal("¡Vamos España!", (string)MundialServidor["chat"][0]["texto"]);
+		Assert.Equal("¡Vamos España!", (string)MundialServidor["chat"]["1"][0]["texto"]);
 		Assert.Contains("¡Vamos España!", chat.tablaMensajes.GetComponentInChildren<UILabel>().text);
+	}
+
+	// Cada selección tiene su chat: al cambiar de selección se vacía y enseña los mensajes de la nueva
+	[Fact]
+	public void AlCambiarDeSeleccionElChatEsElDeLaNueva()
+	{
+		EntrarEnPartido(seleccion: 1);
+		WorldCupChatViewController chat = Buscar<WorldCupChatViewController>();
+		Pulsar("OnJoinButtonPressed", "WorldCup_TeamRanking_002");
+		Pulsar("OnJoinButtonPressed", "WorldCup_TeamRanking_002");
+		Esperar(() => Example.Consola.Buscar("MensajeBasico/pMain") != null);
+		Pulsar("OnAceptar", "MensajeBasico");
+		Esperar(() => chat.tablaMensajes.transform.childCount == 1);
+		Assert.Equal("[b]Caio Lima:[/b] Vamos Brasil!", chat.tablaMensajes.GetComponentInChildren<UILabel>().text);
 	}
 
 	[Fact]

@@ -49,6 +49,33 @@ public class RegistroTests : PruebaJuego
 		Assert.Single(Servidor.Estado["dispositivos"]);
 	}
 
+	// Fichado al crear el jugador por un equipo de la liga inglesa: su pantalla de ligas es la de esa liga y división
+	[Fact]
+	public void FichadoEnLaLigaInglesaJuegaEnElla()
+	{
+		ArrancarDispositivoNuevo();
+		Orden("pulsar OnCrearPersonaje");
+		Esperar(() => Escena == "CreadorPersonaje" && Estado == "GUICreadorPersonajes");
+		Orden("escribir LabelNombreJugadorInput Tom Swift");
+		Orden("pulsar OnAceptar");
+		Esperar(() => Estado == "GUISeleccionarLiga");
+		Orden("pulsar OnClick Element_0002");
+		Orden("pulsar OnAceptar");
+		Esperar(() => Estado == "GUIEquipoInicial" && Texto("LabelEquipoDivision") == "Millbrook Rovers Championship");
+		Orden("pulsar OnClick SelectorEquipo1");
+		Orden("pulsar OnAceptar");
+		Esperar(() => Estado == "GUIFirmaContrato");
+		Orden("pulsar OnAceptar");
+		Esperar(() => Escena == "Home" && Estado == "GUIPrincipal");
+		Orden("pulsar OnClick btnRetos");
+		Esperar(() => Escena == "Retos" && Estado == "GUIRetos");
+		Orden("pulsar GoLigas");
+		Esperar(() => Estado == "GUILigas" && Texto("lbDescripcion") != "");
+		Assert.Equal("Liga Támesis", Texto("lbNombreLiga"));
+		Assert.Equal("Segunda división de la liga inglesa.", Texto("lbDescripcion"));
+		Assert.Equal("Liga Ribera", (string)Servidor.Estado["ligas"][0]["titulo"]);
+	}
+
 	// Entrar con la cuenta PRINOTRA desde un dispositivo nuevo: el dispositivo pasa a ser de la cuenta y se llega a Home
 	[Fact]
 	public void EntrarConLaCuentaPrinotraLlevaAHome()

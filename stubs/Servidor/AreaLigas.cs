@@ -3,7 +3,8 @@
 // client and signed (AreaRetos.LeerResultado), the others are simulated from each team's "fuerza".
 // After the league rounds listed in copa.jornadascopa a cup round is due (four-team knock-out). At the end of the
 // league two rivals offer a contract (the Oferta scene); collecting the prize applies promotion/relegation on the
-// ladder liga.divisiones (PremioLiga.ascensodescenso) and starts the next season.
+// ladder liga.divisiones (PremioLiga.ascensodescenso) and starts the next season. Signing for a team of another
+// country's league (estado.ligas) makes that league the player's, and the one left goes back to estado.ligas.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -241,7 +242,7 @@ namespace Servidor
         /// <summary>El jugador del equipo rival como Retos.Rival + detalle (su idusuario es el de la firma del partido).</summary>
         static JObject JugadorRival(JObject l)
         {
-            bool copa = (bool?)l["tocacopa"] == true;
+            bool copa = (bool?)l["tocacopa"] == true && RondaCopa(l) != null;
             JObject c = CruceMio(l, copa ? RondaCopa(l) : JornadaLiga(l));
             if (c == null)
                 return null;
@@ -266,7 +267,7 @@ namespace Servidor
                 ["idliga"] = l["idliga"],
                 ["titulo"] = l["titulo"],
                 ["titulocopa"] = l["titulocopa"],
-                ["descripcion"] = l["descripcion"],
+                ["descripcion"] = DivisionTras(l, "nada")["descripcion"],
                 ["imagenpais"] = l["imagenpais"]?.DeepClone(),
                 ["copa"] = new JObject
                 {
@@ -358,10 +359,10 @@ namespace Servidor
             // Fin de liga: ofertas de los equipos de la división en la que jugará la próxima temporada.
             if (j + 1 >= Calendario(l).Count)
                 l["ofertaspendientes"] = Ofertas(p, l);
-            // Toca copa tras las jornadas de copa.jornadascopa mientras el jugador siga vivo en ella.
+            // Toca copa tras las jornadas de copa.jornadascopa (eliminado, para ver la ronda sin él).
             int ronda = (int?)Copa(l)["rondaactual"] ?? 0;
             JArray jc = Reglas.Lista(Copa(l), "jornadascopa");
-            l["tocacopa"] = ronda < jc.Count && (int)jc[ronda] == j + 1 && CruceMio(l, RondaCopa(l)) != null;
+            l["tocacopa"] = ronda < jc.Count && (int)jc[ronda] == j + 1;
             // Los resultados de la propia división ya los ha jugado el cliente en pantalla (sumarlos otra vez los contaría dos veces):
             // solo irían los de otras divisiones, y aquí no hay más.
             return Avance(l, recompensa, new JObject(), JornadaLiga(l), j + 1 < Calendario(l).Count);
@@ -373,7 +374,7 @@ namespace Servidor
             bool copa = (bool?)l["tocacopa"] == true;
             return new JObject
             {
-                ["proximospartidos"] = copa && RondaCopa(l) != null ? Partidos(RondaCopa(l)) : (hayProxima && proxima != null ? Partidos(proxima) : null),
+                ["proximospartidos"] = hayProxima && proxima != null ? Partidos(proxima) : null,
                 ["resultados"] = resultados,
                 ["proximorival"] = rival != null ? AreaRetos.Rival(rival) : null,
                 ["proximorivaldetalles"] = rival != null ? AreaRetos.Detalle(rival) : null,
@@ -417,26 +418,23 @@ namespace Servidor
                 Reglas.Lista(copa, "rondas").Add(new JArray(Enumerable.Range(0, pasan.Count / 2).Select(i => Cruce(pasan[2 * i], pasan[2 * i + 1]))));
             copa["rondaactual"] = ronda + 1;
             PresimularRonda(l, ronda + 1);
-            l["tocacopa"] = false;
+            l["tocacopa"] = ronda + 1 >= RondasTotales(l); // acabada, sigue la copa hasta recoger su premio
         }
 
         static JObject AvanzarCopa(Peticion p, JObject l, AreaRetos.Resultado res, JObject recompensa)
         {
             CerrarRonda(l, res);
-            // Eliminado: las rondas que quedan se juegan solas.
-            while (RondaCopa(l) != null && CruceMio(l, RondaCopa(l)) == null)
-                CerrarRonda(l, null);
-            return Avance(l, recompensa, null, JornadaLiga(l), JornadaLiga(l) != null);
+            return Avance(l, recompensa, null, RondaCopa(l), true);
         }
 
-        /// <summary>Ronda de copa en la que el jugador no juega: se simula y se sigue con la liga.</summary>
+        /// <summary>Ronda de copa en la que el jugador ya no juega (visto en pantalla el resto): se cierra.</summary>
         static JToken ConfirmarRonda(Peticion p)
         {
             JObject l = Datos(p);
             if (RondaCopa(l) == null || CruceMio(l, RondaCopa(l)) != null)
                 throw new ErrorJuego(1, "No hay ronda de copa que confirmar");
             CerrarRonda(l, null);
-            return Avance(l, null, null, JornadaLiga(l), JornadaLiga(l) != null);
+            return Avance(l, null, null, RondaCopa(l), true);
         }
 
         /// <summary>Premio de la liga según la posición final (PremioLiga: escudos, fama, creditos, puntoshabilidad) y nueva temporada.
@@ -450,7 +448,7 @@ namespace Servidor
             int nivel = Nivel(p);
             Premiar(p, premio);
             JObject ofertas = new JObject { ["o"] = l["ofertaspendientes"]?.DeepClone() };
-            CambiarDivision(l, (string)premio?["ascensodescenso"]);
+            CambiarDivision(p, l, (string)premio?["ascensodescenso"]);
             l["premiorecogido"] = true;
             NuevaTemporada(l, ((int?)l["temporada"] ?? 1) + 1);
             // Las ofertas de fin de temporada siguen pendientes hasta que el jugador elija (ligas/seleccionarOferta).
@@ -482,6 +480,7 @@ namespace Servidor
             int nivel = Nivel(p);
             Premiar(p, premio);
             l["premiocoparecogido"] = true;
+            l["tocacopa"] = false;
             return new JObject { ["nivelsubido"] = Nivel(p) - nivel, ["habilidades"] = AreaJugador.Habilidades(p) };
         }
 
@@ -511,11 +510,30 @@ namespace Servidor
             return escalera[Math.Min(escalera.Count - 1, Math.Max(0, actual + salto))];
         }
 
-        static void CambiarDivision(JObject l, string ascensodescenso)
+        static void CambiarDivision(Peticion p, JObject l, string ascensodescenso)
         {
             JObject d = DivisionTras(l, ascensodescenso);
             l["iddivision"] = d["iddivision"];
             l["nombredivision"] = d["nombredivision"];
+            p.Estado["cuenta"]["equipoactual"]["niveldivision"] = d["iddivision"];
+        }
+
+        /// <summary>Fichado por el equipo de una oferta (Liga.OfertaEquipo): pasa a ser el actual y el jugador juega en la liga y
+        /// división de la oferta; si es de otra liga (estado.ligas), esa pasa a ser la suya y la que deja vuelve a estado.ligas.</summary>
+        public static void Fichar(Peticion p, JObject oferta)
+        {
+            Reglas.Objeto(p.Estado, "cuenta")["equipoactual"] = oferta["datosequipo"].DeepClone();
+            JObject l = Reglas.Objeto(p.Estado, "liga");
+            JArray ligas = Reglas.Lista(p.Estado, "ligas");
+            JObject otra = ligas.OfType<JObject>().FirstOrDefault(x => (int?)x["idliga"] == (int?)oferta["idliga"]);
+            if (otra != null)
+            {
+                otra.Remove();
+                ligas.Add(l);
+                p.Estado["liga"] = l = otra;
+            }
+            l["iddivision"] = oferta["iddivision"];
+            l["nombredivision"] = oferta["nombredivision"];
         }
 
         /// <summary>El premio de la posición final del jugador en la liga.</summary>

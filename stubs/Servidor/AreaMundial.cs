@@ -528,7 +528,7 @@ namespace Servidor
             long ultimo = (long?)m["chatultimo"] ?? 0;
             if (p.Ahora - ultimo < ((int?)m["chattiempo"] ?? 10))
                 throw new ErrorJuego(2, "Espera un poco antes de escribir otra vez");
-            JArray chat = Reglas.Lista(m, "chat");
+            JArray chat = Chat(m);
             int id = chat.Count == 0 ? 1 : chat.OfType<JObject>().Max(x => (int)x["id"]) + 1;
             chat.Add(new JObject { ["id"] = id, ["idusuario"] = Reglas.IdUsuario(p.Estado), ["nombre"] = p.Estado["cuenta"]?["nombreusuario"], ["texto"] = texto, ["fecha"] = p.Ahora });
             while (chat.Count > 100)
@@ -537,13 +537,19 @@ namespace Servidor
             return null;
         }
 
+        /// <summary>El chat de la selección del jugador (mundial.chat, uno por idteam).</summary>
+        static JArray Chat(JObject m)
+        {
+            return Reglas.Lista(Reglas.Objeto(m, "chat"), ((int?)m["teamid"] ?? 0).ToString());
+        }
+
         /// <summary>Chat {mensajes}: los posteriores a lastIdChatMessage.</summary>
         static JToken LeerChat(Peticion p)
         {
             int desde = p.Entero("lastIdChatMessage", 0);
             return new JObject
             {
-                ["mensajes"] = new JArray(Reglas.Lista(Datos(p), "chat").OfType<JObject>().Where(x => (int)x["id"] > desde)
+                ["mensajes"] = new JArray(Chat(Datos(p)).OfType<JObject>().Where(x => (int)x["id"] > desde)
                     .Select(x => new JObject { ["id"] = x["id"], ["idusuario"] = x["idusuario"], ["nombre"] = x["nombre"], ["texto"] = x["texto"] }))
             };
         }

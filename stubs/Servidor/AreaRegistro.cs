@@ -79,13 +79,13 @@ namespace Servidor
                     hab[h] = (int?)ini[h] ?? 0;
             }
 
-            // Equipo elegido entre las ofertas iniciales: su equipo pasa a ser el actual y da su dinero y escudos.
+            // Equipo elegido entre las ofertas iniciales: su equipo (con su liga y división) pasa a ser el actual y da su dinero y escudos.
             int idequipo = p.Entero("idequipo");
             JObject oferta = Reglas.Lista(p.Estado, "ofertasiniciales").OfType<JObject>()
                 .FirstOrDefault(o => (int?)o["datosequipo"]?["idequipo"] == idequipo);
             if (oferta != null)
             {
-                cuenta["equipoactual"] = oferta["datosequipo"].DeepClone();
+                AreaLigas.Fichar(p, oferta);
                 Reglas.Sumar(p.Estado, "creditos", (int?)oferta["creditos"] ?? 0);
                 Reglas.Sumar(p.Estado, "escudos", (int?)oferta["escudos"] ?? 0);
             }
@@ -224,7 +224,7 @@ namespace Servidor
                 if (oferta == null)
                     throw new ErrorJuego(1, "Oferta desconocida");
                 Reglas.Gastar(p, "escudos", (int?)oferta["costeescudos"] ?? 0, Reglas.SinEscudos, "sin_escudos");
-                Reglas.Objeto(p.Estado, "cuenta")["equipoactual"] = oferta["datosequipo"].DeepClone();
+                AreaLigas.Fichar(p, oferta);
                 Reglas.Sumar(p.Estado, "creditos", (int?)oferta["creditos"] ?? 0);
                 Reglas.Sumar(p.Estado, "escudos", (int?)oferta["escudos"] ?? 0);
             }
