@@ -1,5 +1,6 @@
 // The scene table's league/cup screen (state GUILigas of the "Retos" scene): its league and cup page blocks (a page
-// controller over the season page and the matchday page, or the cup round page), the match row prefab, the prize table and the collect panel.
+// controller over the season page and the matchday page or the cup round page), the match row prefab, the prize table
+// and the collect panel.
 using UnityEngine;
 
 namespace Example

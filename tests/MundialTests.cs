@@ -1,7 +1,7 @@
 // Pruebas del World Cup: la entrada desde la barra de menú (GUIWorldCup), el partido de la selección con la clasificación
 // de países y el cambio de selección (GUIWorldCupMatch), la jugada firmada que suma puntos (GUIWorldCupPlayEvent), mi
-// selección por páginas (GUIMySelection), los premios del partido acabado, el chat de cada selección; y las reglas: el nivel mínimo para
-// jugar y la ronda que se enseña según el estado del mundial.
+// selección por páginas (GUIMySelection), los premios del partido acabado, el chat de cada selección; y las reglas: el nivel
+// mínimo para jugar y la ronda que se enseña según el estado del mundial.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;

@@ -1,5 +1,6 @@
 // Pruebas del registro: un dispositivo nuevo crea su jugador (Login -> CreadorPersonaje -> Home), la entrada con cuenta
-// PRINOTRA y con Facebook, enlazar la cuenta PRINOTRA, los datos del jugador y la oferta de un equipo (escena Oferta).
+// PRINOTRA y con Facebook, enlazar la cuenta PRINOTRA, los datos del jugador, el fichaje en la liga de otro país y la oferta
+// de un equipo (escena Oferta).
 using UnityEngine;
 using Xunit;
 

@@ -502,7 +502,7 @@ namespace Servidor
 
         /// <summary>La división que toca tras un premio (PremioLigaAscensoDescenso): ascenso1 sube una, ascenso2 dos, descenso
         /// baja una, nada se queda; sin pasar de la primera ni de la última.</summary>
-        public static JObject DivisionTras(JObject l, string ascensodescenso)
+        static JObject DivisionTras(JObject l, string ascensodescenso)
         {
             List<JObject> escalera = Escalera(l);
             int actual = Math.Max(0, escalera.FindIndex(d => (string)d["iddivision"] == (string)l["iddivision"]));
