@@ -1,5 +1,6 @@
 // Pruebas del registro: un dispositivo nuevo crea su jugador (Login -> CreadorPersonaje -> Home), la entrada con cuenta
-// PRINOTRA y con Facebook, enlazar la cuenta PRINOTRA, los datos del jugador y la oferta de un equipo (escena Oferta).
+// PRINOTRA y con Facebook, enlazar la cuenta PRINOTRA, los datos del jugador, el fichaje en la liga de otro país y la oferta
+// de un equipo (escena Oferta).
 using UnityEngine;
 using Xunit;
 
@@ -47,6 +48,33 @@ public class RegistroTests : PruebaJuego
 		Assert.Equal("PEPE VELOZ", (string)Servidor.Estado["cuenta"]["nombreusuario"]);
 		Assert.Equal(12, (int)Servidor.Estado["cuenta"]["equipoactual"]["idequipo"]);
 		Assert.Single(Servidor.Estado["dispositivos"]);
+	}
+
+	// Fichado al crear el jugador por un equipo de la liga inglesa: su pantalla de ligas es la de esa liga y división
+	[Fact]
+	public void FichadoEnLaLigaInglesaJuegaEnElla()
+	{
+		ArrancarDispositivoNuevo();
+		Orden("pulsar OnCrearPersonaje");
+		Esperar(() => Escena == "CreadorPersonaje" && Estado == "GUICreadorPersonajes");
+		Orden("escribir LabelNombreJugadorInput Tom Swift");
+		Orden("pulsar OnAceptar");
+		Esperar(() => Estado == "GUISeleccionarLiga");
+		Orden("pulsar OnClick Element_0002");
+		Orden("pulsar OnAceptar");
+		Esperar(() => Estado == "GUIEquipoInicial" && Texto("LabelEquipoDivision") == "Millbrook Rovers Championship");
+		Orden("pulsar OnClick SelectorEquipo1");
+		Orden("pulsar OnAceptar");
+		Esperar(() => Estado == "GUIFirmaContrato");
+		Orden("pulsar OnAceptar");
+		Esperar(() => Escena == "Home" && Estado == "GUIPrincipal");
+		Orden("pulsar OnClick btnRetos");
+		Esperar(() => Escena == "Retos" && Estado == "GUIRetos");
+		Orden("pulsar GoLigas");
+		Esperar(() => Estado == "GUILigas" && Texto("lbDescripcion") != "");
+		Assert.Equal("Liga Támesis", Texto("lbNombreLiga"));
+		Assert.Equal("Segunda división de la liga inglesa.", Texto("lbDescripcion"));
+		Assert.Equal("Liga Ribera", (string)Servidor.Estado["ligas"][0]["titulo"]);
 	}
 
 	// Entrar con la cuenta PRINOTRA desde un dispositivo nuevo: el dispositivo pasa a ser de la cuenta y se llega a Home
