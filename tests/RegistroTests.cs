@@ -75,6 +75,15 @@ public class RegistroTests : PruebaJuego
 		Assert.Equal("Liga Támesis", Texto("lbNombreLiga"));
 		Assert.Equal("Segunda división de la liga inglesa.", Texto("lbDescripcion"));
 		Assert.Equal("Liga Ribera", (string)Servidor.Estado["ligas"][0]["titulo"]);
+
+		// y juega su jornada: el rival se prepara con la equipación oficial de su nuevo equipo
+		Orden("esperar 1");
+		Orden("pulsar OnNextPage Paginas");
+		Esperar(() => Texto("lbBotonJugar") == "COMENZAR JORNADA");
+		Orden("pulsar OnJugar");
+		Esperar(() => Texto("lbBotonJugar") == "JUGAR JORNADA", 60f);
+		Orden("pulsar OnJugar");
+		Esperar(() => Estado == "GUISeleccionarRival" && Retos.DetallesRival != null);
 	}
 
 	// Entrar con la cuenta PRINOTRA desde un dispositivo nuevo: el dispositivo pasa a ser de la cuenta y se llega a Home
