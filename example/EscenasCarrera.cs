@@ -196,6 +196,7 @@ namespace Example
             Poner(botones, "ReceptorEventos", go);
             Poner(botones, "MensajeBotonIzquierdo", "BotonIzquierdoPulsado");
             Poner(botones, "MensajeBotonDerecho", "BotonDerechoPulsado");
+            BarrasPrecision(botones);
             Component player = (Component)Campo(control, "RetosPlayer");
             Poner(player, "Jugador", jugador.transform);
             Poner(player, "Oponente", oponente.transform);
@@ -207,6 +208,29 @@ namespace Example
                 foreach (string pose in new[] { "pose", "regate", "disparo", "celebracion" })
                     anim.AddClip(new AnimationClip { name = pose, length = 2f }, pose);
             }
+        }
+
+        /// <summary>The aim and power bars of a match's option buttons (UIContenedorBotonesReto): the penalty marker
+        /// going from side to side, the free kick's power bar and its two aim tweens (across and up) inside their
+        /// containers; each goes back and forth until a press stops it.</summary>
+        static void BarrasPrecision(Component botones)
+        {
+            TweenPosition marcador = (TweenPosition)Campo(botones, "MarcadorPrecision");
+            marcador.from = new Vector3(-200f, 0f, 0f);
+            marcador.to = new Vector3(200f, 0f, 0f);
+            TweenScale fuerza = Objeto("BarraFuerza", (GameObject)Campo(botones, "ContenedorFaltaPotencia"), typeof(TweenScale)).GetComponent<TweenScale>();
+            fuerza.from = new Vector3(0f, 1f, 1f);
+            Reponer(botones, "TweenFuerzaFalta", fuerza);
+            GameObject precision = (GameObject)Campo(botones, "ContenedorFaltaPrecision");
+            TweenPosition ancho = Objeto("MiraHorizontal", precision, typeof(TweenPosition)).GetComponent<TweenPosition>();
+            ancho.from = new Vector3(-100f, 0f, 0f);
+            ancho.to = new Vector3(100f, 0f, 0f);
+            TweenPosition alto = Objeto("MiraVertical", ancho.gameObject, typeof(TweenPosition)).GetComponent<TweenPosition>();
+            alto.from = new Vector3(0f, -60f, 0f);
+            alto.to = new Vector3(0f, 60f, 0f);
+            Poner(botones, "TweensPrecisionFalta", new UITweener[] { ancho, alto });
+            foreach (UITweener t in new UITweener[] { marcador, fuerza, ancho, alto })
+                t.style = UITweener.Style.PingPong;
         }
 
         /// <summary>MinijuegoTragaperras: the slot machine (lever, three reels, exit button with its UIButtonMessage).</summary>

@@ -123,7 +123,7 @@ namespace Example
             Poner(caja.GetComponent(tipo), "PrefabHud", hud);
         }
 
-        /// <summary>The home's pack offer: a grid of pack rows (StorePackView).</summary>
+        /// <summary>The home's pack offer: a grid of pack rows (StorePackView), the pack-bought panel and effect.</summary>
         static void OfertaPacks(GameObject principal)
         {
             Type tipo = Tipo("OffertaHome");
@@ -133,6 +133,9 @@ namespace Example
             Component vista = pack.GetComponent(Tipo("StorePackView"));
             Lista(vista, "RemoteTextures", 4);
             Poner(vista, "DragPanelContents", pack.AddComponent<UIDragPanelContents>());
+            // La pantalla de pack comprado, oculta hasta la compra, y su efecto (como en la tienda de packs)
+            EfectoPack(go, "PrefabPackBought");
+            ((GameObject)Valor(go.GetComponent(tipo), "PanelPackBought")).SetActive(false);
         }
 
         /// <summary>The value of a field of a scene component (null when there is none).</summary>

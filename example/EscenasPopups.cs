@@ -19,7 +19,7 @@ namespace Example
                 else if (panel is GUIMensajeObtencionEspecial especial) ObtencionEspecial(especial);
                 else if (panel is GUIMensajeRecompensas recompensas) Recompensas(recompensas);
                 else if (panel is MsjSubidaNvlController subida) SubidaNivel(subida);
-                else if (panel is GUIMensajeObtencion obtencion) Lista(obtencion.widgets.widgetsRecompensas, "wgItems", 4);
+                else if (panel is GUIMensajeObtencion obtencion) CantidadesDentro(obtencion.widgets.widgetsRecompensas);
                 DentroDePMain(panel);
             }
         }
@@ -114,6 +114,15 @@ namespace Example
                     w.WidgetsMejora = new WidgetContenidoRecompensa.WidgetMejora[0];
                 }
             }
+        }
+
+        /// <summary>Rewards block: four item cells, and each amount label inside its holder (lbCreditos in Creditos...),
+        /// which Configurar shows or hides.</summary>
+        static void CantidadesDentro(UIBloqueRecompensas bloque)
+        {
+            Lista(bloque, "wgItems", 4);
+            foreach (string r in new[] { "Creditos", "Escudos", "Fama", "PuntosHabilidad", "Tickets", "Energia" })
+                ((UILabel)Campo(bloque, "lb" + r)).transform.SetParent(((GameObject)Campo(bloque, r)).transform, false);
         }
 
         /// <summary>Level-up: the effects panel, and the prefab with the player (Character and its controls) and its camera.</summary>

@@ -133,6 +133,7 @@ namespace Example
                 }
                 // El balón a la olla y la tienda sólo salen al final del partido
                 ((Component)Campo(gj, "UIBalonOlla")).gameObject.SetActive(false);
+                VentanaCompraStandalone((GameObject)Campo(gj, "VentanaCompra"), partido);
                 ((GameObject)Campo(gj, "VentanaCompra")).SetActive(false);
                 Poner(gj, "GradienteColorFlecha", new Gradient());
                 Prefab(partido, "PrefabGOAL", typeof(Transform));
@@ -143,6 +144,7 @@ namespace Example
                 Poner(botones, "ReceptorEventos", partido);
                 Poner(botones, "MensajeBotonIzquierdo", "SeleccionarOpcion1");
                 Poner(botones, "MensajeBotonDerecho", "SeleccionarOpcion2");
+                BarrasPrecision(botones);
                 // Las etiquetas de los contenedores que el juego busca por nombre
                 Objeto("LabelGol", (GameObject)Campo(gj, "ContenedorGol"), typeof(UILabel));
 

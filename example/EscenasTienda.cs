@@ -30,7 +30,7 @@ namespace Example
                 GameObject pack = Prefab(vc.gameObject, "PackItemPrefab", Tipo("StorePackView"));
                 Lista(pack.GetComponent(Tipo("StorePackView")), "RemoteTextures", 4);
                 Poner(pack.GetComponent(Tipo("StorePackView")), "DragPanelContents", pack.AddComponent<UIDragPanelContents>());
-                Prefab(vc.gameObject, "PrefabPackBought", Tipo("EfectoPackObtenido"));
+                EfectoPack(vc.gameObject, "PrefabPackBought");
                 ((GameObject)Campo(vc, "PanelPackBought")).SetActive(false);
             }
 
@@ -42,7 +42,7 @@ namespace Example
                 Prefab(viejos, "PrefabPacks", Tipo("WidgetsPackTienda"));
                 GameObject detalle = Prefab(viejos, "PrefabItemsPack", Tipo("WidgetsDetallesItemPack"));
                 Campos(detalle.GetComponent(Tipo("WidgetsDetallesItemPack")), "txIcono");
-                Prefab(viejos, "PrefabEfectoPackObtenido", Tipo("EfectoPackObtenido"));
+                EfectoPack(viejos, "PrefabEfectoPackObtenido");
             }
 
             GameObject objetos = Estado(sm, "GUITiendaObjetos");
@@ -176,6 +176,15 @@ namespace Example
             Campos(mensaje, "TexturaRemota");
             Prefab(go, "PrefabPaquete", Tipo("PaqueteEscudos"));
             Prefab(go, "PrefabPaqueteGratis", Tipo("PaqueteGratis"));
+        }
+
+        /// <summary>The pack-bought effect prefab (EfectoPackObtenido) of that state's field: its entry, loop and exit
+        /// animations and one item icon (a root and its 3D icon) per item a pack holds.</summary>
+        static void EfectoPack(GameObject estado, string campo)
+        {
+            Component efecto = Prefab(estado, campo, Tipo("EfectoPackObtenido")).GetComponent(Tipo("EfectoPackObtenido"));
+            Lista(efecto, "elementos", 4);
+            Animaciones((Animation)Campo(efecto, "animador"), ("entrada", 0.5f), ("bucle", 1f), ("salida", 0.3f));
         }
 
         /// <summary>The 3D player the shop dresses: Character (its model prefab) and ControlesJugador with its camera

@@ -196,6 +196,13 @@ public class HomeTests : PruebaJuego
 		Assert.Equal("REGALO", Buscar<GUIMensajeObtencion>().widgets.lbTitulo.text.ToUpper());
 		Assert.False(Activo("Regalo801"));
 		Assert.Equal("1", Texto("lbRegalos"));
+
+		// El segundo (material): su ventana enseña sólo lo suyo, sin los créditos del anterior
+		Orden("pulsar OnAceptar MensajeObtencion");
+		Pulsar("OnClick", "PrefabHud(Clone)");
+		Esperar(() => TextoEn("widgetsRecompensas", "lbNombre") == "Hilo de algodón");
+		Assert.Equal("+2", TextoEn("widgetsRecompensas", "lbTexto"));
+		Assert.False(Activo("lbCreditos"));
 	}
 
 	// Home: la oferta especial cuenta atrás y abre la tienda de escudos, la oferta de packs lista los packs, el
@@ -217,6 +224,23 @@ public class HomeTests : PruebaJuego
 		Assert.Equal("Botas a mitad de precio en la tienda.", Buscar<GUIBannerPromo>().widgetsBanner.lbMensaje.text);
 		Pulsar("OnClick", "BannerPromo");
 		Esperar(() => Escena == "Tienda" && Estado == "GUILocker");
+	}
+
+	// Pack de la home: comprarlo (confirmando) cobra sus escudos y enseña la pantalla de pack comprado, cuyo efecto entra
+	// al cargar las imágenes de sus objetos; cerrarla quita la oferta de la home
+	[Fact]
+	public void PackDeLaHomeSeCompra()
+	{
+		EntrarEnHome();
+		EngineHost.Run(2f);
+		Pulsar("OnBuyButtonClicked", "Pack_001");
+		Pulsar("OnAceptar", "MensajeBasico");
+		Esperar(() => Activo("PanelPackBought") && Buscar<EfectoPackObtenido>().animador.IsPlaying("bucle"));
+		Assert.Equal(10, (int)Datos["recursos"]["escudos"]);
+		Assert.Equal("10", Texto("ValorEscudos"));
+		Pulsar("OnPackResultClose", "OfertaPacks");
+		Assert.Empty(Filas("PackItemGrid"));
+		Assert.False(Activo("PanelPackBought"));
 	}
 
 	// Estudio de fotos: hacer una foto la guarda en el álbum, abrirla y borrarla (con confirmación) la quita; compartir

@@ -218,36 +218,40 @@ public class MinijuegosTests : PruebaJuego
 		Assert.Equal(25, (int)Recursos["escudos"]);
 	}
 
-	// Equipo (penaltis): cada ronda se tira a un lado con el botón; los puntos de las rondas van cifrados al servidor, que
-	// paga 20 créditos más uno por punto; el panel de resultados enseña el total
-	[Fact]
-	public void EquipoPenaltis()
+	// Equipo (falta y penalti): cada ronda se chuta con los botones; con la barra de precisión en el centro es gol (el
+	// acierto al cien) y lejos se va fuera; los puntos van cifrados al servidor, que paga 20 créditos más uno por punto
+	[Theory]
+	[InlineData(0, "Falta")]
+	[InlineData(1, "Penaltis")]
+	public void EquipoMarcaSegunCuandoSePulsa(int tipo, string titulo)
 	{
+		JToken info = CarreraServidor["infotrabajos"].First(t => (string)t["tipo"] == "equipo");
+		info["datosextra"] = ((string)info["datosextra"]).Replace("[1]", "[" + tipo + "]").Replace("\"aciertobase\": 60", "\"aciertobase\": 100");
 		EnMinijuego("equipo", "GUIMinijuegoEquipo");
 		Esperar(() => Activo("GUIMinijuegoEquipo/PanelTutorial"), 30f);
-		Assert.Equal("Penaltis", TextoEn("PanelTutorial/lbTitulo"));
+		Assert.Equal(titulo, TextoEn("PanelTutorial/lbTitulo"));
 		Orden("pulsar OnEmpezar PanelTutorial");
-		ControlMinijuegoEquipo control = Buscar<ControlMinijuegoEquipo>();
-		Esperar(() => control.Status == ControlMinijuegoEquipo.StatusJuego.IN_GAME);
-		Assert.Equal(ControlMinijuegoEquipo.TipoJuego.PENALTY, control.Tipo);
-		Assert.NotNull(TrabajoServidor["iniciado"]);
-
-		Random.seed = 7;
-		Esperar(() =>
+		UIContenedorBotonesReto botones = Buscar<UIContenedorBotonesReto>();
+		System.Func<float> precision = () => tipo == 0 ? botones.GetValorPrecisionFalta() : botones.GetPrecision();
+		// Rondas: en el centro, lejos, en el centro (la falta, antes, con la barra de fuerza casi llena)
+		foreach (bool centro in new[] { true, false, true })
 		{
-			control.gameObject.SendMessage("BotonDerechoPulsado");
-			return control.Status == ControlMinijuegoEquipo.StatusJuego.TERMINADO;
-		}, 120f);
-		int puntos = control.PuntosTotales;
-		Assert.Equal(control.Rondas.Length, control.JugadasGanadas + control.JugadasFalladas);
-		Esperar(() => Activo("GUIMinijuegoEquipo/PanelPost"));
-		Assert.True(puntos > 0);
+			Esperar(() => Activo("FlechaIzquierda"), 30f);
+			if (tipo == 0)
+			{
+				Esperar(() => botones.GetValorFuerzaFalta() > 80f);
+				Orden("pulsar BotonDerechoPulsado UIBotones");
+			}
+			Esperar(() => centro ? precision() > 80f : precision() < 20f);
+			Orden("pulsar BotonDerechoPulsado UIBotones");
+			Esperar(() => !Activo("FlechaIzquierda"));
+		}
+		Esperar(() => Activo("GUIMinijuegoEquipo/PanelPost"), 30f);
+		Assert.Equal(new[] { "marcador-verde", "marcador-rojo", "marcador-verde" }, Buscar<UIMarcadorMinijuegoEquipo>().Marcadores.Select(m => m.spriteName));
 		Esperar(() => (bool)TrabajoServidor["terminado"]);
-		Assert.Equal(20 + puntos, (int)TrabajoServidor["recompensa"]["creditos"]);
-		Assert.Equal(puntos.ToString(), TextoEn("PanelPost/EstadisticasTotales/lbValor"));
-		// El resumen pone el coste de energía del trabajo y el título del tutorial
-		Assert.Equal("2", TextoEn("PanelPost/lbCosteEnergia"));
-		Assert.Equal("Penaltis", TextoEn("PanelPost/lbTitulo"));
+		Assert.Equal(40, (int)TrabajoServidor["recompensa"]["creditos"]);
+		Assert.Equal("20", TextoEn("PanelPost/EstadisticasTotales/lbValor"));
+		Assert.Equal(titulo, TextoEn("PanelPost/lbTitulo"));
 		Orden("pulsar OnVolver PanelPost");
 		Esperar(() => Estado == "GUICiudad", 30f);
 	}

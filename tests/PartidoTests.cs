@@ -121,6 +121,31 @@ public class PartidoTests : PruebaJuego
 		Assert.Equal("1", Texto("LabelResultadoJugador"));
 	}
 
+	// Con un escudo no llega para el balón a la olla: pulsarlo abre la tienda de escudos del partido y para la cuenta
+	// atrás; cerrarla la sigue y, sin lanzarlo, el partido acaba sin cobrar nada
+	[Fact]
+	public void BalonALaOllaSinEscudosAbreLaTienda()
+	{
+		ReglasPartido["acciones"] = 1;
+		ReglasPartido["especiales"] = new JArray();
+		Recursos["escudos"] = 1;
+		EmpezarReto(1);
+		UIBalonALaOlla olla = null;
+		Esperar(() => (olla = Buscar<UIBalonALaOlla>()) != null, 120f);
+		Esperar(() => olla.LabelBoton.text == "CONSEGUIR ESCUDOS");
+		Orden("pulsar OnBalonALaOlla");
+		Esperar(() => TextoEn("CompraStandalone/tbElementos/0000000070", "lbGratis") == "+10 GRATIS");
+		string segundos = olla.LabelSegundos.text;
+		EngineHost.Run(2f);
+		Assert.Equal(segundos, olla.LabelSegundos.text);
+		Orden("pulsar OnCerrar CompraStandalone");
+		JugarHastaElFinal(false);
+
+		Assert.Equal(0, Retos.HistorialPartido.golesfavor);
+		Assert.Equal(1, (int)Recursos["escudos"]);
+		Assert.NotNull(Retos.ResultadoPartido);
+	}
+
 	// Puntuación de una jugada: la opción elegida suma su valor (más los bonus de rapidez y precisión) y gana si no
 	// queda por debajo del valor del rival; sólo se marca en jugadas ganadas y sólo encaja en las perdidas
 	[Theory]
