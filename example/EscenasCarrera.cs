@@ -212,7 +212,7 @@ namespace Example
 
         /// <summary>The aim and power bars of a match's option buttons (UIContenedorBotonesReto): the penalty marker
         /// going from side to side, the free kick's power bar and its two aim tweens (across and up) inside their
-        /// containers; each goes back and forth until a press stops it.</summary>
+        /// containers (hidden until a free kick); each goes back and forth until a press stops it.</summary>
         static void BarrasPrecision(Component botones)
         {
             TweenPosition marcador = (TweenPosition)Campo(botones, "MarcadorPrecision");
@@ -231,6 +231,9 @@ namespace Example
             Poner(botones, "TweensPrecisionFalta", new UITweener[] { ancho, alto });
             foreach (UITweener t in new UITweener[] { marcador, fuerza, ancho, alto })
                 t.style = UITweener.Style.PingPong;
+            // Las barras de la falta, ocultas hasta que sale una
+            fuerza.transform.parent.gameObject.SetActive(false);
+            precision.SetActive(false);
         }
 
         /// <summary>MinijuegoTragaperras: the slot machine (lever, three reels, exit button with its UIButtonMessage).</summary>
