@@ -83,15 +83,10 @@ namespace Example
                 Poner(botones, "MensajeBotonDerecho", "SeleccionarOpcion2");
 
                 // RetosPlayer en el propio estado, con los dos jugadores 3D y las escenas de juego
-                GameObject jugador = Avatar("PersoJugador", null, "jugador");
-                GameObject oponente = Avatar("PersoOponente", null, "rival");
-                foreach (GameObject perso in new[] { jugador, oponente })
-                {
-                    Animation anim = perso.GetComponentInChildren<Animation>(true);
-                    foreach (string pose in new[] { "pose", "regate", "disparo", "celebracion" })
-                        anim.AddClip(new AnimationClip { name = pose, length = 2f }, pose);
-                    perso.SetActive(false);
-                }
+                GameObject[] perso = JugadoresDeJuego();
+                GameObject jugador = perso[0], oponente = perso[1];
+                jugador.SetActive(false);
+                oponente.SetActive(false);
                 Component player = jugada.GetComponent(Tipo("RetosPlayer"));
                 Poner(player, "Jugador", jugador.transform);
                 Poner(player, "Oponente", oponente.transform);

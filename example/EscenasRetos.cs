@@ -23,7 +23,7 @@ namespace Example
                 // La cámara del estadio: su camino y su órbita automática
                 Component gr = retos.GetComponent(Tipo("GUIRetos"));
                 Campos(gr, "AnimCamara");
-                ((Component)Campo(gr, "AnimCamara")).gameObject.AddComponent(Tipo("CamaraAutoOrbit"));
+                Campos(((Component)Campo(gr, "AnimCamara")).gameObject.AddComponent(Tipo("CamaraAutoOrbit")), "Objetivo");
 
                 // El estadio de fondo: se carga aditivamente al empezar y arranca el camino de la cámara
                 GameObject cargador = Objeto("CargadorEstadio", null, Tipo("CargadorEstadioRetos"));
@@ -89,21 +89,28 @@ namespace Example
 
         // ---------------------------------------------------------------- JugarReto
 
+        /// <summary>Los dos jugadores 3D de un partido (jugador y rival) con las poses de las escenas de juego
+        /// (Character.PlayAnimation): clips con su duración.</summary>
+        static GameObject[] JugadoresDeJuego()
+        {
+            GameObject[] perso = { Avatar("PersoJugador", null, "jugador"), Avatar("PersoOponente", null, "rival") };
+            foreach (GameObject p in perso)
+            {
+                Animation anim = p.GetComponentInChildren<Animation>(true);
+                foreach (string pose in new[] { "pose", "regate", "disparo", "celebracion" })
+                    anim.AddClip(new AnimationClip { name = pose, length = 2f }, pose);
+            }
+            return perso;
+        }
+
         /// <summary>JugarReto: GUIAlineacion (downloads the match, dresses both players) then the state "JugarReto"
         /// (GUIJugarReto + SceneSequencer, with RetosPlayer and its play-scene prefabs). The two 3D players are scene
         /// objects shared by the line-up, the match and the play scenes. The stadium is loaded additively.</summary>
         static void JugarReto()
         {
             GameObject sm = GestorEstados("GUIAlineacion");
-            GameObject jugador = Avatar("PersoJugador", null, "jugador");
-            GameObject oponente = Avatar("PersoOponente", null, "rival");
-            foreach (GameObject perso in new[] { jugador, oponente })
-            {
-                // Las poses de las escenas de juego (Character.PlayAnimation): clips con su duración
-                Animation anim = perso.GetComponentInChildren<Animation>(true);
-                foreach (string pose in new[] { "pose", "regate", "disparo", "celebracion" })
-                    anim.AddClip(new AnimationClip { name = pose, length = 2f }, pose);
-            }
+            GameObject[] perso = JugadoresDeJuego();
+            GameObject jugador = perso[0], oponente = perso[1];
 
             GameObject alineacion = Estado(sm, "GUIAlineacion");
             if (alineacion != null)

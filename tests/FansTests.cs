@@ -147,7 +147,7 @@ public class FansTests : PruebaJuego
 	[Fact]
 	public void AgregarUnFanAvanzaSuMision()
 	{
-		((JArray)Servidor.Estado["misiones"]).Add(new JObject { ["id"] = 4, ["titulo"] = "Popular", ["texto"] = "Consigue 2 fans.", ["objetivo"] = "agregarfan", ["cantidad"] = 2, ["estado"] = "activa" });
+		((JArray)Servidor.Estado["misiones"]).Add(new JObject { ["id"] = 4, ["titulo"] = "Popular", ["texto"] = "Consigue 2 fans.", ["objetivo"] = "agregarfan", ["cantidad"] = 2, ["estado"] = "activa", ["recompensa"] = new JObject { ["creditos"] = 50 } });
 		EnFans();
 		Orden("pulsar OnCambiarMasFans");
 		Orden("escribir tbAgregable BALF-3XPL");

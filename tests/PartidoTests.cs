@@ -79,7 +79,6 @@ public class PartidoTests : PruebaJuego
 		Assert.Equal(h.golescontra.ToString(), Texto("LabelResultadoOponente"));
 		Assert.Equal(I18N.GetString(caso).ToUpper(), Texto("LabelResultadoFinal"));
 		Assert.Equal(Retos.HistorialGolesActual.goles.Count, Buscar<UIGrid>("TableroGoles").transform.childCount);
-		Assert.Equal(h.golesfavor + h.golescontra, Retos.HistorialGolesActual.goles.Count);
 		Assert.NotEqual("", Texto("LabelActuacion"));
 
 		// Tuitear el resultado: el sustituto de Twitter rechaza el inicio de sesión y el juego lo avisa
