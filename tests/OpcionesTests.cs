@@ -141,6 +141,7 @@ public class OpcionesTests : PruebaJuego
 		Pulsar("OnClick", "English");
 		Assert.Equal("en", Config.Localizacion.idioma);
 		Assert.Empty(SinTexto());
+		Assert.All(claves.Where(c => c.mensaje), c => Assert.Equal((string)Estado_["mensajesidiomas"]["en"][c.clave]["mensaje"], Config.Localizacion.mensajes[c.clave].mensaje));
 	}
 
 	static string Carpeta([CallerFilePath] string fichero = "") { return Path.GetDirectoryName(fichero); }

@@ -84,16 +84,19 @@ namespace Servidor
         static JToken SetIdioma(Peticion p)
         {
             string lang = p.Texto("lang", string.Empty);
-            JObject idiomas = p.Estado["idiomas"] as JObject;
             JObject loc = Reglas.Objeto(p.Estado, "localizacion");
-            // Los textos del idioma que se deja se guardan con los demás, para poder volver a él
+            // Los textos y mensajes del idioma que se deja se guardan con los demás, para poder volver a él
             string actual = (string)loc["idioma"];
-            if (idiomas != null && !string.IsNullOrEmpty(actual) && idiomas[actual] == null && loc["diccionario"] is JObject dActual)
-                idiomas[actual] = dActual.DeepClone();
-            if (idiomas != null && idiomas[lang] is JObject dicc)
+            foreach (var (tabla, campo) in new[] { ("idiomas", "diccionario"), ("mensajesidiomas", "mensajes") })
             {
-                loc["idioma"] = lang;
-                loc["diccionario"] = dicc.DeepClone();
+                JObject idiomas = p.Estado[tabla] as JObject;
+                if (idiomas != null && !string.IsNullOrEmpty(actual) && idiomas[actual] == null && loc[campo] is JObject dActual)
+                    idiomas[actual] = dActual.DeepClone();
+                if (idiomas != null && idiomas[lang] is JObject dicc)
+                {
+                    loc["idioma"] = lang;
+                    loc[campo] = dicc.DeepClone();
+                }
             }
             return new JObject
             {
