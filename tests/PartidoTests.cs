@@ -61,7 +61,7 @@ public class PartidoTests : PruebaJuego
 	{
 		int creditos = (int)Recursos["creditos"];
 		EmpezarReto(1);
-		Assert.Equal(17, Retos.PartidoJugado.partido.Length); // inicio, 6 jugadas con su línea de gol, 3 especiales, final
+		Assert.Equal(18, Retos.PartidoJugado.partido.Length); // inicio, 6 jugadas y la falta con su línea de gol, córner, penalti, final
 		JugarHastaElFinal(true);
 
 		// El servidor comprobó la firma y quitó el partido en curso; la recompensa sale del marcador
@@ -93,6 +93,28 @@ public class PartidoTests : PruebaJuego
 		Esperar(() => Example.Consola.Buscar("MensajeRecompensas/pMain/btnAceptar") != null);
 		Orden("pulsar OnAceptarRecompensa MensajeRecompensas");
 		Esperar(() => Escena == "Retos" && Estado == "GUIRetos", 30f);
+	}
+
+	// Una falta que entra (las dos barras paradas casi llenas, gol seguro si se acierta) cuenta en el marcador: el cliente
+	// salta la línea de gol que la sigue y el partido llega al resultado
+	[Fact]
+	public void FaltaMarcadaLlegaAlResultado()
+	{
+		PartidoDeCuatroJugadas(1);
+		ReglasPartido["acciones"] = 0;
+		ReglasPartido["especiales"] = new JArray(2);
+		ReglasPartido["probabilidadgolespecial"] = 100;
+		EmpezarReto(1);
+		UIContenedorBotonesReto botones = null;
+		Esperar(() => (botones = Buscar<UIContenedorBotonesReto>()) != null && botones.GetValorFuerzaFalta() > 80f, 60f);
+		Orden("pulsar SeleccionarOpcion1");
+		Esperar(() => botones.GetValorPrecisionFalta() > 80f);
+		Orden("pulsar SeleccionarOpcion1");
+		JugarHastaElFinal(false);
+
+		Assert.Equal(1, Retos.HistorialPartido.golesfavor);
+		Assert.Equal("1", Texto("LabelResultadoJugador"));
+		Assert.Single(Retos.HistorialGolesActual.goles);
 	}
 
 	// El balón a la olla del final: el vídeo gratis no se ve (anuncios rechazados); pagando los escudos se lanza y,

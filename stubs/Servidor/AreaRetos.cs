@@ -191,6 +191,9 @@ namespace Servidor
                         ["probabilidadgol"] = (float?)rp["probabilidadgolespecial"] ?? 60f
                     }
                 });
+                // Tras la falta, como tras una acción, la línea del gol: el cliente ya enseñó el suyo y la salta
+                if ((int)especiales[i] == 2)
+                    lineas.Add(new JObject { ["minuto"] = 82 + 2 * i, ["gol"] = true, ["afavor"] = "¡Gol de $1!", ["encontra"] = "¡Gol del rival!" });
             }
             enCurso["jugables"] = acciones + especiales.Count;
             lineas.Add(new JObject { ["minuto"] = 90, ["zona"] = 2, ["textofijo"] = (string)rp["textofinal"] ?? "¡Final del partido!" });
