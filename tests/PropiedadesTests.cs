@@ -42,7 +42,7 @@ public class PropiedadesTests : PruebaJuego
 
 	JObject Props { get { return (JObject)Servidor.Estado["propiedades"]; } }
 
-	// Se ven las propiedades de cada tipo (la puesta, la siguiente a comprar) con sus totales, y la casa puesta
+	// Se ven las propiedades de cada tipo (la puesta, la siguiente a comprar; el patio) con sus totales, y la casa puesta
 	// cargada con su vehículo
 	[Fact]
 	public void MuestraLasPropiedadesPorTipoYLaCasaPuesta()
@@ -59,6 +59,11 @@ public class PropiedadesTests : PruebaJuego
 		Assert.Equal("Bicicleta", GameObject.Find("Propiedad10").GetComponent<PropiedadGUI>().widgets.lbNombre.text);
 		Assert.Equal("+1", GameObject.Find("Propiedad11").GetComponent<PropiedadGUI>().widgets.lbMoral.text);
 		Assert.Null(GameObject.Find("Propiedad1"));
+
+		Pulsar("OnPatios");
+		Assert.Equal("PATIO", Texto("lbTipo"));
+		Assert.Equal("Patio con barbacoa", GameObject.Find("Propiedad30").GetComponent<PropiedadGUI>().widgets.lbNombre.text);
+		Assert.Equal("celda-compra", Fondo(30));
 	}
 
 	// Comprar la siguiente de su tipo: confirma con su precio, el servidor cobra y la pone, y la pantalla la muestra

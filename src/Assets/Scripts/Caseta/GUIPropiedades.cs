@@ -146,6 +146,7 @@ public class GUIPropiedades : GUIEstadoBase, IScrollCasa
 
     public void OnCasas() { CambiarTipo(ETiposPropiedad.casa); }
     public void OnJardines() { CambiarTipo(ETiposPropiedad.jardin); }
+    public void OnPatios() { CambiarTipo(ETiposPropiedad.patio); }
     public void OnVehiculos() { CambiarTipo(ETiposPropiedad.vehiculo); }
 
     private void CambiarTipo(ETiposPropiedad tipo)
