@@ -138,6 +138,8 @@ namespace Servidor
             JObject habMias = Reglas.Objeto(p.Estado, "habilidades");
             int acciones = (int?)rp["acciones"] ?? 6;
             Random azar = new Random(id);
+            // Si la acción (o la falta) acaba en gol, el cliente enseña esta línea (afavor / encontra; $1 = quien marca)
+            Func<int, JObject> lineaGol = minuto => new JObject { ["minuto"] = minuto, ["gol"] = true, ["afavor"] = "¡Gol de $1!", ["encontra"] = "¡Gol del rival!" };
             JArray lineas = new JArray
             {
                 new JObject { ["minuto"] = 1, ["zona"] = 2, ["textofijo"] = (string)rp["textoinicio"] ?? "¡Empieza el partido!" }
@@ -168,8 +170,7 @@ namespace Servidor
                     ["companero"] = "Compañero",
                     ["rival"] = (string)rival["nombre"]
                 });
-                // Si la acción acaba en gol, el cliente enseña esta línea (afavor / encontra; $1 = quien marca)
-                lineas.Add(new JObject { ["minuto"] = minuto, ["gol"] = true, ["afavor"] = "¡Gol de $1!", ["encontra"] = "¡Gol del rival!" });
+                lineas.Add(lineaGol(minuto));
             }
             // Jugadas especiales (LineaEspecial.tipo: 1 penalti, 2 falta, 3 córner): tiempos de las barras, precisión
             // mínima de cada una y probabilidad de gol si se acierta. Cuanto más supera el jugador al rival (su ataque a la
@@ -193,7 +194,7 @@ namespace Servidor
                 });
                 // Tras la falta, como tras una acción, la línea del gol: el cliente ya enseñó el suyo y la salta
                 if ((int)especiales[i] == 2)
-                    lineas.Add(new JObject { ["minuto"] = 82 + 2 * i, ["gol"] = true, ["afavor"] = "¡Gol de $1!", ["encontra"] = "¡Gol del rival!" });
+                    lineas.Add(lineaGol(82 + 2 * i));
             }
             enCurso["jugables"] = acciones + especiales.Count;
             lineas.Add(new JObject { ["minuto"] = 90, ["zona"] = 2, ["textofijo"] = (string)rp["textofinal"] ?? "¡Final del partido!" });
