@@ -280,7 +280,7 @@ public class GUIWorldCupPlayEvent : GUIEstadoBase
 
         RetosPlayer.AnclasJugada ancla = RetosPlayer.AnclasJugada.CENTRO;
         String nombrescena = _selectedAction.escena;
-        RetosPlayer.EscenaReto esc = _scenePlayer.GetEscenaReto(nombrescena.ToLower());
+        RetosPlayer.EscenaReto esc = string.IsNullOrEmpty(nombrescena) ? null : _scenePlayer.GetEscenaReto(nombrescena.ToLower());
 
         if (string.IsNullOrEmpty(nombrescena))
         {
