@@ -132,8 +132,13 @@ public class PRINOTRAFacebookManager : MonoSingleton<PRINOTRAFacebookManager>
 						}
 					
 						RequestUserInfo ();		
-						while (!UserInfoAvailable)
+						while (!UserInfoAvailable && _loginOK)
 								yield return new WaitForEndOfFrame ();
+						if (!_loginOK) {
+								Logout ();
+								_loginCallback = null;
+								yield break;
+						}
 									
 						
 						if (request_write && !CanWrite) {
@@ -164,6 +169,7 @@ public class PRINOTRAFacebookManager : MonoSingleton<PRINOTRAFacebookManager>
 						_authStatus = AuthStatus.DISCONNECTED;
 				}
 				_userInfo = null;
+				_writeEnabled = false;
 		}
 		
 		public void  SetDelegateGameObject (GameObject obj)
@@ -191,6 +197,8 @@ public class PRINOTRAFacebookManager : MonoSingleton<PRINOTRAFacebookManager>
 												Debug.LogWarning ("Userinfo is null argh !");
 								} else {
 										Debug.LogWarning ("PRINOTRAFacebookManager: error requesting user info " + error);
+										if (_loginCallback != null)
+												_loginCallback (false, error);
 								}
 						});
 				}
