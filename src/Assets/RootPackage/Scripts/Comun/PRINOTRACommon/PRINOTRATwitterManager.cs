@@ -169,7 +169,13 @@ public class PRINOTRATwitterManager : MonoSingleton<PRINOTRATwitterManager>
 										_posting = true;
 										_currentCallback = cback;
             
-										byte[] image = File.ReadAllBytes (path);
+										byte[] image;
+										try {
+												image = File.ReadAllBytes (path);
+										} catch (Exception e) {
+												OnPostFailed (e.Message);
+												break;
+										}
 										TwitterAndroid.postStatusUpdate (text, image);
 										break;
 								default:
