@@ -466,6 +466,7 @@ public class GUIMinijuegoTragaperras : GUIEstadoBase
 		}
 		else
 		{
+			tiradaGratis = false;
 			Terminar();
 			contTiradasGratis = 0;
 		}
