@@ -33,6 +33,7 @@ public class GUILoginPRINOTRA : GUIEstadoBase
 			if (conf.status.cuenta == null)
 			{
 				Debug.Log("¡He logado pero no me han dado cuenta!");
+				_entrando = false;
 				return;
 			}
 			Config.ConfigActual.cuenta = conf.status.cuenta;
