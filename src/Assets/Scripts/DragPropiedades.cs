@@ -34,7 +34,7 @@ public class DragPropiedades : MonoBehaviour
 			//Primera vez pinch.
 			if (Input.touches[0].phase == TouchPhase.Began || Input.touches[1].phase == TouchPhase.Began)
 			{
-				_pinchDistance = (Input.touches[0].position.normalized - Input.touches[1].position.normalized).magnitude;
+				_pinchDistance = (Input.touches[0].position - Input.touches[1].position).magnitude / Screen.height;
 			}
 
 			//Verificar la dirección de los dedos (panning o pinch) y llamar al método correpondiente en la cámara.
@@ -43,7 +43,7 @@ public class DragPropiedades : MonoBehaviour
 				Vector2 f0 = Input.touches[0].deltaPosition.normalized;
 				Vector2 f1 = Input.touches[1].deltaPosition.normalized;
 
-				float mag = (Input.touches[0].position.normalized - Input.touches[1].position.normalized).magnitude;
+				float mag = (Input.touches[0].position - Input.touches[1].position).magnitude / Screen.height;
 				float sc = Vector2.Dot(f0, f1);
 
 				//Pinch in / out.
