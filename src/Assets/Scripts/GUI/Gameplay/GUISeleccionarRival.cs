@@ -284,7 +284,12 @@ public class GUISeleccionarRival : GUIEstadoBase
                 {
                     Equipo equipoOficial = Retos.DetallesRival.equipacionoficial;
                     Equipo _equipo = new Equipo
-                    { camiseta = equipoOficial.camiseta, pantalon = equipoOficial.pantalon, medias = equipoOficial.medias, botas = equipo.botas, balon = equipo.balon };
+                    { camiseta = equipoOficial.camiseta, pantalon = equipoOficial.pantalon, medias = equipoOficial.medias };
+                    if (equipo != null)
+                    {
+                        _equipo.botas = equipo.botas;
+                        _equipo.balon = equipo.balon;
+                    }
                     equipo = _equipo;
                 }
                 if (fisico != null)
