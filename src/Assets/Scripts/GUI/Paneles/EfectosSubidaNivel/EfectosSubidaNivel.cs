@@ -100,7 +100,7 @@ public class EfectosSubidaNivel: MonoBehaviour {
 		//Acceso al character en el personaje
 		_charJugador = Jugador.GetComponentInChildren<Character>();
 		ControlesJugador control = Jugador.GetComponentInChildren<ControlesJugador>();
-		_oldRotacion = control.transform.localRotation.y;
+		_oldRotacion = control.transform.eulerAngles.y;
 		control.SetRotacion(AnguloRotacionJugador);
 
 		//Indicamos que no ha terminado
