@@ -84,7 +84,7 @@ public class GUIDailyBonus : GUIEstadoBase
         if (error.isOK)
         {
             DatosJugador.Jugador.SiguienteDailybonus = System.DateTime.Now.AddSeconds(prD != null ? prD.siguientebonus : 86400);
-            if (prD != null && prD.premios != null)
+            if (prD != null && prD.isReady)
             {
                 premios = prD;
 
