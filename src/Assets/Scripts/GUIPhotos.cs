@@ -26,8 +26,9 @@ public class GUIPhotos : GUIEstadoBase
 		
 		string FOO = string.Format(Formato, Config.Cuenta.idusuario);
 		
-		foreach(string foto in _listadoFotos)
+		for(int i = _listadoFotos.Count - 1; i >= 0; i--)
 		{
+			string foto = _listadoFotos[i];
 			string RETURN = foto;
 			if(thumbnail)
 				RETURN = foto.Replace(".png","_thumb.png");
@@ -320,6 +321,8 @@ public class GUIPhotos : GUIEstadoBase
 			catch(Exception ex)
 			{
 				PRINOTRADebug.LogError("Error cargando álbum de fotos: " + ex.Message);
+				if(_listadoFotos == null)
+					_listadoFotos = new List<string>();
 			}
 		}
 	}
@@ -725,7 +728,7 @@ public class GUIPhotos : GUIEstadoBase
 				
 				if (Input.touches[0].phase == TouchPhase.Began || Input.touches[1].phase == TouchPhase.Began)
 				{
-					_pinchDistance = (Input.touches[0].position.normalized - Input.touches[1].position.normalized).magnitude;
+					_pinchDistance = (Input.touches[0].position - Input.touches[1].position).magnitude / Screen.height;
 				}
 				
 				if (Input.touches[0].phase == TouchPhase.Moved && Input.touches[1].phase == TouchPhase.Moved)
@@ -733,7 +736,7 @@ public class GUIPhotos : GUIEstadoBase
 					Vector2 prev0 = Input.touches[0].deltaPosition.normalized;
 					Vector2 prev1 = Input.touches[1].deltaPosition.normalized;
 					
-					float currentPinch = (Input.touches[0].position.normalized - Input.touches[1].position.normalized).magnitude;
+					float currentPinch = (Input.touches[0].position - Input.touches[1].position).magnitude / Screen.height;
 
 					float d = Vector2.Dot(prev0, prev1);
 					
