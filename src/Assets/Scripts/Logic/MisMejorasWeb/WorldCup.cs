@@ -344,6 +344,7 @@ public class WorldCup : MonoSingleton<WorldCup> {
                 {
                     _currentStatus.status = respuesta.status;
 					_currentStatus.timeleft = respuesta.timeleft;                    
+					_currentStatus.ResetTimer();
                 }
 
 				TryCallConfirmCallback(callback, true, error);
@@ -629,11 +630,15 @@ public class WorldCup : MonoSingleton<WorldCup> {
 		StartCoroutine(UtilidadesRedWC.RefreshRound(delegate(ErrorRedBase err, RefreshRoundStatus status) 
 		{
 			_doingWCRequest = false;
-			if (err != null && err.isOK && _currentStatus != null) {
+			if (err != null && err.isOK && _currentStatus != null && status != null) {
 				_currentStatus.status = status.status;
 				_currentStatus.timeleft = status.timeleft;
+				_currentStatus.ResetTimer();
 
 				_currentStatus.currentround = status.currentround;
+
+				if ( _currentStatus.rounds == null )
+					_currentStatus.rounds = new List<WorldCupStatus.RoundInfo>();
 
 				int index = _currentStatus.rounds.FindIndex(
 					round => round.idround == _currentStatus.currentround);
