@@ -211,7 +211,9 @@ public class GUIMensajeRecompensas : GUIPanelesFront
 		NGUITools.PlaySound(SonidoExito);
 		_efectosRecompensa = new List<EfectoRecompensaGenerico>();
 
-		for (int index = 0; index < _conjuntoAnclas.Anclas.Length; index++)
+		_numRecompensas = Mathf.Min(_numRecompensas, _conjuntoAnclas.Anclas.Length);
+
+		for (int index = 0; index < _numRecompensas; index++)
 		{
 			StartCoroutine(AddChildDelayed(_conjuntoAnclas.Anclas[index], _prefabEfectoRecompensa, DelayEntreRecompensas*index, _contenidosRecompensa[index]));
 		}
