@@ -364,6 +364,10 @@ public class LockerViewController : UIInfiniteDataSource
             {
                 ChangePageAndCheckRequest(0, _requestedCategory);
             }
+            else
+            {
+                _loadingPageData = false;
+            }
         }
     }
     public void LastPage()
@@ -376,6 +380,10 @@ public class LockerViewController : UIInfiniteDataSource
             if (currentPage < desiredPage)
             {
                 ChangePageAndCheckRequest(desiredPage, _requestedCategory);
+            }
+            else
+            {
+                _loadingPageData = false;
             }
         }
     }
