@@ -74,6 +74,10 @@ public class UIRemoteTexture : MonoBehaviour {
 				UITexture texture = GetComponent<UITexture>();
 				texture.enabled=false;
 				ReleaseRemote();
+				if (_currentRequestId > -1) {
+					ImageManager.Instance.CancelRequest(_currentRequestId);
+					_currentRequestId = -1;
+				}
 				_remoteTexture = textura;
                 _currentRequestId = ImageManager.Instance.RequestImage(cdn, textura.ruta, textura.version, UseCache, Compressed, setImage);
 			} else {
@@ -111,8 +115,8 @@ public class UIRemoteTexture : MonoBehaviour {
 
 			float ar = (float)texture.width/(float)texture.height;
 
-			float x = transform.localScale.x;
-			float y = transform.localScale.y;
+			float x = originalScale.x;
+			float y = originalScale.y;
 
 			float y2 = y*ar;
 			float x2 = x/ar;
