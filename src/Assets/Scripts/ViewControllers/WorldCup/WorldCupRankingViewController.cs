@@ -244,6 +244,9 @@ public class WorldCupRankingViewController : MonoBehaviour {
             return;
         }
 		// Get the team info
+		if (wcstatus.ranking == null || wcstatus.ranking.Length == 0) {
+            return;
+        }
 		WorldCup.TeamRanking team = wcstatus.ranking[0];
 		if (team == null || team.datosbaseequipo == null) {
             return;
