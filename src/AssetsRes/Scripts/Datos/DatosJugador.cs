@@ -317,7 +317,11 @@ public class DatosJugador : MonoBehaviour
     }
     void GetHabilidades(ErrorRedBase error, Jugador_Habilidades nuevasHabilidades)
     {
-        _jugador.habilidades = nuevasHabilidades;
+        OnError(error);
+        if (error.isOK)
+        {
+            _jugador.habilidades = nuevasHabilidades;
+        }
         --PeticionesPendientes;
     }
     #endregion
@@ -1027,6 +1031,10 @@ public class DatosJugador : MonoBehaviour
             {
                 var list = new List<Item>(resultado);
                 inst.GetComprarObjetoTiendaBatch(err, list);
+            }
+            else
+            {
+                inst.GetComprarObjetoTiendaBatch(err, new List<Item>());
             }
 
             if (cb != null)
