@@ -58,7 +58,7 @@ public class GUIMensajeObtencion : GUIPanelesFront
 		else if (mensaje.tipoElementoRecibido == TiposElementosObtenibles.ItemCashVender)
 		{
 			ErrorRedBase msj = Config.Localizacion.GetMensaje ("jugador_itemvendido");
-			if (!string.IsNullOrEmpty (mensaje.titulo))
+			if (string.IsNullOrEmpty (mensaje.titulo))
 			{
 				widgets.lbTitulo.text = string.Format (msj.titulo, mensaje.itemRecibido.nombre).ToUpper ();
 			}
@@ -67,7 +67,7 @@ public class GUIMensajeObtencion : GUIPanelesFront
 				widgets.lbTitulo.text = mensaje.titulo;
 			}
 
-			if (!string.IsNullOrEmpty (mensaje.mensaje))
+			if (string.IsNullOrEmpty (mensaje.mensaje))
 			{
 				widgets.lbMensaje.text = string.Format (msj.mensaje, mensaje.itemRecibido.nombre);
 			}
