@@ -396,7 +396,7 @@ public class DatosPaisCarrera
 	public List<Coordenada> caminociudad;
 
 	public void ActualizarCiudad(DatosCiudadCarrera nuevosDatos){
-		for(int i = 0; i < ciudades.Count; i++){
+		for(int i = 0; ciudades != null && i < ciudades.Count; i++){
 			if(ciudades[i].idciudad == nuevosDatos.idciudad){
 				ciudades[i] = nuevosDatos;
 				break;
