@@ -167,7 +167,7 @@ public class GUIWorldCupMatch : GUIEstadoBase
 		{
             _playMatchRequested = true;
             // Comprobamos tickets
-            if (DatosJugador.Jugador.recursos.ticketsactual < WorldCup.Instance.CurrentStatus.match.tickets)
+            if (DatosJugador.Jugador.recursos.nivel >= 12 && DatosJugador.Jugador.recursos.ticketsactual < WorldCup.Instance.CurrentStatus.match.tickets)
 			{
 				ColaMensajes.EncolarMensajeRecargaTickets(
 					delegate(bool acept, bool videofinished)
@@ -447,6 +447,7 @@ public class GUIWorldCupMatch : GUIEstadoBase
                 }
                 else
                 {
+                    pnFullScreen.ShowLoading(false);
                     _playMatchRequested = false;
                 }
             });
