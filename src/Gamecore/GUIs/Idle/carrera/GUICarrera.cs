@@ -403,7 +403,7 @@ public class GUICarrera : GUIEstadoBase {
 	/// <returns>The F.o.v. pais.</returns>
 	/// <param name="pais">Pais.</param>
 	public float CalcularFOVPais(DatosPaisCarrera pais){
-		Vector3 dir = AnclaCamaraCerca.TransformPoint(new Vector3(0, 0, 1));
+		Vector3 dir = AnclaCamaraCerca.TransformDirection(new Vector3(0, 0, 1));
 		Vector3 countryPos = pais.coordenadas.CoordenadasToPosition();
 		float resultMax = MinimoFOVCamara;
 
