@@ -54,9 +54,9 @@ public class TweenScaleSound : UITweener
 		}
 	}
 
-	static public TweenScale Begin (GameObject go, float duration, Vector3 scale)
+	static public TweenScaleSound Begin (GameObject go, float duration, Vector3 scale)
 	{
-		TweenScale comp = UITweener.Begin<TweenScale>(go, duration);
+		TweenScaleSound comp = UITweener.Begin<TweenScaleSound>(go, duration);
 		comp.from = comp.scale;
 		comp.to = scale;
 
