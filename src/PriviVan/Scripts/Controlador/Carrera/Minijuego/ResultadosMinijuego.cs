@@ -297,7 +297,7 @@ public class ResultadosMinijuego : MonoBehaviour
 			if (!fb.IsSessionValid)
 			{
 				var fb_login = fb.StartLogin(false, true);
-				if (fb_login != null && !pantallaLoginMostrada)
+				if (fb_login != null)
 				{
 					while (fb_login.MoveNext())
 					{
