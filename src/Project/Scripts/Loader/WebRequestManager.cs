@@ -91,7 +91,7 @@ public class WebRequestManager : MonoSingleton<WebRequestManager>
 					else
 						PRINOTRADebug.LogError ("Connection lost!. Please check your network settings");
 					
-					yield break;
+					seconds = 0;
 				}
 				yield return new WaitForSeconds(1);
             }
