@@ -14,6 +14,7 @@ public class UIContenedorMensajesReto : MonoBehaviour
     {
         LabelMensaje.color = color;
         LabelMensaje.text = msg;
+        StopAllCoroutines();
         NGUITools.SetActive(Contenedor, true);
         _desactivando = false;
         return UtilidadesNGUI.PlayAllTweens(Contenedor, true, reset_anim);
