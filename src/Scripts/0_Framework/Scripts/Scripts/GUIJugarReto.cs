@@ -149,7 +149,7 @@ public class GUIJugarReto : GUIEstadoBase
                     SeleccionarOpcion2();
                 }
             }
-            else
+            else if (_estadoPenalti != EstadoPenalti.LISTO)
             {
                 SiguienteEvento();
             }
@@ -2621,7 +2621,6 @@ public class GUIJugarReto : GUIEstadoBase
                     valor_rival = j2o2;
                 }
 
-                valor_opcion = Mathf.RoundToInt((float)valor_opcion * bonus_precision);
                 valor_opcion = Mathf.RoundToInt((float)valor_opcion * bonus_precision);
                 _puntuacionPrecision = valor_opcion;
 
