@@ -29,6 +29,8 @@ public class ItemEquipableReparableController : MonoBehaviour {
             NGUITools.SetActive(widgets.btnEquipar.gameObject, !equipado);
             if (objetoMostrado.nivel > DatosJugador.Jugador.recursos.nivel) {
                 widgets.btnEquipar.GetComponent<UIImageButton>().isEnabled = false;
+            } else {
+                widgets.btnEquipar.GetComponent<UIImageButton>().isEnabled = true;
             }
             NGUITools.SetActive(widgets.BloqueoNivel, (objetoMostrado.nivel > DatosJugador.Jugador.recursos.nivel));
             widgets.lbNivelMinimoRequerido.text = I18N.GetString("nivel").ToUpper() + " " + objetoMostrado.nivel.ToString();
