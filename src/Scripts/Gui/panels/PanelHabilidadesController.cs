@@ -120,7 +120,7 @@ public class PanelHabilidadesController : MonoBehaviour
             {
                 resumenHabilidades.Actualizar();
             }
-            else
+            else if (Retos.DetallesRival != null)
             {
                 resumenHabilidades.Actualizar(Retos.DetallesRival.habilidades, Retos.DetallesRival.equipacion, Retos.DetallesRival.bonusequipo);
             }
