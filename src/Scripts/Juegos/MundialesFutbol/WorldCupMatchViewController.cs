@@ -212,6 +212,10 @@ public class WorldCupMatchViewController : MonoBehaviour
                 {
                     RefreshStatus();
                 }
+                else
+                {
+                    _refreshRequested = false;
+                }
 
                 // wait to finish already exists refresh processes.
                 while (_refreshRequested)
