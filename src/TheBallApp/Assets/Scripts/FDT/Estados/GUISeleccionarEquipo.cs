@@ -211,6 +211,7 @@ public class GUISeleccionarEquipo : GUIEstadoBase
 
 	#region Ofertas modo creador
 	private Liga.OfertaEquipo[] _ofertasEquipos = null;
+	private bool _errorOfertas = false;
 
 	public void LimpiarOfertas()
 	{
@@ -425,6 +426,7 @@ public class GUISeleccionarEquipo : GUIEstadoBase
 		}
 		else
 		{
+			_errorOfertas = true;
 			ColaMensajes.EncolarMensajeBasicoServer(error);
 		}
 	}
@@ -467,9 +469,16 @@ public class GUISeleccionarEquipo : GUIEstadoBase
 		{
 			pnFullScreen.ShowLoading(true);
 			// No hay ofertas o se han limpiado
+			_errorOfertas = false;
 			StartCoroutine(UtilidadesRedRegistro.GetOfertasIniciales(GetIdLiga(), GetOfertasIniciales));
 			while (_ofertasEquipos == null)
 			{
+				if (_errorOfertas)
+				{
+					// Las ofertas siguen a null; se vuelven a pedir al volver a entrar en el estado
+					ActualizarBotones();
+					yield break;
+				}
 				yield return new WaitForEndOfFrame();
 			}
 			NGUITools.SetActive(PanelOfertaMultiple, true);
