@@ -56,7 +56,7 @@ public class UtilidadesRedFans
         form.AddField("seccion", "fans");
         form.AddField("task", "setEnviarRegalo");
         form.AddField("idusuario", id.ToString());
-        form.AddField("x", x.ToString());
+        form.AddField("x", x.ToString(System.Globalization.CultureInfo.InvariantCulture));
         form.AddField("idinventario", idMaterial.ToString());
         return ComunRed.GetDatos(form, ComunRed.GetJSONCallback(callback));
     }
