@@ -295,6 +295,9 @@ public class MusicManager : MonoSingleton<MusicManager> {
       _requestedStop = false;
       _changingTrack = false;
       _audioABRequest = null;
+      if (!_musicEnabled && _currentTrackName != null) {
+        StopMusic(0);
+      }
     } // end while
 
   }
