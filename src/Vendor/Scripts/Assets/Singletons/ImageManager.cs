@@ -184,6 +184,9 @@ public class ImageManager : MonoBehaviour {
             // found
             _currentRequest.status = RequestStatus.DONE_CACHED;
             if (_currentRequest.callback != null) {
+              if (entry.texture == null) {
+                entry.texture = LoadImage (_currentRequest.image, _currentRequest.version, true);
+              }
               entry.refcount++;
               _currentRequest.callback (RequestStatus.DONE_CACHED, entry.texture);
             }
@@ -216,7 +219,7 @@ public class ImageManager : MonoBehaviour {
           } else {
             PRINOTRADebug.LogError ("Connection lost!. Please check your network settings");
           }
-          yield break;
+          break;
         }
       }
 
@@ -226,7 +229,9 @@ public class ImageManager : MonoBehaviour {
         if (_currentRequest.callback != null) {
           _currentRequest.callback (RequestStatus.NOT_REACHABLE, null);
         }
-        _currentRequest.request.Dispose ();
+        if (_currentRequest.request != null) {
+          _currentRequest.request.Dispose ();
+        }
         _currentRequest = null;
         continue;
       }
