@@ -22,8 +22,9 @@ public abstract class MonoSingleton <T> : MonoBehaviour where T:MonoSingleton<T>
             //La encontro en el gameobject, si obliga a que en todas las escenas exista el gameobject
             DontDestroyOnLoad(MonoSingleton<T>.m_Instance.gameObject);
           }
+        } else {
+          MonoSingleton<T>.m_Instance.Init();
         }
-        MonoSingleton<T>.m_Instance.Init();
       }
 
       return MonoSingleton<T>.m_Instance;
