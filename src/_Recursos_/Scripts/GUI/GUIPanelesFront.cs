@@ -33,6 +33,7 @@ public abstract class GUIPanelesFront : MonoBehaviour
                 }
                 
             }
+            _cerrando = false;
             ConfigurarWidgets(mensaje);
             SetBanners(false);
         }
@@ -40,10 +41,13 @@ public abstract class GUIPanelesFront : MonoBehaviour
     bool _cerrando = false;
     IEnumerator RutinaCerrar()
     {
+        MensajeGUI mensajeCerrando = mensajeActual;
         float secs = UtilidadesNGUI.PlayAllTweens(pMain.gameObject, false, true, 2);
 
         yield return new WaitForSeconds(secs);
+        if (mensajeActual != mensajeCerrando) yield break;
         Padre.ClearMensaje();
+        if (mensajeActual != mensajeCerrando) yield break;
 
         NGUITools.SetActive(pMain.gameObject, false);
         SetBanners(true);
