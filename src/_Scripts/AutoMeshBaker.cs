@@ -24,6 +24,7 @@ public class AutoMeshBaker : MonoBehaviour {
 				Mesh mesh = new Mesh();
 				skmesh.BakeMesh(mesh);				
 				meshes.Add(mesh);
+				Meshes = meshes.ToArray();
 			}	
 		}
 		
