@@ -283,6 +283,7 @@ public class AssetBundleManager : MonoBehaviour {
 		_requestQueue.Clear();
 		if (_currentRequest != null)
 		{
+			StopCoroutine ("RequestLoop");
 			if (_currentRequest.request!=null)
 			{
 				
@@ -292,6 +293,7 @@ public class AssetBundleManager : MonoBehaviour {
 				_currentRequest.request.Dispose();
 			}
 			_currentRequest = null;
+			StartCoroutine ("RequestLoop");
 		}
 	}
 	#endregion
