@@ -159,6 +159,9 @@ public class ComunRed : MonoBehaviour
         if (status != WebRequestManager.WebRequestStatus.DONE)
         {
             PRINOTRADebug.LogError("ComunRed: Error: " + error);
+
+            if (cb != null)
+                cb(new ErrorRedBase() { codigo = -424242 }, string.Empty);
             yield break;
         }
 
