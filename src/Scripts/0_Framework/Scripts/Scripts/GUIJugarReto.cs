@@ -1573,7 +1573,7 @@ public class GUIJugarReto : GUIEstadoBase
 
         bool ultimaJugadaPropia = _ultimaJugada != null ? _ultimaJugada.gol == 1 : false;
         string nombrescena = _ultimaJugada.escena;
-        RetosPlayer.EscenaReto esc = _retosPlayer.GetEscenaReto(nombrescena.ToLower());
+        RetosPlayer.EscenaReto esc = _retosPlayer.GetEscenaReto((nombrescena ?? string.Empty).ToLower());
 
         if (string.IsNullOrEmpty(nombrescena))
         {
