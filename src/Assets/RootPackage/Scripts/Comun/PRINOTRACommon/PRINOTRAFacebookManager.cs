@@ -307,7 +307,15 @@ public class PRINOTRAFacebookManager : MonoSingleton<PRINOTRAFacebookManager>
 
 		public void  PostPhoto (string message, string photopath, PostCallback callback)
 		{
-				byte[] bytes = File.ReadAllBytes (photopath);
+				byte[] bytes;
+				try {
+						bytes = File.ReadAllBytes (photopath);
+				} catch (Exception e) {
+						Debug.LogWarning ("PRINOTRAFacebookManager: PostPhoto " + e.Message);
+						if (callback != null)
+								callback (false, null);
+						return;
+				}
 
 				Facebook.instance.postImage (bytes, message, (string error, object obj) => {
 
