@@ -388,7 +388,7 @@ public class DatosJugador : MonoBehaviour
     }
     void GetEquipo(ErrorRedBase error, Equipo nuevoEquipo)
     {
-        _jugador.equipo = nuevoEquipo;
+        if (error.isOK) _jugador.equipo = nuevoEquipo;
         if (_jugador.equipamiento != null)
         {
             _jugador.equipamiento.ActualizarEquipados(_jugador.equipo);
@@ -397,7 +397,7 @@ public class DatosJugador : MonoBehaviour
     }
     void GetEquipamiento(ErrorRedBase error, Equipamiento nuevoEquipamiento)
     {
-        _jugador.equipamiento = nuevoEquipamiento;
+        if (error.isOK) _jugador.equipamiento = nuevoEquipamiento;
         if (_jugador.equipamiento != null)
         {
             _jugador.equipamiento.SetState(Item.State.Bought);
