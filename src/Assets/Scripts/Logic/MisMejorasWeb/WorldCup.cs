@@ -580,7 +580,7 @@ public class WorldCup : MonoSingleton<WorldCup> {
 		StartCoroutine(UtilidadesRedWC.GetNationalTeam(
 			delegate(ErrorRedBase err, TeamStatus status) {
 				_doingWCRequest = false;
-				if ( err != null && err.isOK ) {
+				if ( err != null && err.isOK && status != null ) {
 
 					_currentTeamStatus = status;
 					_currentTeamStatus.UpdateMembersFromPage(_currentTeamStatus.currentpage - 1);
@@ -604,7 +604,7 @@ public class WorldCup : MonoSingleton<WorldCup> {
 			delegate(ErrorRedBase err, TeamStatus status) {
 				_doingWCRequest = false;
 
-				if ( err != null && err.isOK && _currentTeamStatus != null ) {
+				if ( err != null && err.isOK && _currentTeamStatus != null && status != null ) {
 					_currentTeamStatus.members = status.members;
 					_currentTeamStatus.totalmembers = status.totalmembers;
 					_currentTeamStatus.membersperpage = status.membersperpage;
