@@ -120,7 +120,7 @@ public class UtilidadesRedTienda {
 		form.AddField ("seccion", "tienda");
 		form.AddField ("task", "setComprarPack");
         form.AddField ("idpack", id.ToString());
-		form.AddField ("potencia", potencia.ToString());
+		form.AddField ("potencia", potencia.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		
 		return ComunRed.GetDatos(form, ComunRed.GetJSONCallback<PackTienda> (callback));
     }
