@@ -235,7 +235,7 @@ public class UtilidadesRedRegistro
 		UnityEngine.WWWForm form = ComunRed.GenerarPeticionBase();
 		form.AddField ("seccion", "registro");
 		form.AddField ("task", "setInactividadUsuario");
-		form.AddField ("tiempoinactivo", segundos.ToString());
+		form.AddField ("tiempoinactivo", segundos.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		return ComunRed.GetDatos(form, ComunRed.GetJSONCallback<string> (callback));
 	}
 }
