@@ -21,9 +21,9 @@ public class TweenRotationAlternative : UITweener
 		cachedTransform.localRotation = Quaternion.Euler(interpolVector);
 	}
 
-	static public TweenRotation Begin (GameObject go, float duration, Quaternion rot)
+	static public TweenRotationAlternative Begin (GameObject go, float duration, Quaternion rot)
 	{
-		TweenRotation comp = UITweener.Begin<TweenRotation>(go, duration);
+		TweenRotationAlternative comp = UITweener.Begin<TweenRotationAlternative>(go, duration);
 		comp.from = comp.rotation.eulerAngles;
 		comp.to = rot.eulerAngles;
 		return comp;
