@@ -28,7 +28,7 @@ public class PanelMejorasEquipoController : MonoBehaviour
         }
         else
         { 
-            mejoraActual = Retos.DetallesRival.bonusequipo;
+            mejoraActual = Retos.DetallesRival != null ? Retos.DetallesRival.bonusequipo : null;
         }
 
 
@@ -68,7 +68,7 @@ public class PanelMejorasEquipoController : MonoBehaviour
             {
                 resumenHabilidades.Actualizar();
             }
-            else
+            else if (Retos.DetallesRival != null)
             {
                 resumenHabilidades.Actualizar(Retos.DetallesRival.habilidades, Retos.DetallesRival.equipacion, Retos.DetallesRival.bonusequipo);
             }
