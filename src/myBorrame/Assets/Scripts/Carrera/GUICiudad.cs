@@ -861,7 +861,7 @@ public class GUICiudad : GUIEstadoBase
 									{
 										recompensasVisualizadas.items = new List<ObjetoRecompensaTrabajo>();
 									}
-									recompensasVisualizadas.AddItem(elemento);
+									recompensasVisualizadas.AddItem(elemento.Clone());
 									recompensasAcumuladas.Configurar(recompensasVisualizadas, false, 0,0);
 
 								}
