@@ -95,9 +95,17 @@ public class MundialTests : PruebaJuego
 		}
 	}
 
-	[Fact]
-	public void LaJugadaGanadaSeEnviaFirmadaYSumaPuntosALaSeleccion()
+	// También con jugadas sin nombre de escena: se juega una escena al azar
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void LaJugadaGanadaSeEnviaFirmadaYSumaPuntosALaSeleccion(bool sinEscena)
 	{
+		if (sinEscena)
+		{
+			foreach (JObject j in (JArray)Servidor.Estado["config"]["jugadas"])
+				j.Remove("escena");
+		}
 		EntrarEnPartido(seleccion: 1, nivelAlto: true);
 		Assert.Equal(WorldCup.StatusType.InGame, WorldCup.Instance.CurrentStatus.status);
 		Pulsar("OnMatchPlay");
@@ -132,6 +140,21 @@ public class MundialTests : PruebaJuego
 		Esperar(() => Example.Consola.Buscar("MensajeBasico/pMain") != null);
 	}
 
+	// El servidor no deja empezar la jugada (ya no quedan jugadas en el partido): tras su aviso se quita la carga y se
+	// sigue en el partido
+	[Fact]
+	public void SiElServidorNoDejaJugarSeQuitaLaCarga()
+	{
+		MundialServidor["accionespartido"] = 0;
+		EntrarEnPartido(seleccion: 1, nivelAlto: true);
+		Pulsar("OnMatchPlay");
+		Esperar(() => Example.Consola.Buscar("MensajeBasico/pMain") != null);
+		Pulsar("OnAceptar", "MensajeBasico");
+
+		Assert.Equal("GUIWorldCupMatch", Estado);
+		Assert.Null(Example.Consola.Buscar("PanelesFullscreen/pnLoading"));
+	}
+
 	[Fact]
 	public void MiSeleccionSeVePorPaginas()
 	{
@@ -157,6 +180,10 @@ public class MundialTests : PruebaJuego
 	[Fact]
 	public void ElPartidoAcabadoDaSuPremio()
 	{
+		// Siete premios (más que anclas hay en el mensaje): créditos, fama, escudos, puntos de habilidad y tres objetos
+		JArray objetos = new JArray(Servidor.Estado["objetos"].Take(3).Select(o => o.DeepClone()));
+		foreach (string caso in new[] { "victoria", "empate", "derrota" })
+			MundialServidor["premios"]["partido"][caso] = new JObject { ["creditos"] = 50, ["fama"] = 5, ["escudos"] = 1, ["phabilidad"] = 1, ["objetos"] = objetos };
 		// En el descanso de la primera ronda: el partido ha acabado
 		EntrarEnPartido(seleccion: 1, transcurrido: 3600 - 300);
 		Assert.Equal(WorldCup.StatusType.WaitingNextRound, WorldCup.Instance.CurrentStatus.status);
@@ -169,6 +196,10 @@ public class MundialTests : PruebaJuego
 		Pulsar("OnGetRewards");
 		Esperar(() => MundialServidor["cobrados"].Any(c => ((string)c).StartsWith("partido:")));
 		Assert.True((int)Servidor.Estado["recursos"]["creditos"] > creditos);
+		// El mensaje de los premios se puede cerrar
+		Esperar(() => Example.Consola.Buscar("MensajeRecompensas/pMain/btnAceptar") != null);
+		Pulsar("OnAceptarRecompensa", "MensajeRecompensas");
+		Esperar(() => Example.Consola.Buscar("MensajeRecompensas/pMain") == null);
 	}
 
 	[Fact]
@@ -197,9 +228,18 @@ public class MundialTests : PruebaJuego
 		Assert.Equal("[b]Caio Lima:[/b] Vamos Brasil!", chat.tablaMensajes.GetComponentInChildren<UILabel>().text);
 	}
 
-	[Fact]
-	public void ConNivelBajoNoSePuedeJugar()
+	// También sin tickets para la jugada: el nivel manda antes que la recarga de tickets
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void ConNivelBajoNoSePuedeJugar(bool sinTickets)
 	{
+		if (sinTickets)
+		{
+			Servidor.Estado["recursos"]["ticketsactual"] = 0;
+			Servidor.Estado["relojes"]["tickets"] = Ahora;
+			MundialServidor["ticketsaccion"] = 2;
+		}
 		EntrarEnPartido(seleccion: 1);
 		Assert.True(DatosJugador.Jugador.recursos.nivel < 12);
 		Pulsar("OnMatchPlay");

@@ -95,6 +95,36 @@ public class PartidoTests : PruebaJuego
 		Esperar(() => Escena == "Retos" && Estado == "GUIRetos", 30f);
 	}
 
+	// Con la precisión en juego (cualquier puntería vale el factor 50) la jugada cuenta la mitad de la habilidad una sola
+	// vez: 40 a la mitad gana las cuatro jugadas a un rival de 18
+	[Fact]
+	public void LaPrecisionSeAplicaUnaVezYLaJugadaSeGana()
+	{
+		PartidoDeCuatroJugadas(18);
+		ReglasPartido["precision"] = 1;
+		Servidor.Estado["config"]["partido"]["precision"] = new JArray(new JObject { ["precision"] = 0, ["factor"] = 50 });
+		foreach (string h in new[] { "ataque", "defensa", "velocidad", "tecnica" })
+			Servidor.Estado["habilidades"][h] = 40;
+		EmpezarReto(1);
+		JugarHastaElFinal(true);
+
+		Assert.Equal(4, Retos.HistorialPartido.ganadas);
+	}
+
+	// Jugadas sin nombre de escena: se juegan con una escena al azar y el partido llega al resultado
+	[Fact]
+	public void JugadasSinEscenaLleganAlResultado()
+	{
+		PartidoDeCuatroJugadas(1);
+		foreach (JObject j in (JArray)Servidor.Estado["config"]["jugadas"])
+			j.Remove("escena");
+		EmpezarReto(1);
+		JugarHastaElFinal(true);
+
+		Assert.NotNull(Retos.ResultadoPartido);
+		Assert.Equal(4, Retos.HistorialPartido.ganadas + Retos.HistorialPartido.perdidas);
+	}
+
 	// Una falta que entra (las dos barras paradas casi llenas, gol seguro si se acierta) cuenta en el marcador: el cliente
 	// salta la línea de gol que la sigue y el partido llega al resultado
 	[Fact]
