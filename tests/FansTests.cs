@@ -213,6 +213,36 @@ public class FansTests : PruebaJuego
 		Esperar(() => Escena == "Home" && Estado == "GUIFans");
 	}
 
+	// Con coma decimal (es-ES), el sitio del regalo que guarda el servidor es el mismo en el que lo deja el juego
+	[Fact]
+	public void RegaloConComaDecimalQuedaEnSuSitio()
+	{
+		System.Globalization.CultureInfo cultura = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("es-ES");
+		try
+		{
+			EnFans();
+			Visitar("LUCÍA ROMERO");
+			Orden("pulsar OnRegalar");
+			Esperar(() => Estado == "GUIRegalar" && Object.FindObjectsOfType<WidgetItemRegalable>().Length == 2);
+			Object.FindObjectsOfType<WidgetItemRegalable>().First(w => w.lbNombre.text == "Cuero").gameObject.SendMessage("OnAgregar");
+			Orden("pulsar OnEnviar");
+			Esperar(() => Estado == "GUIPrincipalVisitas");
+
+			Buscar<GUIPrincipalVisitas>().DatosLoft.limiteRegalosDrcha = 5f;   // la escena deja el límite en 0
+			UICamera.lastTouchPosition = new Vector2(Screen.width * 0.537f, Screen.height / 2f);
+			Orden("pulsar OnDoubleClick ZonaScroll");
+			Esperar(() => Servidor.Estado["regalosenviados"].Any());
+			float x = GameObject.Find("Regalo").transform.position.x;
+			Assert.NotEqual(0f, x);
+			Assert.Equal(x, (float)Servidor.Estado["regalosenviados"][0]["x"], 4);
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = cultura;
+		}
+	}
+
 	// Visitar a quien ya no es fan (borrado en el servidor): su error y de vuelta a los fans de Opciones, que cierran a Opciones
 	[Fact]
 	public void VisitarAQuienYaNoEsFanVuelveAOpciones()

@@ -277,6 +277,18 @@ public class HomeTests : PruebaJuego
 		Assert.Equal("GUIPrincipal", Estado);
 	}
 
+	// Con la lista de fotos guardada estropeada, el estudio sigue haciendo fotos
+	[Fact]
+	public void EstudioDeFotosConLaListaGuardadaEstropeada()
+	{
+		PlayerPrefs.SetString("BALF:PhotoList", "{no es json");
+		EntrarEnHome();
+		Pulsar("OnPhotos");
+		Pulsar("OnTomaFoto");
+		EngineHost.Run(2f);
+		Assert.Single(JsonFx.Json.JsonReader.Deserialize<string[]>(PlayerPrefs.GetString("BALF:PhotoList")));
+	}
+
 	// Vídeo con recompensa: el sustituto de anuncios no da vídeo, así que no hay recompensa ni llamada al servidor
 	[Fact]
 	public void VideoSinAnuncioNoDaRecompensa()

@@ -70,6 +70,11 @@ public class MinijuegosTests : PruebaJuego
 		Assert.Equal("+" + puntos, TextoEn("PanelPost/blRecompensas/lbCreditos"));
 		// Sin cuenta de Facebook, el ranking de amigos pide iniciar sesión
 		Assert.True(Activo("PanelPost/Facebook"));
+		// Pulsar el inicio de sesión lo intenta: el sustituto lo rechaza y se vuelve a ofrecer
+		Orden("pulsar OnFacebookLogin PanelPost");
+		EngineHost.Run(1f);
+		Assert.Equal(PRINOTRAFacebookManager.AuthStatus.FAILED, PRINOTRAFacebookManager.Instance.Status);
+		Assert.True(Activo("PanelPost/Facebook"));
 
 		Orden("pulsar OnVolver PanelPost");
 		Esperar(() => Estado == "GUICiudad");
@@ -108,6 +113,26 @@ public class MinijuegosTests : PruebaJuego
 		Esperar(() => Estado == "GUICiudad");
 		Assert.Null(Buscar<ControlMinijuegoTragaperras>());
 		Assert.Equal(Carrera.TiposTrabajo.medios, DatosJugador.Jugador.carrera.getTrabajoActual().tipo);
+	}
+
+	// Tirada gratis ganada en la última tirada gratis permitida: el juego acaba sin más tiradas gratis y los
+	// resultados se abren
+	[Fact]
+	public void TragaperrasUltimaTiradaGratisAbreLosResultados()
+	{
+		JToken info = CarreraServidor["infotrabajos"].First(t => (string)t["tipo"] == "jackpot");
+		info["datosextra"] = ((string)info["datosextra"]).Replace("\"maxTiradasGratis\": 2", "\"maxTiradasGratis\": 0").Replace("\"puntos\": 20, \"tiradaGratis\": false", "\"puntos\": 20, \"tiradaGratis\": true");
+		EnMinijuego("jackpot", "GUIMinijuegoTragaperras");
+		Esperar(() => Activo("GUIMinijuegoTragaperras/Tutorial") && TextoEn("Tutorial/lbTitulo") != "");
+		Orden("pulsar OnEmpezar Tutorial");
+		EngineHost.Run(1f);
+		Random.seed = 29;   // rodillos: lingote, lingote, material especial (ahora con tirada gratis)
+		Orden("pulsar OnTirarPalanca");
+		Esperar(() => (bool)TrabajoServidor["terminado"]);
+		Esperar(() => Activo("MinijuegoTragaperras/goTapTap"));
+		Orden("pulsar OnResultados");
+		Esperar(() => Activo("GUIMinijuegoTragaperras/Resultados"));
+		Assert.Equal("20", TextoEn("Resultados/EstadisticasTotales/lbValor"));
 	}
 
 	// Regla del servidor: una tirada sin premio no se puntúa; el trabajo empezado se cierra sin recompensa al empezar el

@@ -13,7 +13,7 @@ public class RedTests : PruebaJuego
 		return new GameObject("Lanzador").AddComponent<Lanzador>();
 	}
 
-	// La cola envía el formulario a la URL y devuelve DONE con la respuesta, o ERROR si la petición falla
+	// La cola envía el formulario a la URL y devuelve DONE con la respuesta, o ERROR si la petición falla (y GetDatos, su error)
 	[Fact]
 	public void ColaDePeticionesDevuelveLaRespuestaOElError()
 	{
@@ -38,6 +38,12 @@ public class RedTests : PruebaJuego
 		Esperar(() => estado != WebRequestManager.WebRequestStatus.UNDEFINED);
 		Assert.Equal(WebRequestManager.WebRequestStatus.ERROR, estado);
 		Assert.False(string.IsNullOrEmpty(error));
+
+		// ComunRed.GetDatos también llama a su callback con el error
+		ErrorRedBase errorRed = null;
+		NuevoLanzador().StartCoroutine(ComunRed.GetDatos(form, "http://127.0.0.1:1/index.php", (e, d) => { errorRed = e; }));
+		Esperar(() => errorRed != null);
+		Assert.False(errorRed.isOK);
 	}
 
 	// Una petición llega al servidor, su respuesta se convierte en el tipo pedido y los recursos del sobre se aplican

@@ -207,6 +207,28 @@ public class TiendaTests : PruebaJuego
 		Assert.True((bool)Objeto(501)["equipado"]);
 	}
 
+	// Compra en bloque de lo probado sin créditos en el servidor: sale su error y el juego deja de esperar la compra
+	[Fact]
+	public void VestuarioCompraEnBloqueSinCreditos()
+	{
+		EntrarEnTienda("OnObjetos", "GUILocker");
+		LockerViewController vista = Buscar<LockerViewController>();
+		Pulsar("OnActivateBalls");
+		Esperar(() => vista.StoreTotalItems == 1 && vista.EquipmentDataSource.Count == 1);
+		EngineHost.Run(1f);
+		Pulsar("OnClick", vista.PageController.GetComponentsInChildren<LockerItem>().First(c => c.BuyView.Price.text == "200").name);
+		lock (Servidor.Cerrojo) Datos["recursos"]["creditos"] = 0;
+
+		Pulsar("OnCerrar");
+		EsperarMensaje("mensaje_ver_video");
+		Responder(false);
+		EsperarMensaje("tienda_confirmacioncompra_cash");
+		Responder(true);
+		Esperar(() => Activo("MensajeBasico/pMain") && TituloMensaje == "SIN CRÉDITOS");
+		Assert.False(DatosJugador.ObtenerDatosJugador().ResolviendoPeticiones);
+		Assert.Null(Objeto(501));
+	}
+
 	// Mejora de la camiseta puesta: se añade un atributo, se sube con el deslizador (coste en escudos) y se mejora
 	[Fact]
 	public void MejoraDeObjetoConEscudos()
