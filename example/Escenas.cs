@@ -1,5 +1,5 @@
 // The scene table: what each scene of the game holds (root objects, state children, first state), given to the
-// engine stand-in as Unity's scene files would. As little as the jobs need; the rest comes from the game's code.
+// engine stand-in as Unity's scene files would. As little as the screens need; the rest comes from the game's code.
 using System;
 using System.Collections;
 using System.Collections.Generic;

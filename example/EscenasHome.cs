@@ -1,4 +1,4 @@
-// The scene table's "Home" scene, completed for its jobs: the home's gift boxes with their HUD, the mail badge,
+// The scene table's "Home" scene, completed for its screens: the home's gift boxes with their HUD, the mail badge,
 // the special offer, the pack offer and the promo banner under GUIPrincipal; the prefabs of the mail rows,
 // mission rows and photo album; the news state (GUINews) that the options menu opens.
 using System;
@@ -8,7 +8,7 @@ namespace Example
 {
     public static partial class Escenas
     {
-        /// <summary>Home: the scene of Escenas.Home() plus what its jobs' prefabs and widgets hold.</summary>
+        /// <summary>Home: the scene of Escenas.Home() plus what its screens' prefabs and widgets hold.</summary>
         static void EscenaHome()
         {
             Home();

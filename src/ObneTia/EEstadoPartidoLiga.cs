@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: estado de un partido de una jornada de liga.
+// Estado de un partido de una jornada de liga.
 
 /// <summary>
 /// Estado de un partido de liga dentro de la jornada.

@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: efecto de un premio de liga sobre la división (ascenso, descenso o nada).
+// Efecto de un premio de liga sobre la división (ascenso, descenso o nada).
 
 /// <summary>
 /// Lo que supone un rango de posiciones de la liga: nada, ascenso directo, ascenso de promoción o descenso.

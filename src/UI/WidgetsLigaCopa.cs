@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-// Código propio del juego que faltaba: la página de la copa del bloque de copa de GUILigas (panelesCopa).
+// La página de la copa del bloque de copa de GUILigas (panelesCopa).
 
 /// <summary>
 /// Ronda de copa (liga.copa): sus cruces, los ajenos se juegan en pantalla y luego el propio; si ya no estoy en la ronda,

@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: tipos de propiedad del jugador (casa, jardín, patio, vehículo).
+// Tipos de propiedad del jugador (casa, jardín, patio, vehículo).
 
 /// <summary>
 /// Tipo de una propiedad del jugador. El servidor lo manda por su nombre ("casa", "jardin", ...).

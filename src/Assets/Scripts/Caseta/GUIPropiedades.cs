@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: la pantalla de la escena "Propiedades" (botón Propiedades de la barra de menú).
+// La pantalla de la escena "Propiedades" (botón Propiedades de la barra de menú).
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: torneos (listado del servidor y el torneo que se está jugando).
+// Torneos (listado del servidor y el torneo que se está jugando).
 
 /// <summary>
 /// Torneos: el que ha elegido el jugador para jugar sus partidos (null si juega retos, liga o carrera).

@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: el estado GUISeleccionarTorneo (GUIRetos.GoTorneos, GUIMenuRival y GUIExtrasFinalReto van a él).
+// El estado GUISeleccionarTorneo (GUIRetos.GoTorneos, GUIMenuRival y GUIExtrasFinalReto van a él).
 using System.Collections;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: paquetes de escudos o dinero del juego que se compran con dinero real, y el catálogo recibido.
+// Paquetes de escudos o dinero del juego que se compran con dinero real, y el catálogo recibido.
 
 /// <summary>
 /// Paquete del catálogo de compra (getCatalogoEscudos / getCatalogoCreditos): cuántos escudos o créditos da y su producto en la plataforma.

@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: enumerados de los datos del jugador (ranuras del vestuario, características, posiciones y encuadres de cámara).
+// Enumerados de los datos del jugador (ranuras del vestuario, características, posiciones y encuadres de cámara).
 
 /// <summary>
 /// Ranuras del vestuario del jugador. El valor coincide con el idcategoria que manda el servidor para cada objeto

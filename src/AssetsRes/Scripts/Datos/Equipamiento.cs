@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: el vestuario del jugador (todos los objetos que tiene).
+// El vestuario del jugador (todos los objetos que tiene).
 
 using System.Collections.Generic;
 

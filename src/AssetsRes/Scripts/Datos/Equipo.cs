@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: el equipo (lo que lleva puesto) de un jugador o de un rival.
+// El equipo (lo que lleva puesto) de un jugador o de un rival.
 
 /// <summary>
 /// Objetos puestos, uno por ranura del vestuario. Lo manda el servidor (getEquipacion) y también viene en los detalles de un rival.

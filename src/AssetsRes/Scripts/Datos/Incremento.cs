@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: incrementos de habilidades (de un objeto, de una receta o el bonus del equipo).
+// Incrementos de habilidades (de un objeto, de una receta o el bonus del equipo).
 
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: el inventario de materiales del jugador (para fabricar objetos y regalar).
+// El inventario de materiales del jugador (para fabricar objetos y regalar).
 
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: un objeto del vestuario (camiseta, pantalón, medias, botas, balón, amuleto), de la tienda o del jugador.
+// Un objeto del vestuario (camiseta, pantalón, medias, botas, balón, amuleto), de la tienda o del jugador.
 
 using System;
 

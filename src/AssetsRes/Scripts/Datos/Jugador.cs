@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: el jugador (todos sus datos en el cliente, una única instancia en DatosJugador).
+// El jugador (todos sus datos en el cliente, una única instancia en DatosJugador).
 
 using System;
 

@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: aspecto físico del jugador.
+// Aspecto físico del jugador.
 
 /// <summary>
 /// Aspecto físico del jugador. Cada valor es el índice (desde 1) de la opción elegida en el creador de personajes.

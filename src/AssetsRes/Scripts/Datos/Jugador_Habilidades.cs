@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: habilidades del jugador (puntos de ataque, defensa, técnica, velocidad, moral y puntos por repartir).
+// Habilidades del jugador (puntos de ataque, defensa, técnica, velocidad, moral y puntos por repartir).
 
 /// <summary>
 /// Habilidades del jugador tal como las manda el servidor. La "energia" es la moral (máximo de energía del jugador)

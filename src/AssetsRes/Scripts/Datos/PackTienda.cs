@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: un pack de la tienda (varios objetos juntos, que se pueden comprar potenciados).
+// Un pack de la tienda (varios objetos juntos, que se pueden comprar potenciados).
 
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: respuesta del servidor a la compra de un objeto de la tienda.
+// Respuesta del servidor a la compra de un objeto de la tienda.
 
 /// <summary>
 /// Respuesta de setComprarObjeto: el objeto comprado (la copia del jugador).

@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: datos de la tienda (objetos por categoría y página, packs) y la transacción de una compra con dinero real.
+// Datos de la tienda (objetos por categoría y página, packs) y la transacción de una compra con dinero real.
 
 using System.Collections.Generic;
 

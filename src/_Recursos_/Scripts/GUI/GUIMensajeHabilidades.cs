@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: la ventana de habilidades de la cola de mensajes (TiposPanelesMensajes.Habilidades).
+// La ventana de habilidades de la cola de mensajes (TiposPanelesMensajes.Habilidades).
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: oferta especial que el servidor puede mandar en cualquier respuesta.
+// Oferta especial que el servidor puede mandar en cualquier respuesta.
 
 /// <summary>
 /// Oferta especial para el jugador (en RespuestaBase.ofertaespecial): un mensaje con título y texto, de qué tipo es

@@ -1,4 +1,4 @@
-// Código propio del juego que faltaba: fila del listado de premios de liga (GUIPremiosLiga).
+// Fila del listado de premios de liga (GUIPremiosLiga).
 
 using UnityEngine;
 
