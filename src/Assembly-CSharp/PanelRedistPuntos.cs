@@ -132,7 +132,7 @@ public class PanelRedistPuntos : MonoBehaviour
 
 					// Estadisticas para el GA
 					GA.API.Design.NewEvent("Personalizacion:Habilidades");
-					GA.API.Design.NewEvent("EscudosGastados:CambioHabilidades",(float)Config.ConfigActual.config.costeredistpuntos);
+					GA.API.Design.NewEvent("EscudosGastados:CambioHabilidades",Config.ConfigActual.config.costeredistpuntos);
 				} else {
 			        ColaMensajes.EncolarMensajeBasicoServer(error);
 				}

@@ -189,7 +189,7 @@ public class GUITiendaPacks : GUIEstadoBase
 		component2.Asignar(inc);
 		_itemsPackSeleccionado.Add(component2);
 		ListadoItemsPack.Reposition();
-		float num = 90f + 45f * (float)(_packSeleccionado.objetos.Count + 1);
+		float num = 90f + 45f * (_packSeleccionado.objetos.Count + 1);
 		spFondoListadoDetalle.transform.localScale = new Vector3(spFondoListadoDetalle.transform.localScale.x, num, spFondoListadoDetalle.transform.localScale.z);
 		wSliderPotencia.sldIncremento.sliderValue = 0f;
 		ActualizarValores();

@@ -113,7 +113,7 @@ public class UIRemoteTexture : MonoBehaviour {
 				originalScale = transform.localScale;
 			}
 
-			float ar = (float)texture.width/(float)texture.height;
+			float ar = (float)texture.width/texture.height;
 
 			float x = originalScale.x;
 			float y = originalScale.y;

@@ -44,7 +44,7 @@ public class UITextureSwitcher : MonoBehaviour
         get
         {
             // las ratios son multiplicadas por 100, para no usar decimales
-            float myRatio = (float)Screen.width / (float)Screen.height * 100f;
+            float myRatio = (float)Screen.width / Screen.height * 100f;
             if (myRatio > 170)                  //16:9 = 1,777
                 return ScreenType.SCREEN_169;
             else if (myRatio > 145)             //3:2 = 1,5

@@ -92,7 +92,7 @@ public class UIInfinitePageController : MonoBehaviour {
 	/// The total number of pages
 	/// </returns>
 	public int GetTotalPages(){
-		float result = ((float)DataSource.GetTotalElements(this)  / (float)ElementsPerPage);
+		float result = ((float)DataSource.GetTotalElements(this)  / ElementsPerPage);
 		return Mathf.CeilToInt(result);
 	}
 	

@@ -48,7 +48,7 @@ public class UIProgressOffset : MonoBehaviour
 			_curProgress = _targetProgress;
 			_lastProgress = _targetProgress;
 		}
-		float num = (float)Screen.width / BaseWidth;
+		float num = Screen.width / BaseWidth;
 		float num2 = InitialXOffset * num;
 		float num3 = FinalXOffset * num;
 		Vector3 localPosition = base.transform.localPosition;

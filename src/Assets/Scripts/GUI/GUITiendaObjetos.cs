@@ -263,10 +263,10 @@ public class GUITiendaObjetos: GUIEstadoBase {
 						_itemPersoMostrado = dato;
 				}
 				
-		        itemPref = NGUITools.AddChild(ListadoItems.gameObject, PrefabItemsLimitados) as GameObject;
+		        itemPref = NGUITools.AddChild(ListadoItems.gameObject, PrefabItemsLimitados);
 			}
 			else
-		        itemPref = NGUITools.AddChild(ListadoItems.gameObject, PrefabItems) as GameObject;
+		        itemPref = NGUITools.AddChild(ListadoItems.gameObject, PrefabItems);
 
 			itemPref.name = dato.idobjeto.ToString();
 			ObjetoComprableTienda objC = itemPref.GetComponent<ObjetoComprableTienda>();

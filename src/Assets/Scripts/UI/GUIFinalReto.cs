@@ -250,12 +250,12 @@ public class GUIFinalReto : GUIEstadoBase {
 
 		if(_resultadosPartido.creditos != 0)
 		{
-			GA.API.Design.NewEvent("DineroGanado:Partido:" + Retos.TipoRetoActual, (float)_resultadosPartido.creditos);
+			GA.API.Design.NewEvent("DineroGanado:Partido:" + Retos.TipoRetoActual, _resultadosPartido.creditos);
 		}
 
 		if(_resultadosPartido.fama > 0)
 		{
-			GA.API.Design.NewEvent("FamaGanada:Partido:" + Retos.TipoRetoActual, (float)_resultadosPartido.fama);
+			GA.API.Design.NewEvent("FamaGanada:Partido:" + Retos.TipoRetoActual, _resultadosPartido.fama);
 		}
 
 		int golesCampo = 0;

@@ -31,8 +31,8 @@ public class IronSourceCoinsPolling : MonoSingleton<IronSourceCoinsPolling>
 
     void GetCreditsOk(Dictionary<string, object> result)
     {
-        string totalCredits = (string)result["totalCredits"].ToString();
-        string creditsDesdeUltimaComprobacion = (string)result["credits"].ToString();
+        string totalCredits = result["totalCredits"].ToString();
+        string creditsDesdeUltimaComprobacion = result["credits"].ToString();
 
         int creditosActualizados = 0;
         int.TryParse(creditsDesdeUltimaComprobacion, out creditosActualizados);

@@ -250,7 +250,7 @@ public class DatosJugador : MonoBehaviour
         var restantes = energiaTotal - actualAntes;
         var toQuedan = Config.ConfigActual.config.intervaloenergia * restantes;
 
-        int secs = (int)toQuedan + 20; // 20s de seguridad
+        int secs = toQuedan + 20; // 20s de seguridad
         PRINOTRA.PushMsgManager.PushLocalNotification(secs, "notif_energia", I18N.GetString("notif_energia_cuerpo"), I18N.GetString("notif_energia_accion"));
     }
 
@@ -283,15 +283,15 @@ public class DatosJugador : MonoBehaviour
             _jugador.habilidades = ultimasHabilidades;
 
             if (ultimoIncrementoHabilidades.ataque > 0)
-                GA.API.Design.NewEvent("IncrementoHabilidad:ATAQUE", (float)ultimoIncrementoHabilidades.ataque);
+                GA.API.Design.NewEvent("IncrementoHabilidad:ATAQUE", ultimoIncrementoHabilidades.ataque);
             if (ultimoIncrementoHabilidades.defensa > 0)
-                GA.API.Design.NewEvent("IncrementoHabilidad:DEFENSA", (float)ultimoIncrementoHabilidades.defensa);
+                GA.API.Design.NewEvent("IncrementoHabilidad:DEFENSA", ultimoIncrementoHabilidades.defensa);
             if (ultimoIncrementoHabilidades.velocidad > 0)
-                GA.API.Design.NewEvent("IncrementoHabilidad:VELOCIDAD", (float)ultimoIncrementoHabilidades.velocidad);
+                GA.API.Design.NewEvent("IncrementoHabilidad:VELOCIDAD", ultimoIncrementoHabilidades.velocidad);
             if (ultimoIncrementoHabilidades.tecnica > 0)
-                GA.API.Design.NewEvent("IncrementoHabilidad:TECNICA", (float)ultimoIncrementoHabilidades.tecnica);
+                GA.API.Design.NewEvent("IncrementoHabilidad:TECNICA", ultimoIncrementoHabilidades.tecnica);
             if (ultimoIncrementoHabilidades.energia > 0)
-                GA.API.Design.NewEvent("IncrementoHabilidad:ENERGIA", (float)ultimoIncrementoHabilidades.energia);
+                GA.API.Design.NewEvent("IncrementoHabilidad:ENERGIA", ultimoIncrementoHabilidades.energia);
 
             // Balón de oro
             int totalPuntosRepartidos = Jugador.habilidades.CalcularTotalPuntosRepartidos();
@@ -348,7 +348,7 @@ public class DatosJugador : MonoBehaviour
     {
         if (nuevosRecursos != null && nuevosRecursos.levelup && nuevosRecursos.coinsearned > 0)
         {
-            GA.API.Design.NewEvent("EscudosGanados:LevelUp", (float)nuevosRecursos.coinsearned);
+            GA.API.Design.NewEvent("EscudosGanados:LevelUp", nuevosRecursos.coinsearned);
         }
         if (nuevosRecursos == null || _jugador == null)
         {
@@ -621,7 +621,7 @@ public class DatosJugador : MonoBehaviour
         OnError(error);
         if (error.isOK)
         {
-            GA.API.Design.NewEvent("EnergiaGastada:RealizarTrabajo", (float)CosteTrabajoActual);
+            GA.API.Design.NewEvent("EnergiaGastada:RealizarTrabajo", CosteTrabajoActual);
             GA.API.Design.NewEvent("TrabajoRealizado:" + _jugador.carrera.GetInfoTrabajo().tipo.ToString());
         }
         --PeticionesPendientes;
@@ -817,7 +817,7 @@ public class DatosJugador : MonoBehaviour
         OnError(error);
         if (error.isOK)
         {
-            GA.API.Design.NewEvent("ObjetoCrafteado", (float)recetaFabricandose.idResultado);
+            GA.API.Design.NewEvent("ObjetoCrafteado", recetaFabricandose.idResultado);
             bool inventoryDeductible = recetaFabricandose.MaterialesSuficientes();
             int escudos = 0;
             if (!inventoryDeductible)
@@ -1582,7 +1582,7 @@ public class DatosJugador : MonoBehaviour
             Jugador.propiedades.ActualizarPostCompra(idPropiedadenCompra);
 
             var prop = Jugador.propiedades.ObtenerPorId(idPropiedadenCompra);
-            GA.API.Design.NewEvent("PropiedadComprada:" + prop.tipo, (float)prop.idpropiedad);
+            GA.API.Design.NewEvent("PropiedadComprada:" + prop.tipo, prop.idpropiedad);
             if (prop.escudos > 0)
                 GA.API.Design.NewEvent("EscudosGastados:CompraPropiedad", prop.escudos);
             if (prop.creditos > 0)
@@ -1689,7 +1689,7 @@ public class DatosJugador : MonoBehaviour
                 m.MarcarAcabada();
                 ColaMensajes.EncolarMensajeObtencionesMisiones(m, m.OnCambiarSeccion, false);
 
-                GA.API.Design.NewEvent("MisionTerminada", (float)m.id);
+                GA.API.Design.NewEvent("MisionTerminada", m.id);
                 if (m.recompensa.escudos > 0)
                 {
                     GA.API.Design.NewEvent("EscudosGanados:MisionTerminada", m.recompensa.escudos);

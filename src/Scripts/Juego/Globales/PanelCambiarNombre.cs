@@ -59,7 +59,7 @@ public class PanelCambiarNombre : MonoBehaviour
                     ColaMensajes.EncolarMensajeBasicoServer(Config.Localizacion.GetMensaje("cambio_nombre_ok"));
 
 					GA.API.Design.NewEvent("Personalizacion:Nombre");
-					GA.API.Design.NewEvent("EscudosGastados:CambioNombre", (float)Config.ConfigActual.config.costecambionombre);
+					GA.API.Design.NewEvent("EscudosGastados:CambioNombre", Config.ConfigActual.config.costecambionombre);
 				}
                 else {
                     ColaMensajes.EncolarMensajeBasicoServer(error);

@@ -576,9 +576,9 @@ public class WorldCupMatchViewController : MonoBehaviour
     private void TotalSecondsToHoursMinSecs(long time, out long hours, out long minutes, out long seconds)
     {
         long totalMinutes = time / 60;
-        seconds = time % (long)60;
-        minutes = totalMinutes % (long)60;
-        hours = totalMinutes / (long)60;
+        seconds = time % 60;
+        minutes = totalMinutes % 60;
+        hours = totalMinutes / 60;
     }
     private void ConfigureInGameTimer()
     {   

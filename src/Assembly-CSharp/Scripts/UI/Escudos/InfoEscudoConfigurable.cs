@@ -16,7 +16,7 @@ public class InfoEscudoConfigurable {
 		public float a;
 
 		public Color GetColor() {
-			return new Color((float) r / 256.0f, (float) g / 256.0f, (float)  b / 256.0f, a);
+			return new Color(r / 256.0f, g / 256.0f, b / 256.0f, a);
 		}
 
 	}

@@ -430,7 +430,7 @@ public class GUIWorldCupPlayEvent : GUIEstadoBase
 
                     if ((ranking != null) && (ranking.datosbaseequipo != null))
                     {
-                        GA.API.Design.NewEvent("PuntosSeleccionWorldCup:" + ranking.datosbaseequipo.nombreequipo, (float)appearance.pointsearned);
+                        GA.API.Design.NewEvent("PuntosSeleccionWorldCup:" + ranking.datosbaseequipo.nombreequipo, appearance.pointsearned);
                     }
                 }
             }

@@ -964,8 +964,8 @@ public class GUIJugarReto : GUIEstadoBase
             Transform ancla_flecha_prejugada = _retosPlayer.EscenaActual.transform.Find("AnclaFlechaPrejugada");
             if (ancla_flecha_prejugada != null)
             {
-                flecha_corner = (GameObject)NGUITools.AddChild(ancla_flecha_prejugada.gameObject, PrefabFlechaCorner);
-                flecha_sombra = (GameObject)NGUITools.AddChild(ancla_flecha_prejugada.gameObject, PrefabFlechaSombra);
+                flecha_corner = NGUITools.AddChild(ancla_flecha_prejugada.gameObject, PrefabFlechaCorner);
+                flecha_sombra = NGUITools.AddChild(ancla_flecha_prejugada.gameObject, PrefabFlechaSombra);
                 render_flecha_corner = flecha_corner.GetComponentInChildren<Renderer>();
                 render_flecha_corner.material.color = GradienteColorFlecha.Evaluate(0f);
                 flecha_sombra.transform.localRotation = Quaternion.Euler(0f, 0f, Mathf.Lerp(angulo_ini, angulo_fin, 0.5f));
@@ -1542,7 +1542,7 @@ public class GUIJugarReto : GUIEstadoBase
 
         if (es_rival)
         {
-            switch ((RetosPlayer.AnclasJugada)ancla)
+            switch (ancla)
             {
                 case RetosPlayer.AnclasJugada.LOCAL:
                     return RetosPlayer.AnclasJugada.VISIT;
@@ -1767,7 +1767,7 @@ public class GUIJugarReto : GUIEstadoBase
         int total = _minutoActual - _minutoAnterior;
         if (total > 0 && _tiempoReloj > 0f)
         {
-            float interval = (_tiempoReloj / (float)total);
+            float interval = (_tiempoReloj / total);
 
             for (int i = inicio; i <= fin; i++)
             {
@@ -2621,7 +2621,7 @@ public class GUIJugarReto : GUIEstadoBase
                     valor_rival = j2o2;
                 }
 
-                valor_opcion = Mathf.RoundToInt((float)valor_opcion * bonus_precision);
+                valor_opcion = Mathf.RoundToInt(valor_opcion * bonus_precision);
                 _puntuacionPrecision = valor_opcion;
 
                 if (Config.ConfigActual == null)
@@ -2901,14 +2901,14 @@ public class GUIJugarReto : GUIEstadoBase
 
         // Preparar datos
         Retos.DataSetPartido data = new Retos.DataSetPartido();
-        data.ganadas = (int)_eventosGanados;
-        data.perdidas = (int)_eventosPerdidos;
-        data.golesfavor = (int)_golesAFavor;
-        data.golescontra = (int)_golesEnContra;
-        data.penaltisfavor = (int)_penaltisAFavor;
-        data.penaltiscontra = (int)_penaltisEnContra;
-        data.puntos_acumulados = (float)_puntosAcumulados;
-        data.respuesta_acumulado = (float)_respuestaAcumulada / (_accionesTotales * TiempoRespuestaEvento);
+        data.ganadas = _eventosGanados;
+        data.perdidas = _eventosPerdidos;
+        data.golesfavor = _golesAFavor;
+        data.golescontra = _golesEnContra;
+        data.penaltisfavor = _penaltisAFavor;
+        data.penaltiscontra = _penaltisEnContra;
+        data.puntos_acumulados = _puntosAcumulados;
+        data.respuesta_acumulado = _respuestaAcumulada / (_accionesTotales * TiempoRespuestaEvento);
         Retos.HistorialPartido = data;
 
         // Resolver partido

@@ -966,7 +966,7 @@ public class GUIFakeMinijuego : GUIEstadoBase
 
 		NGUITools.SetActive(btnEmpezar, true);
 		NGUITools.SetActive(btnAcabar, false);
-		recompensas.Configurar((RecompensaTrabajo)null, true, 0, 0);
+		recompensas.Configurar(null, true, 0, 0);
 		
 		infoTrabajo = DatosJugador.Jugador.carrera.GetInfoTrabajo();
 

@@ -60,7 +60,7 @@ public class NGUITabControl : MonoBehaviour {
 	void MoverSelector() {
 		
 		if(Selector != null) {
-			Selector.from = (this.Selector.transform as Transform).localPosition;
+			Selector.from = this.Selector.transform.localPosition;
 			Selector.to = this.transform.localPosition;
 			
 			Selector.Reset();

@@ -60,8 +60,8 @@ public class BarraRecursosBehavior : MonoBehaviour
 			
 			if (ObjetoFama != null)
 			{
-				float q = (float)(_recursos.fama - _recursos.famanivel);
-				float r = (float)(_recursos.famasnivel - _recursos.famanivel);
+				float q = _recursos.fama - _recursos.famanivel;
+				float r = _recursos.famasnivel - _recursos.famanivel;
 				ObjetoFama.sliderValue = q / r;
 			}
 

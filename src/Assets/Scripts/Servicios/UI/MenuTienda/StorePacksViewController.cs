@@ -192,7 +192,7 @@ public class StorePacksViewController : MonoBehaviour
         }
         // instanciar uno nuevo
         GameObject go = NGUITools.AddChild(PanelPackBought.gameObject, PrefabPackBought);
-        CurrentPackBought = go.GetComponent<EfectoPackObtenido>() as EfectoPackObtenido;
+        CurrentPackBought = go.GetComponent<EfectoPackObtenido>();
         CurrentPackBought.receptorEventosFinAnimacion = this.gameObject;
         CurrentPackBought.receptorEventosTextura = this.gameObject;
         CurrentPackBought.llamarAlTerminarAnimacion = "PackAnimationFinished";
