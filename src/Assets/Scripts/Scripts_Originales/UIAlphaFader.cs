@@ -26,8 +26,7 @@ public class UIAlphaFader : MonoBehaviour
 			}
 		}
 
-		float cTiempoAnim = UtilidadesNGUI.PlayAllTweensNoRec(Tweener.gameObject, true, reset);
-		return cTiempoAnim;
+		return UtilidadesNGUI.PlayAllTweensNoRec(Tweener.gameObject, true, reset);
 	}
 
 	public float FadeFromCurrent(bool reset, float to, float time, bool deactivate = false)

@@ -64,8 +64,7 @@ public class UtilidadesGUI
             ancho = limites.width;
             alto = ancho / ratioAMantener;
         }
-        Rect result = new Rect(limites.x + limites.width / 2.0f - ancho / 2.0f, limites.y + limites.height / 2.0f - alto / 2.0f, ancho, alto);
-        return result;
+        return new Rect(limites.x + limites.width / 2.0f - ancho / 2.0f, limites.y + limites.height / 2.0f - alto / 2.0f, ancho, alto);
     }
 
     /// <summary>

@@ -597,8 +597,7 @@ public class GUIWorldCupPlayEvent : GUIEstadoBase
         buttons.MostrarMarcadorTiempo(false);
         buttons.LimpiarRadiales();
 
-        float animTime = buttons.Animar(false);
-        return animTime;
+        return buttons.Animar(false);
     }
 
     String RandomString(String[] list)
@@ -606,8 +605,7 @@ public class GUIWorldCupPlayEvent : GUIEstadoBase
         if (list != null)
         {
             int indice = UnityEngine.Random.Range(0, list.Length);
-            String ss = list[indice];
-            return ss;
+            return list[indice];
         }
 
         PRINOTRADebug.LogWarning("RandomString: null array");

@@ -486,8 +486,7 @@ public class GUIMinijuegoTragaperras : GUIEstadoBase
 	
 	float AnimarPanel(GameObject panel, bool direction)
 	{
-		float timer = UtilidadesNGUI.PlayAllTweens(panel, direction, true);
-		return timer;
+		return UtilidadesNGUI.PlayAllTweens(panel, direction, true);
 	}
 
 	//Llamadores desde SendMessage Escenario.
