@@ -4,6 +4,7 @@
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using Servidor;
 using UnityEngine;
 using Xunit;
 
@@ -224,8 +225,8 @@ public class DatosJugadorTests : PruebaJuego
 	// Sin escudos (código 4) o sin dinero (5) al comprar un objeto, y sin escudos para recargar tickets (10): el mensaje
 	// del servidor pregunta y, al aceptar, se abre la compra; en el servidor no se ha gastado nada
 	[Theory]
-	[InlineData(4)]
-	[InlineData(5)]
+	[InlineData(Reglas.SinEscudos)]
+	[InlineData(Reglas.SinDinero)]
 	[InlineData(10)]
 	public void LosCodigosSinEscudosOSinDineroLlevanALaCompra(int codigo)
 	{
@@ -237,16 +238,16 @@ public class DatosJugadorTests : PruebaJuego
 		RecursosServidor["creditos"] = 0;
 		JObject mensajes = (JObject)Servidor.Estado["localizacion"]["mensajes"];
 
-		if (codigo == 4)
+		if (codigo == Reglas.SinEscudos)
 			DatosJugador.ComprarObjetoTienda(catalogo.First(o => o.idobjeto == 103));
-		else if (codigo == 5)
+		else if (codigo == Reglas.SinDinero)
 			DatosJugador.ComprarObjetoTienda(catalogo.First(o => o.idobjeto == 102));
 		else
 			DatosJugador.RecargarTickets();
-		string esperado = (string)mensajes[codigo == 5 ? "sin_dinero" : "sin_escudos"]["mensaje"];
+		string esperado = (string)mensajes[codigo == Reglas.SinDinero ? "sin_dinero" : "sin_escudos"]["mensaje"];
 		Esperar(() => MensajeBasico() == esperado);
 		Orden("pulsar OnAceptar MensajeBasico");
-		Esperar(() => Mostrando<GUICompraEscudos>(codigo == 5 ? "CompraDinero" : "CompraEscudos"));
+		Esperar(() => Mostrando<GUICompraEscudos>(codigo == Reglas.SinDinero ? "CompraDinero" : "CompraEscudos"));
 
 		Assert.Equal(3, (int)RecursosServidor["ticketsactual"]);
 		Assert.DoesNotContain((JArray)Servidor.Estado["objetos"], o => (int)o["idobjeto"] == 102 || (int)o["idobjeto"] == 103);
