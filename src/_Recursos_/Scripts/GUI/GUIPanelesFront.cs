@@ -47,7 +47,6 @@ public abstract class GUIPanelesFront : MonoBehaviour
         yield return new WaitForSeconds(secs);
         if (mensajeActual != mensajeCerrando) yield break;
         Padre.ClearMensaje();
-        if (mensajeActual != mensajeCerrando) yield break;
 
         NGUITools.SetActive(pMain.gameObject, false);
         SetBanners(true);
