@@ -24,6 +24,8 @@ namespace Example
                 Component gr = retos.GetComponent(Tipo("GUIRetos"));
                 Campos(gr, "AnimCamara");
                 Campos(((Component)Campo(gr, "AnimCamara")).gameObject.AddComponent(Tipo("CamaraAutoOrbit")), "Objetivo");
+                // La textura del estadio de fondo (UITexture que se rellena desde un asset bundle)
+                Poner(gr, "spEstadio", Objeto("spEstadio", retos, typeof(UITexture), Tipo("UIAssetBundleTexture")).GetComponent(Tipo("UIAssetBundleTexture")));
 
                 // El estadio de fondo: se carga aditivamente al empezar y arranca el camino de la cámara
                 GameObject cargador = Objeto("CargadorEstadio", null, Tipo("CargadorEstadioRetos"));

@@ -38,11 +38,23 @@ public class RetosTests : PruebaJuego
 
 	JToken Recursos { get { return Servidor.Estado["recursos"]; } }
 
-	// El menú de retos carga el estadio de fondo; los tops piden el inicio de sesión de Google Play, que se rechaza: aviso
+	// El menú de retos carga el estadio de fondo y la textura del de su división; los tops piden el inicio de sesión de
+	// Google Play, que se rechaza: aviso
 	[Fact]
 	public void MenuDeRetosYTopsSinGooglePlay()
 	{
-		EnRetos();
+		var texturas = new System.Collections.Generic.List<string>();
+		Application.LogCallback oir = (texto, pila, tipo) => { if (texto.StartsWith("Texture; ")) texturas.Add(texto.Substring(9)); };
+		Application.logMessageReceived += oir;
+		try
+		{
+			EnRetos();
+		}
+		finally
+		{
+			Application.logMessageReceived -= oir;
+		}
+		Assert.Contains("estadio" + Config.Cuenta.equipoactual.niveldivision, texturas);
 		Assert.NotNull(Buscar<ControlEstadio>());
 		Assert.NotNull(Example.Consola.Buscar("GUIRetos/btnTops"));
 

@@ -215,6 +215,7 @@ public class GUIRetos : GUIEstadoBase
 			}
 
 			est = (est < 1) ? 1 : (est > this.MAX_ESTADIO) ? this.MAX_ESTADIO :est;
+			this.spEstadio.Load(this.spEstadio.BundleName, "estadio" + est);
         }
 	}
 
