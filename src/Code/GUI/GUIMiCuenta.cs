@@ -371,8 +371,14 @@ public class GUIMiCuenta : GUIEstadoBase
             if(!fb.UserInfoAvailable)
                 fb.RequestUserInfo();
 
-            while(!fb.UserInfoAvailable)
+            while(!fb.UserInfoAvailable && !fb.UserInfoFailed)
                 yield return new WaitForEndOfFrame();
+
+            if(!fb.UserInfoAvailable)
+            {
+                pnFullScreen.ShowLoading(false);
+                yield break;
+            }
 
             Debug.Log("Mandamos los datos al servidor");
             StartCoroutine(UtilidadesRedRegistro.EnlazarCuentaFacebook(

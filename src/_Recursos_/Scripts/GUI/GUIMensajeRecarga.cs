@@ -275,9 +275,15 @@ using UnityEngine.Advertisements;
                         fb.RequestUserInfo();
                     }
 
-                    while (!fb.UserInfoAvailable)
+                    while (!fb.UserInfoAvailable && !fb.UserInfoFailed)
                     {
                         yield return new WaitForEndOfFrame();
+                    }
+
+                    if (!fb.UserInfoAvailable)
+                    {
+                        OnCancelar();
+                        yield break;
                     }
 
                     Debug.Log("Ya estabamos logados a facebook");

@@ -319,9 +319,16 @@ public class ResultadosMinijuego : MonoBehaviour
 				fb.RequestUserInfo();
 			}
 
-			while (!fb.UserInfoAvailable)
+			while (!fb.UserInfoAvailable && !fb.UserInfoFailed)
 			{
 				yield return new WaitForEndOfFrame();
+			}
+
+			if (!fb.UserInfoAvailable)
+			{
+				NGUITools.SetActive(LoadingRanking, false);
+				NGUITools.SetActive(Facebook, true);
+				yield break;
 			}
 
 			List<string> lstAmigos = null;

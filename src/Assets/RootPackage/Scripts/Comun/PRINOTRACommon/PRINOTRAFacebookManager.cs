@@ -21,6 +21,7 @@ public class PRINOTRAFacebookManager : MonoSingleton<PRINOTRAFacebookManager>
 		string[] _writePermissions = new string[] { "publish_stream", "publish_actions"};
 		
 		IDictionary _userInfo = null;
+		bool _userInfoFailed = false;
 		bool _writeEnabled = false;
 		bool _initialized = false;
 		PRINOTRAFacebookManager.DialogCallback _dialogCallback = null;
@@ -54,6 +55,10 @@ public class PRINOTRAFacebookManager : MonoSingleton<PRINOTRAFacebookManager>
 		
 		public bool UserInfoAvailable{
 				get { return ( _userInfo != null ); }
+		}
+
+		public bool UserInfoFailed{
+				get { return _userInfoFailed; }
 		}
 		
 		public string UserId{
@@ -188,6 +193,7 @@ public class PRINOTRAFacebookManager : MonoSingleton<PRINOTRAFacebookManager>
 		{
 				if (_userInfo == null) {
 						Debug.Log ("Requesting user info ... ");
+						_userInfoFailed = false;
 						Facebook.instance.graphRequest ("me", (string error, object user) => {
 								if (String.IsNullOrEmpty (error)) {
 										Debug.Log ("User info received");
@@ -200,6 +206,7 @@ public class PRINOTRAFacebookManager : MonoSingleton<PRINOTRAFacebookManager>
 										if (_loginCallback != null)
 												_loginCallback (false, error);
 								}
+								_userInfoFailed = (_userInfo == null);
 						});
 				}
 		}
