@@ -148,12 +148,12 @@ public class UtilidadesGUI
 
     public static void AlineaArriba(UnityEngine.GUIStyle style, DibujaCallback cb)
     {
-        UtilidadesGUI.AlineaVertical(style, null, null, cb);
+        UtilidadesGUI.AlineaVertical(style, cb, null, null);
     }
 
     public static void AlineaAbaj(UnityEngine.GUIStyle style, DibujaCallback cb)
     {
-        UtilidadesGUI.AlineaVertical(style, cb, null, null);
+        UtilidadesGUI.AlineaVertical(style, null, null, cb);
     }
 
     /// <summary>
